@@ -1,0 +1,1481 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
+using CommLibrary;
+using Lib.Controls;
+using LanleVio.bean;
+using LanleVio.common;
+using LanleVio.Pws;
+using LanleVio.Util;
+using LanleVio.vo;
+using VAS3000.Adapter;
+using VAS3000.PagesLevelII;
+using VAS3000.Tools.UART;
+using VAS3000.common;
+
+namespace LanleVio.AVSCLASS
+{
+	internal class CVASData
+	{
+		public CVASData()
+		{
+			this.connect = Connect.getInstance();
+			this.danteConn = DanteConn.getInstance();
+			if (this.m_RVC100D == null)
+			{
+				this.m_RVC100D = new IORVC100D();
+			}
+			if (this.m_700RPMCover == null)
+			{
+				this.m_700RPMCover = new IORPM700();
+			}
+			if (this.rVC100D_data_3606oex == null)
+			{
+				this.rVC100D_data_3606oex = new RVC100D_data_3606oex();
+			}
+			for (int i = 0; i < 24; i++)
+			{
+				this.m_SubZonedata[i] = new byte[50];
+			}
+			for (int j = 0; j < 24; j++)
+			{
+				this.SubZoneName[j] = new byte[16];
+			}
+			if (this.m_RPMCover == null)
+			{
+				this.m_RPMCover = new IORFM();
+			}
+			if (this.rpm700ConfiRecallWatcher == null)
+			{
+				this.rpm700ConfiRecallWatcher = new CUDPWatcher1(24, 5);
+			}
+			this.rpm700ConfiRecallWatcher.onUDPWahterEventChange += this.RpmConfiRecallWatcher_onUDPWahterEventChange;
+		}
+
+		public DispatcherTimer DefaultSetLoopSendTimer
+		{
+			get
+			{
+				if (this._defaultSetLoopSendTimer == null)
+				{
+					return new DispatcherTimer();
+				}
+				return this._defaultSetLoopSendTimer;
+			}
+		}
+
+		public void retryDoPrompt(int flag, Action kDo)
+		{
+			Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
+			{
+				string text = (flag == 0) ? LocalizationXamManager.GetString("Data_requestRetry") : LocalizationXamManager.GetString("Data_uploadRetry");
+				if (MessageBox.Show(text, "Warning", MessageBoxButton.OKCancel, MessageBoxImage.Hand) == MessageBoxResult.OK)
+				{
+					kDo();
+				}
+			}));
+		}
+
+		public void read_RVC100_3060oex(byte[] m_data)
+		{
+			int num = 5;
+			this.rVC100D_data_3606oex.AppID = (int)m_data[num++] * 256 + (int)m_data[num++];
+			this.rVC100D_data_3606oex.DevID = (int)m_data[num++] * 256 + (int)m_data[num++];
+			num += 2;
+			this.rVC100D_data_3606oex.CDevice_appid = (int)m_data[num++] * 256 + (int)m_data[num++];
+			if (this.rVC100D_data_3606oex.CDevice_appid == DeviceManager.A8_ID)
+			{
+				Array.Copy(m_data, num, this.rVC100D_data_3606oex.m_DeviceName, 0, 16);
+				num += 16;
+				Array.Copy(m_data, num, this.rVC100D_data_3606oex.Input_channel_flag, 0, 6);
+				Array.Copy(m_data, num + 6, this.rVC100D_data_3606oex.Input_channel_flag, 12, 8);
+				num += 14;
+				this.rVC100D_data_3606oex.Input_channel_flag = Common.Reverse01(this.rVC100D_data_3606oex.Input_channel_flag);
+				Array.Copy(m_data, num, this.rVC100D_data_3606oex.Output_channel_flag, 0, 6);
+				Array.Copy(m_data, num + 6, this.rVC100D_data_3606oex.Output_channel_flag, 8, 8);
+				num += 14;
+				this.rVC100D_data_3606oex.Output_channel_flag = Common.Reverse01(this.rVC100D_data_3606oex.Output_channel_flag);
+				for (int i = 0; i < 14; i++)
+				{
+					Array.Copy(m_data, num, this.rVC100D_data_3606oex.Routting_control_flag[i], 0, 6);
+					Array.Copy(m_data, num + 6, this.rVC100D_data_3606oex.Routting_control_flag[i], 12, 8);
+					this.rVC100D_data_3606oex.Routting_control_flag[i] = Common.Reverse01(this.rVC100D_data_3606oex.Routting_control_flag[i]);
+					num += 14;
+				}
+				for (int j = 0; j < 6; j++)
+				{
+					byte[] array = new byte[16];
+					Array.Copy(m_data, num, array, 0, 16);
+					this.rVC100D_data_3606oex.Input_channel_name[j] = UtilCover.bytesToString(array, 16).Trim();
+					num += 16;
+				}
+				this.rVC100D_data_3606oex.Screensaver_ACT = (m_data[m_data.Length - 6] == 1);
+				return;
+			}
+			if (this.rVC100D_data_3606oex.CDevice_appid == DeviceManager.A12_ID)
+			{
+				Array.Copy(m_data, num, this.rVC100D_data_3606oex.m_DeviceName, 0, 16);
+				num += 16;
+				Array.Copy(m_data, num, this.rVC100D_data_3606oex.Input_channel_flag, 0, 14);
+				num += 20;
+				this.rVC100D_data_3606oex.Input_channel_flag = Common.Reverse01(this.rVC100D_data_3606oex.Input_channel_flag);
+				Array.Copy(m_data, num, this.rVC100D_data_3606oex.Output_channel_flag, 0, 14);
+				num += 16;
+				this.rVC100D_data_3606oex.Output_channel_flag = Common.Reverse01(this.rVC100D_data_3606oex.Output_channel_flag);
+				for (int k = 0; k < 16; k++)
+				{
+					Array.Copy(m_data, num, this.rVC100D_data_3606oex.Routting_control_flag[k], 0, 20);
+					this.rVC100D_data_3606oex.Routting_control_flag[k] = Common.Reverse01(this.rVC100D_data_3606oex.Routting_control_flag[k]);
+					num += 20;
+				}
+				for (int l = 0; l < 20; l++)
+				{
+					byte[] array2 = new byte[16];
+					Array.Copy(m_data, num, array2, 0, 16);
+					this.rVC100D_data_3606oex.Input_channel_name[l] = UtilCover.bytesToString(array2, 16).Trim();
+					num += 16;
+				}
+				this.rVC100D_data_3606oex.Screensaver_ACT = (m_data[m_data.Length - 6] == 1);
+			}
+		}
+
+		private void RpmConfiRecallWatcher_onUDPWahterEventChange(int appid, int devid)
+		{
+			if (this.rpm700ConfiRecallWatcher.isError)
+			{
+				this.rpm700ConfiRecallWatcher.isError = false;
+				this.rpm700ConfiRecallWatcher.stopWatcher();
+				return;
+			}
+			if (mCVASData.m_700RPMCover.indexOfPanelFlag != 0)
+			{
+				return;
+			}
+			int num = this.rpm700ConfiRecallWatcher.gNeedProcesindex();
+			if (num >= 0 && num < this.rpm700ConfiRecallWatcher.segNum)
+			{
+				if (this.rpm700ConfiRecallWatcher.isUDPCommnError(num))
+				{
+					this.rpm700ConfiRecallWatcher.stopWatcher();
+					this.retryDoPrompt(0, delegate()
+					{
+						if (mCVASData.m_700RPMCover.indexOfPanelFlag == 0)
+						{
+							mCVASData.sendCMD_BroadCastControl(0, devid);
+							Thread.Sleep(100);
+							mCVASData.sendCMD_recallRPM700_Data(appid, devid, 0);
+							mCVASData.rpm700ConfiRecallWatcher.runWahter();
+						}
+					});
+					return;
+				}
+				mCVASData.sendCMD_recallRPM700_Data(appid, devid, num);
+				this.rpm700ConfiRecallWatcher.doUDPStatusAck(num);
+				return;
+			}
+			this.rpm700ConfiRecallWatcher.stopWatcher();
+		}
+
+		public static int gPKCount(int pCount)
+		{
+			return (pCount - 1) / 470 + 1;
+		}
+
+		public byte[] sendCMD_BrocadCastOpen()
+		{
+			int num = 18;
+			LCommand lcommand = new LCommand(num, 234);
+			lcommand.ID_Machine = 60;
+			lcommand.Device_ID = 256;
+			byte[] data = lcommand.getPackage_withoutDataArray();
+			byte b = data[num - 5];
+			for (int i = 0; i < num; i++)
+			{
+				b ^= data[i];
+			}
+			data[num - 5] = b;
+			IPProces.printAryByte("send dyn command ---", data);
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(data);
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(data);
+			}
+			return data;
+		}
+
+		public void clearCurrentSubZone(int zindex)
+		{
+			if (zindex < 0 || zindex >= 24)
+			{
+				return;
+			}
+			Array.Clear(this.m_SubZonedata[zindex], 0, 50);
+		}
+
+		public void selectAllSubZones(int zindex)
+		{
+			if (zindex < 0 || zindex >= 24)
+			{
+				return;
+			}
+			this.m_SubZonedata[zindex] = Enumerable.Repeat<byte>(63, 50).ToArray<byte>();
+		}
+
+		public List<string> nameofSubZones(bool isAddLast = true)
+		{
+			List<string> list = new List<string>();
+			for (int i = 0; i < 24; i++)
+			{
+				list.Add(this.nameofSubZone(i));
+			}
+			if (isAddLast)
+			{
+				list.Add(LocalizationXamManager.GetString("No_Zone_select"));
+			}
+			return list;
+		}
+
+		public string nameofSubZone(int index)
+		{
+			string text = UtilCover.bytesToString(this.SubZoneName[index], 16).Trim();
+			text = string.Format("{0}.{1}", index + 1, text);
+			return UtilCover.StringRemoveLine(text);
+		}
+
+		public byte[] sendCMD_recall_ZonePreset(int appID, int deviceID, int index)
+		{
+			int num = 18;
+			LCommand lcommand = new LCommand(num, 164);
+			byte[] array = new byte[num];
+			lcommand.ID_Machine = appID;
+			lcommand.Device_ID = deviceID;
+			array = lcommand.getPackage_withoutDataArray_A6_Zone();
+			array[11] = (byte)index;
+			array[num - 5] = 0;
+			byte b = array[num - 5];
+			for (int i = 0; i < num; i++)
+			{
+				b ^= array[i];
+			}
+			array[num - 5] = b;
+			return array;
+		}
+
+		public void Set_ZonePreset_Datas(int appID, int deviceID)
+		{
+			int num = 576;
+			int num2 = num + 17;
+			int num3 = CVASData.gPKCount(num2);
+			for (int i = 0; i < num3; i++)
+			{
+				this.danteConn.AddCmd(this.sendCMD_Load_ZonePreset_Get_Bytes(appID, deviceID, i));
+			}
+		}
+
+		public byte[] Send_A6_Input_Ctrl_Zones_Data(int appID, int deviceID, int index)
+		{
+			int num = 317;
+			LCommand lcommand = new LCommand(num, 163);
+			byte[] array = new byte[num];
+			lcommand.ID_Machine = appID;
+			lcommand.Device_ID = deviceID;
+			array = lcommand.getPackage_withoutDataArray_A6_Zone();
+			int num2 = 11;
+			array[num2++] = (byte)index;
+			for (int i = 0; i < 50; i++)
+			{
+				for (int j = 0; j < 6; j++)
+				{
+					array[num2++] = (byte)(this.m_SubZonedata[index - 1][i] >> j & 1);
+				}
+			}
+			array[num - 5] = 0;
+			byte b = array[num - 5];
+			for (int k = 0; k < num; k++)
+			{
+				b ^= array[k];
+			}
+			array[num - 5] = b;
+			return array;
+		}
+
+		public byte[] sendCMD_Load_ZonePreset_Get_Bytes(int appID, int deviceID, int index)
+		{
+			int num = 7;
+			int num2 = 576;
+			int num3 = num2 + 17;
+			byte[] array = new byte[num2];
+			int num4 = 0;
+			array[num4++] = 24;
+			for (int i = 0; i < 24; i++)
+			{
+				Array.Copy(this.m_SubZonedata[i], 0, array, num4, num);
+				num4 += num;
+				Array.Copy(this.SubZoneName[i], 0, array, num4, 16);
+				num4 += 16;
+				num4++;
+			}
+			LCommand lcommand = new LCommand(num3, 163);
+			byte[] array2 = new byte[num3];
+			DeviceProvision deviceProvision = new DeviceProvision
+			{
+				pMachineID = (ushort)appID,
+				pDeviceID = (ushort)deviceID
+			};
+			lcommand.ID_Machine = deviceProvision.pMachineID;
+			lcommand.Device_ID = deviceProvision.pDeviceID;
+			array2 = lcommand.getPackage_withDataArray(array, true);
+			CVASData.CutInfo cutInfo = new CVASData.CutInfo
+			{
+				_DeviceProvision = deviceProvision,
+				TotalLength = num3,
+				PackageCount = CVASData.gPKCount(num3),
+				CMD = 163
+			};
+			IPProces.printAryByte(string.Concat(new object[]
+			{
+				"Load to Vas3606 ZonePreset index is  ",
+				index,
+				" total count is ",
+				cutInfo.PackageCount
+			}), array2);
+			byte[] array3;
+			if (index == 0)
+			{
+				array3 = this.SendCutData(array2, index, cutInfo);
+			}
+			else
+			{
+				array3 = this.SendCutData(null, index, cutInfo);
+			}
+			return array3;
+		}
+
+		private byte[] SendCutData(byte[] data, int index, CVASData.CutInfo cutInfo)
+		{
+			DeviceManager instance = DeviceManager.getInstance();
+			string key = "";
+			for (int i = 0; i < instance.listMainDev.Count; i++)
+			{
+				for (int j = 0; j < instance.devMap[instance.listMainDev[i].Ip].Count; j++)
+				{
+					if (cutInfo._DeviceProvision.pDeviceID == instance.devMap[instance.listMainDev[i].Ip][j].DeviceId)
+					{
+						key = instance.listMainDev[i].Ip;
+						break;
+					}
+				}
+			}
+			string[] array = key.Split(new char[]
+			{
+				'.'
+			});
+			for (int k = 0; k < 4; k++)
+			{
+				cutInfo._DeviceProvision.pIP[k] = (byte)Convert.ToInt32(array[k]);
+			}
+			List<List<byte>> list2;
+			if (!this.CutDataPairs.TryGetValue(cutInfo.CMD, out list2))
+			{
+				this.CutDataPairs.Add(cutInfo.CMD, new List<List<byte>>());
+			}
+			List<List<byte>> list3 = this.CutDataPairs[cutInfo.CMD];
+			if (index != 0)
+			{
+				this.isLoadNow = true;
+				Thread.Sleep(500);
+			}
+			this.isLoadNow = false;
+			if (data != null)
+			{
+				int num = 0;
+				int num2 = 0;
+				int num3 = 0;
+				List<byte> list4 = new List<byte>();
+				int num4 = (data.Length - 1) / 470 + 1;
+				if (index == 0)
+				{
+					list3.Clear();
+					while (num < data.Length)
+					{
+						list4.Add(data[num++]);
+						num3++;
+						if (list4.Count == 470 || num == data.Length)
+						{
+							cutInfo.curValidPackageLength = num3;
+							cutInfo.PackageCount = num4;
+							cutInfo.PartIndex = num2++;
+							cutInfo.Data = list4.ToArray();
+							byte[] array2 = CVASData.GetCutData(cutInfo);
+							list3.Add(new List<byte>(array2));
+							num3 = 0;
+							list4.Clear();
+						}
+					}
+				}
+			}
+			if (index >= list3.Count)
+			{
+				return null;
+			}
+			return list3[index].ToArray();
+		}
+
+		public byte[] Set_Dev_Default(int appid, int devid)
+		{
+			int num = 18;
+			LCommand lcommand = new LCommand(num, 180);
+			byte[] array = new byte[num];
+			lcommand.ID_Machine = appid;
+			lcommand.Device_ID = devid;
+			array = lcommand.getPackage_withoutDataArray();
+			array[5] = 10;
+			array[6] = 244;
+			byte b = array[num - 5];
+			for (int i = 0; i < num; i++)
+			{
+				b ^= array[i];
+			}
+			array[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(array);
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(array);
+			}
+			return array;
+		}
+
+		public byte[] sendCMD_RecallCurrentScene(int appid, int devid)
+		{
+			int num = 18;
+			LCommand lcommand = new LCommand(num, 213);
+			lcommand.ID_Machine = appid;
+			lcommand.Device_ID = devid;
+			byte[] array = new byte[num];
+			array = lcommand.getPackage_withoutDataArray();
+			byte b = array[num - 5];
+			array[num - 2] = 170;
+			for (int i = 0; i < num; i++)
+			{
+				b ^= array[i];
+			}
+			array[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(array);
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(array);
+			}
+			return array;
+		}
+
+		public void send_CMD_Save_RVC100DSence(int appid, int devid)
+		{
+			if (this.RVC100D_cdev_appid == 60 || this.RVC100D_cdev_appid == 61 || this.RVC100D_cdev_appid == DeviceManager.A8_ID || this.RVC100D_cdev_appid == DeviceManager.A12_ID)
+			{
+				if (this.RVC100D_cdev_appid == DeviceManager.A8_ID)
+				{
+					byte[] array = new byte[341];
+					int num = 0;
+					Array.Copy(this.RVC100D_Send_data.m_DeviceName, 0, array, num, 16);
+					num += 16;
+					byte[] array2 = Common.Reverse01(this.RVC100D_Send_data.Input_channel_flag);
+					Array.Copy(array2, 0, array, num, 6);
+					Array.Copy(array2, 12, array, num + 6, 8);
+					num += 14;
+					array2 = Common.Reverse01(this.RVC100D_Send_data.Output_channel_flag);
+					Array.Copy(array2, 0, array, num, 6);
+					Array.Copy(array2, 8, array, num + 6, 8);
+					num += 14;
+					for (int i = 0; i < 14; i++)
+					{
+						array2 = Common.Reverse01(this.RVC100D_Send_data.Routting_control_flag[i]);
+						Array.Copy(array2, 0, array, num, 6);
+						Array.Copy(array2, 12, array, num + 6, 8);
+						num += 14;
+					}
+					array[num++] = (byte)(this.RVC100D_Send_data.Screensaver_ACT ? 1 : 0);
+					this.sendCMD_RVC100DSence_3606oex(array, appid, devid);
+					return;
+				}
+				if (this.RVC100D_cdev_appid == DeviceManager.A12_ID)
+				{
+					byte[] array3 = new byte[373];
+					int num2 = 0;
+					Array.Copy(this.RVC100D_Send_data.m_DeviceName, 0, array3, num2, 16);
+					num2 += 16;
+					byte[] array4 = Common.Reverse01(this.RVC100D_Send_data.Input_channel_flag);
+					Array.Copy(array4, 0, array3, num2, 20);
+					num2 += 20;
+					array4 = Common.Reverse01(this.RVC100D_Send_data.Output_channel_flag);
+					Array.Copy(array4, 0, array3, num2, 16);
+					num2 += 16;
+					for (int j = 0; j < 16; j++)
+					{
+						array4 = Common.Reverse01(this.RVC100D_Send_data.Routting_control_flag[j]);
+						Array.Copy(array4, 0, array3, num2, 20);
+						num2 += 20;
+					}
+					array3[num2++] = (byte)(this.RVC100D_Send_data.Screensaver_ACT ? 1 : 0);
+					this.sendCMD_RVC100DSence_3606oex(array3, appid, devid);
+					return;
+				}
+			}
+			else
+			{
+				this.sendCMD_RVC100DSence(this.m_RVC100D.getPacakgeOfData(), appid, devid);
+			}
+		}
+
+		public void sendCMD_RVC100DSence_3606oex(byte[] mData, int appid, int devid)
+		{
+			int num = (this.RVC100D_cdev_appid == DeviceManager.A8_ID) ? 357 : 389;
+			LCommand lcommand = new LCommand(num, 212);
+			lcommand.ID_Machine = appid;
+			lcommand.Device_ID = devid;
+			byte[] array = new byte[num];
+			array = lcommand.getPackage_withDataArray(mData, false);
+			Array.Copy(mData, 0, array, 11, mData.Length);
+			array[num - 5] = 0;
+			byte b = array[num - 5];
+			array[num - 2] = 170;
+			for (int i = 0; i < num; i++)
+			{
+				b ^= array[i];
+			}
+			array[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(array);
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(array);
+			}
+		}
+
+		public void sendCMD_RVC100DSence(byte[] mData, int appid, int devid)
+		{
+			int num = mCVASData.m_RVC100D.len_sence + 18;
+			LCommand lcommand = new LCommand(num, 212);
+			lcommand.ID_Machine = appid;
+			lcommand.Device_ID = devid;
+			byte[] array = new byte[num];
+			array = lcommand.getPackage_withDataArray(mData, false);
+			Array.Copy(mData, 0, array, 13, mData.Length);
+			array[11] = (byte)(mCVASData.m_RVC100D.ConnectDevice / 256);
+			array[12] = (byte)(mCVASData.m_RVC100D.ConnectDevice % 256);
+			byte b = array[num - 5];
+			array[num - 2] = 170;
+			for (int i = 0; i < num; i++)
+			{
+				b ^= array[i];
+			}
+			array[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(array);
+					return;
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(array);
+			}
+		}
+
+		public static byte[] GetCutData(CVASData.CutInfo cutInfo)
+		{
+			byte[] array = new byte[500];
+			array[0] = 1;
+			array[1] = 32;
+			array[2] = 3;
+			array[3] = 1;
+			array[4] = 244;
+			array[5] = (byte)(cutInfo._DeviceProvision.pMachineID / 256);
+			array[6] = (byte)(cutInfo._DeviceProvision.pMachineID % 256);
+			array[7] = (byte)(cutInfo._DeviceProvision.pDeviceID / 256);
+			array[8] = (byte)(cutInfo._DeviceProvision.pDeviceID % 256);
+			array[9] = (byte)(cutInfo.CMD / 256);
+			array[10] = (byte)(cutInfo.CMD % 256);
+			array[11] = (byte)(cutInfo.TotalLength / 256);
+			array[12] = (byte)(cutInfo.TotalLength % 256);
+			array[13] = (byte)(cutInfo.curValidPackageLength / 256);
+			array[14] = (byte)(cutInfo.curValidPackageLength % 256);
+			array[15] = (byte)cutInfo.PackageCount;
+			array[16] = (byte)cutInfo.PartIndex;
+			array[17] = cutInfo._DeviceProvision.pIP[0];
+			array[18] = cutInfo._DeviceProvision.pIP[1];
+			array[19] = cutInfo._DeviceProvision.pIP[2];
+			array[20] = cutInfo._DeviceProvision.pIP[3];
+			Array.Copy(cutInfo.Data, 0, array, 25, cutInfo.Data.Length);
+			array[496] = (byte)(cutInfo._DeviceProvision.pDeviceID / 256);
+			array[497] = (byte)(cutInfo._DeviceProvision.pDeviceID % 256);
+			array[498] = 85;
+			array[499] = 64;
+			array[495] = 0;
+			byte b = 0;
+			for (int i = 0; i < 500; i++)
+			{
+				b ^= array[i];
+			}
+			array[495] = b;
+			return array;
+		}
+
+		public void iRead_ZonePreset(byte[] data, bool isload)
+		{
+			int num = 11;
+			if (data == null || data.Length < num + 1 + 50 * 6)
+			{
+				return;
+			}
+			int num2 = (int)data[num++] - 1;
+			if (num2 < 0 || num2 >= this.m_SubZonedata.Length || this.m_SubZonedata[num2] == null)
+			{
+				return;
+			}
+			for (int i = 0; i < 50; i++)
+			{
+				byte b = 0;
+				for (int j = 0; j < 6; j++)
+				{
+					b += (byte)(data[num++] << j);
+				}
+				this.m_SubZonedata[num2][i] = b;
+			}
+		}
+
+		public void sendCMD_BroadCastControl_close()
+		{
+			int num = 18;
+			LCommand lcommand = new LCommand(num, 233);
+			lcommand.ID_Machine = 60;
+			lcommand.Device_ID = 256;
+			byte[] data = lcommand.getPackage_withoutDataArray();
+			byte b = data[num - 5];
+			for (int i = 0; i < num; i++)
+			{
+				b ^= data[i];
+			}
+			data[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(data);
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(data);
+			}
+		}
+
+		public byte[] sendCMD_BroadCastControl(int flag, int rpmDevid)
+		{
+			if (flag == 0)
+			{
+				this.sendCMD_BroadCastControl_close();
+				Thread.Sleep(100);
+			}
+			int num = 18;
+			LCommand lcommand;
+			if (flag == 0)
+			{
+				lcommand = new LCommand(num, 233);
+			}
+			else
+			{
+				lcommand = new LCommand(num, 234);
+			}
+			lcommand.ID_Machine = 60;
+			lcommand.Device_ID = 256;
+			byte[] mData = new byte[]
+			{
+				(byte)(rpmDevid / 256),
+				(byte)(rpmDevid % 256)
+			};
+			byte[] data = lcommand.getPackage_withDataArray(mData, false);
+			byte b = data[num - 5];
+			for (int i = 0; i < num; i++)
+			{
+				b ^= data[i];
+			}
+			data[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(data);
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(data);
+			}
+			return data;
+		}
+
+		public byte[] sendCMD_DefaultSetRPFM_series(int appID, int devID)
+		{
+			int num = 18;
+			LCommand lcommand = new LCommand(num, 204);
+			byte[] data = new byte[num];
+			lcommand.ID_Machine = appID;
+			lcommand.Device_ID = devID;
+			data = lcommand.getPackage_withoutDataArray();
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(data);
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(data);
+			}
+			return data;
+		}
+
+		public byte[] sendCMD_recallRPM700_Data(int appid, int devid, int partindex)
+		{
+			this.sendCMD_BroadCastControl_close();
+			Thread.Sleep(100);
+			int num = 18;
+			LCommand lcommand = new LCommand(num, 201);
+			byte[] array = new byte[num];
+			lcommand.ID_Machine = appid;
+			lcommand.Device_ID = devid;
+			array = lcommand.getPackage_withoutDataArray(partindex);
+			byte b = array[num - 5];
+			for (int i = 0; i < num; i++)
+			{
+				b ^= array[i];
+			}
+			array[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(array);
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(array);
+			}
+			return array;
+		}
+
+		public void loadKeyFunc_MsgSel_toTempSave()
+		{
+			Array.Clear(this.m_tempRPMKeyFun, 0, 96);
+			Array.Clear(this.m_tempMsgSelindex, 0, 96);
+			UtilCover.printbytes("rload key funcion temp : ", this.m_tempRPMKeyFun);
+			UtilCover.printbytes("rload key funcion rule..: ", this.m_RPMCover.keyFunction);
+			Array.Copy(this.m_RPMCover.keyFunction, this.m_tempRPMKeyFun, 96);
+			Array.Copy(this.m_RPMCover.messageSelectIndex, this.m_tempMsgSelindex, 96);
+			UtilCover.printbytes("load key funcion temp : ", this.m_tempRPMKeyFun);
+			UtilCover.printbytes("load key funcion rule..: ", this.m_RPMCover.keyFunction);
+		}
+
+		public void send_RPM700_Data_toDevice(int AppID, int deviceID, int index)
+		{
+			byte[] packacgeOfData = mCVASData.m_700RPMCover_Send_Data.getPacakgeOfData();
+			if (this.m_rpm700LoaderWahter.segNum > 2 && index >= 0 && index < this.m_rpm700LoaderWahter.segNum - 1)
+			{
+				this.sendCMD_BroadCastControl_close();
+				Thread.Sleep(100);
+			}
+			int num = packacgeOfData.Length + 15 + 1;
+			byte[] array = new byte[num];
+			array[0] = 1;
+			array[1] = 32;
+			array[2] = 3;
+			array[3] = (byte)(num / 256);
+			array[4] = (byte)(num % 256);
+			array[5] = (byte)(AppID / 256);
+			array[6] = (byte)(AppID % 256);
+			array[7] = 10;
+			array[8] = 244;
+			array[9] = 0;
+			array[10] = 200;
+			Array.Copy(packacgeOfData, 0, array, 11, packacgeOfData.Length);
+			array[num - 4] = (byte)(deviceID / 256);
+			array[num - 3] = (byte)(deviceID % 256);
+			array[num - 2] = 85;
+			array[num - 1] = 64;
+			CVASData.CutInfo cutInfo = new CVASData.CutInfo
+			{
+				_DeviceProvision = new DeviceProvision
+				{
+					pMachineID = (ushort)AppID,
+					pDeviceID = (ushort)deviceID
+				},
+				TotalLength = num,
+				PackageCount = CDefine.gPKCount(num),
+				CMD = (int)array[10]
+			};
+			Debug.WriteLine("will send rpm data count is {0}  index {1} of total package {2}", new object[]
+			{
+				num,
+				index,
+				cutInfo.PackageCount
+			});
+			if (index >= cutInfo.PackageCount)
+			{
+				return;
+			}
+			if (index == 0)
+			{
+				this.m_rpm700LoaderWahter.devID = deviceID;
+				this.m_rpm700LoaderWahter.appID = AppID;
+				if (Conn.mode == 0)
+				{
+					if (this.connect.conn)
+					{
+						this.connect = Connect.getInstance();
+						this.m_rpm700LoaderWahter.setWatchSegNum(cutInfo.PackageCount);
+						this.connect.NotifySendThread(this.SendCutData(array, index, cutInfo));
+						return;
+					}
+				}
+				else if (Conn.mode == 1)
+				{
+					this.danteConn = DanteConn.getInstance();
+					this.m_rpm700LoaderWahter.setWatchSegNum(cutInfo.PackageCount);
+					this.danteConn.NotifySendThread(this.SendCutData(array, index, cutInfo));
+					return;
+				}
+			}
+			else if (this.connect.conn)
+			{
+				this.connect = Connect.getInstance();
+				this.connect.NotifySendThread(this.SendCutData(null, index, cutInfo));
+				return;
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(this.SendCutData(null, index, cutInfo));
+			}
+		}
+
+		public void send_RPM700Msg_Data_toDevice(int AppID, int deviceID)
+		{
+			byte[] rpm700MsgData = mCVASData.m_700RPMCover.getRPM700MsgData();
+			byte indexOfPanelFlag = this.m_700RPMCover.indexOfPanelFlag;
+			int num = rpm700MsgData.Length + 15 + 1;
+			byte[] array = new byte[num];
+			array[0] = 1;
+			array[1] = 32;
+			array[2] = 3;
+			array[3] = (byte)(num / 256);
+			array[4] = (byte)(num % 256);
+			array[5] = (byte)(AppID / 256);
+			array[6] = (byte)(AppID % 256);
+			array[7] = 10;
+			array[8] = 244;
+			array[9] = 0;
+			array[10] = 230;
+			Array.Copy(rpm700MsgData, 0, array, 11, rpm700MsgData.Length);
+			array[num - 4] = (byte)(deviceID / 256);
+			array[num - 3] = (byte)(deviceID % 256);
+			array[num - 2] = 170;
+			array[num - 1] = 64;
+			byte b = array[num - 5];
+			for (int i = 0; i < num; i++)
+			{
+				b ^= array[i];
+			}
+			array[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(array);
+					return;
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(array);
+			}
+		}
+
+		public void sendCMD_RecallRPM700_MsgData(int appid, int devid)
+		{
+			int num = 18;
+			LCommand lcommand = new LCommand(num, 231);
+			byte[] data = new byte[num];
+			lcommand.ID_Machine = appid;
+			lcommand.Device_ID = devid;
+			data = lcommand.getPackage_withoutDataArray();
+			byte b = data[num - 5];
+			for (int i = 0; i < num; i++)
+			{
+				b ^= data[i];
+			}
+			data[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(data);
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(data);
+			}
+		}
+
+		public void sendCMD_DefaultSetRPFM700_config(int appID, int devID, int index)
+		{
+			if (index >= 0 && index < this.rpm700InitialWatcher.segNum - 1)
+			{
+				this.sendCMD_BroadCastControl_close();
+				Thread.Sleep(100);
+			}
+			int num = 18;
+			LCommand lcommand = new LCommand(num, 204);
+			byte[] data = new byte[num];
+			lcommand.ID_Machine = appID;
+			lcommand.Device_ID = devID;
+			data = lcommand.getPackage_withoutDataArray(index);
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(data);
+					return;
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(data);
+			}
+		}
+
+		public void sendCMD_DefaultSetRPFM700_message(int appID, int devID)
+		{
+			int num = 18;
+			LCommand lcommand = new LCommand(num, 232);
+			byte[] data = new byte[num];
+			lcommand.ID_Machine = appID;
+			lcommand.Device_ID = devID;
+			data = lcommand.getPackage_withoutDataArray();
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(data);
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(data);
+			}
+		}
+
+		public void send_RPM_Data_toDevice(int AppID, int deviceID, int index)
+		{
+			int num = this.RPMCover.m_maxZoneSetting;
+			byte[] packacgeOfData = this.RPMCover.getPacakgeOfData();
+			Debug.WriteLine(string.Concat(new object[]
+			{
+				"will send rpm data length is ",
+				packacgeOfData.Length,
+				"  maxzone setting is ",
+				num
+			}));
+			if (num < 7 || Conn.mode == 0)
+			{
+				this.sendLoadRPMDataToDevice_normal(packacgeOfData, new DeviceProvision
+				{
+					pMachineID = (ushort)AppID,
+					pDeviceID = (ushort)deviceID
+				});
+				return;
+			}
+			int num2 = packacgeOfData.Length + 15 + 1;
+			byte[] array = new byte[num2];
+			array[0] = 1;
+			array[1] = 32;
+			array[2] = 3;
+			array[3] = (byte)(num2 / 256);
+			array[4] = (byte)(num2 % 256);
+			array[5] = (byte)(AppID / 256);
+			array[6] = (byte)(AppID % 256);
+			array[7] = (byte)(deviceID / 256);
+			array[8] = (byte)(deviceID % 256);
+			array[9] = 0;
+			array[10] = 200;
+			Array.Copy(packacgeOfData, 0, array, 11, packacgeOfData.Length);
+			array[num2 - 4] = (byte)(deviceID / 256);
+			array[num2 - 3] = (byte)(deviceID % 256);
+			array[num2 - 2] = 85;
+			array[num2 - 1] = 64;
+			CVASData.CutInfo cutInfo = new CVASData.CutInfo
+			{
+				_DeviceProvision = new DeviceProvision
+				{
+					pMachineID = (ushort)AppID,
+					pDeviceID = (ushort)deviceID
+				},
+				TotalLength = num2,
+				PackageCount = CDefine.gPKCount(num2),
+				CMD = 200
+			};
+			Debug.WriteLine("will send rpm data count is {0}  index {1} of total package {2}", new object[]
+			{
+				num2,
+				index,
+				cutInfo.PackageCount
+			});
+			if (index >= cutInfo.PackageCount)
+			{
+				return;
+			}
+			if (index == 0)
+			{
+				this.m_rpmLoaderWahter.devID = deviceID;
+				this.m_rpmLoaderWahter.appID = AppID;
+				this.m_rpmLoaderWahter.setWatchSegNum(cutInfo.PackageCount);
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(this.SendCutData(array, index, cutInfo));
+					return;
+				}
+				if (Conn.mode == 1)
+				{
+					this.danteConn = DanteConn.getInstance();
+					this.danteConn.NotifySendThread(this.SendCutData(array, index, cutInfo));
+					return;
+				}
+			}
+			else
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(this.SendCutData(null, index, cutInfo));
+					return;
+				}
+				if (Conn.mode == 1)
+				{
+					this.danteConn.NotifySendThread(this.SendCutData(null, index, cutInfo));
+				}
+			}
+		}
+
+		public void SetAllZonedataWithIndex(int zoneIndex)
+		{
+			this.m_RPMCover.m_rpmData[zoneIndex] = Enumerable.Repeat<byte>(63, 50).ToArray<byte>();
+		}
+
+		public void ClearZonedataWithIndex(int zoneIndex)
+		{
+			this.m_RPMCover.clearRPMData_withZonindex(zoneIndex);
+		}
+
+		public void sendLoadRPMDataToDevice_normal(byte[] data, DeviceProvision devp)
+		{
+			int num = data.Length + 15 + 3;
+			LCommand lcommand = new LCommand(num, 200);
+			byte[] array = new byte[num];
+			lcommand.ID_Machine = devp.pMachineID;
+			lcommand.Device_ID = devp.pDeviceID;
+			array = lcommand.getPackage_withDataArray(data, false);
+			byte b = array[num - 5];
+			for (int i = 0; i < num; i++)
+			{
+				b ^= array[i];
+			}
+			array[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(array);
+					return;
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(array);
+			}
+		}
+
+		public void sendCMD_recallRPM_Data(int appID, int deviceID)
+		{
+			this.m_RPMCover.AppID = appID;
+			this.m_RPMCover.DevID = deviceID;
+			this.sendCMD_RecallRPM_Data(new DeviceProvision
+			{
+				pMachineID = (ushort)appID,
+				pDeviceID = (ushort)deviceID
+			});
+		}
+
+		public void sendCMD_RecallRPM_Data(DeviceProvision devp)
+		{
+			int num = 18;
+			LCommand lcommand = new LCommand(num, 201);
+			byte[] array = new byte[num];
+			lcommand.ID_Machine = devp.pMachineID;
+			lcommand.Device_ID = devp.pDeviceID;
+			array = lcommand.getPackage_withoutDataArray();
+			byte b = array[num - 5];
+			for (int i = 0; i < num; i++)
+			{
+				b ^= array[i];
+			}
+			array[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					string str = "";
+					for (int j = 0; j < array.Length; j++)
+					{
+						str = str + array[j].ToString() + " ";
+					}
+					Console.WriteLine("RPM讀取{0}", str);
+					this.connect = Connect.getInstance();
+					this.connect.FreshAckLock(true);
+					this.connect.NotifySendThread(array);
+					return;
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(array);
+			}
+		}
+
+		public void sendCMD_DefaultSetRPM700Config(int appID, int devID, int index)
+		{
+			if (index >= 0 && index < this.rpm700InitialWatcher.segNum - 1)
+			{
+				this.sendCMD_BroadCastControl_close();
+				Thread.Sleep(100);
+			}
+			this.sendCMD_DefaultSetRPFM700_config(appID, devID, index);
+		}
+
+		public static void sendMSG_WithData_toRPM700(byte[] tdata, int hCMD)
+		{
+			CVASData.sendMsgWithData(CDefine.VRPM700GUIClass, 2049, tdata, hCMD, 0);
+		}
+
+		public static void sendMsgWithData(string strClass, int MSG, byte[] tdata, int hCMD, int lCMD = 0)
+		{
+			if (tdata == null)
+			{
+				Debug.WriteLine("data is null array ,so return");
+				return;
+			}
+			IntPtr intPtr = MessageHelper.FindWindow(strClass, null);
+			if (intPtr == IntPtr.Zero)
+			{
+				Debug.WriteLine("No find the window,or the handle is null");
+				return;
+			}
+			COPYDATASTRUCT copydatastruct = default(COPYDATASTRUCT);
+			copydatastruct.dLength = tdata.Length;
+			copydatastruct.preWph = hCMD;
+			copydatastruct.preWpl = lCMD;
+			IntPtr intPtr2 = Marshal.AllocHGlobal(tdata.Length);
+			copydatastruct.hData = intPtr2;
+			Marshal.Copy(tdata, 0, copydatastruct.hData, tdata.Length);
+			MessageHelper.SendMessage(intPtr, MSG, IntPtr.Zero, ref copydatastruct);
+			Marshal.FreeHGlobal(intPtr2);
+		}
+
+		public void sendCMD_DefaultSetRPM(int appID, int devID)
+		{
+			int num = 18;
+			LCommand lcommand = new LCommand(num, 204);
+			byte[] data = new byte[num];
+			lcommand.ID_Machine = appID;
+			lcommand.Device_ID = devID;
+			data = lcommand.getPackage_withoutDataArray();
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(data);
+					return;
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendThread(data);
+			}
+		}
+
+		public void saveKeyFunc_Msgsel()
+		{
+			Array.Copy(this.m_tempRPMKeyFun, this.m_RPMCover.keyFunction, 96);
+			UtilCover.printbytes("saveke key funcion temp : ", this.m_tempRPMKeyFun);
+			UtilCover.printbytes("saveke key funcion rule..: ", this.m_RPMCover.keyFunction);
+			Array.Copy(this.m_tempMsgSelindex, this.m_RPMCover.messageSelectIndex, 96);
+		}
+
+		public static void sendMSG_WithoutData_toRPM700(int hCMD, int lCMD)
+		{
+			CVASData.sendMsgWithoutData(CDefine.VRPM700GUIClass, 2049, hCMD, lCMD);
+		}
+
+		public static void sendMsgWithoutData(string strClass, int MSG, int hCMD, int lCMD)
+		{
+			IntPtr intPtr = MessageHelper.FindWindow(strClass, null);
+			if (intPtr == IntPtr.Zero)
+			{
+				Debug.WriteLine("No find the window, " + strClass + "   the handle is null");
+				return;
+			}
+			COPYDATASTRUCT copydatastruct = default(COPYDATASTRUCT);
+			copydatastruct.preWph = hCMD;
+			copydatastruct.preWpl = lCMD;
+			copydatastruct.hData = IntPtr.Zero;
+			MessageHelper.SendMessage(intPtr, MSG, IntPtr.Zero, ref copydatastruct);
+		}
+
+		public void writePassword(int appid, int devid)
+		{
+			Task.Factory.StartNew(delegate()
+			{
+				for (int k = 0; k < 3; k++)
+				{
+					byte[] mdata = new byte[5];
+					Debug.WriteLine("begin write password now");
+					Array.Clear(mdata, 0, 5);
+					byte[] array = UtilCover.stringToBytes(this.password, 4);
+					if (array != null)
+					{
+						Array.Copy(array, mdata, array.Length);
+						mdata[4] = (byte)(this.loackFlag ? 1 : 0);
+						this.SendWritePassword(appid, devid, mdata);
+						Debug.WriteLine("password is write");
+					}
+					Thread.Sleep(500);
+				}
+			});
+		}
+
+		public void SendWritePassword(int appid, int devid, byte[] mdata)
+		{
+			int num = 21;
+			LCommand lcommand = new LCommand(num, 138);
+			byte[] array = new byte[num];
+			lcommand.ID_Machine = appid;
+			lcommand.Device_ID = devid;
+			array = lcommand.getPackage_withDataArray(mdata, false);
+			array[5] = byte.MaxValue;
+			array[6] = 254;
+			array[num - 2] = 170;
+			byte b = array[num - 5];
+			for (int i = 0; i < num; i++)
+			{
+				b ^= array[i];
+			}
+			array[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(array);
+					return;
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendMulThread(array);
+			}
+		}
+
+		public void readPassword(int appid, int devid)
+		{
+			int num = 17;
+			LCommand lcommand = new LCommand(num, 137);
+			byte[] array = new byte[num];
+			lcommand.ID_Machine = appid;
+			lcommand.Device_ID = devid;
+			array = lcommand.getPackage_withoutDataArray();
+			array[5] = byte.MaxValue;
+			array[6] = 254;
+			array[num - 2] = 170;
+			byte b = array[num - 5];
+			for (int i = 0; i < num; i++)
+			{
+				b ^= array[i];
+			}
+			array[num - 5] = b;
+			if (Conn.mode == 0)
+			{
+				if (this.connect.conn)
+				{
+					this.connect = Connect.getInstance();
+					this.connect.NotifySendThread(array);
+					return;
+				}
+			}
+			else if (Conn.mode == 1)
+			{
+				this.danteConn = DanteConn.getInstance();
+				this.danteConn.NotifySendMulThread(array);
+			}
+		}
+
+		public IORVC100D m_RVC100D;
+
+		public RVC100D_data_3606oex rVC100D_data_3606oex;
+
+		public byte[] m_DeviceName = new byte[16];
+
+		public byte[][] m_SubZonedata = new byte[24][];
+
+		public byte[][] SubZoneName = new byte[24][];
+
+		public string password = "VA06";
+
+		public static CVASData mCVASData = new CVASData();
+
+		public IORFM m_RPMCover;
+
+		private Connect connect;
+
+		private DanteConn danteConn;
+
+		public IORPM700 m_700RPMCover;
+
+		public IORPM700 m_700RPMCover_Send_Data;
+
+		public RVC100D_data_3606oex RVC100D_Send_data;
+
+		public IORFM RPMCover;
+
+		public CUDPWatcher1 rpm700ConfiRecallWatcher = new CUDPWatcher1(10, 6);
+
+		public CUDPWatcher1 rpm700InitialWatcher = new CUDPWatcher1(10, 6);
+
+		public CUDPWatcher1 m_rpm700LoaderWahter = new CUDPWatcher1(10, 10);
+
+		private DispatcherTimer _defaultSetLoopSendTimer = new DispatcherTimer();
+
+		public byte[] m_tempRPMKeyFun = new byte[96];
+
+		public byte[] m_tempMsgSelindex = new byte[96];
+
+		public int RVC100D_cdev_appid = DeviceManager.A8_ID;
+
+		private Dictionary<int, List<List<byte>>> CutDataPairs = new Dictionary<int, List<List<byte>>>();
+
+		private bool isLoadNow = false;
+
+		public const int Max_SubZoneNum = 24;
+
+		public const int Max_VasZoneColumnNum = 50;
+
+		public const int LEN_DeviceName = 16;
+
+		public const int F_LoadtoVASZonePreset = 163;
+
+		public const int Max_UDPData = 470;
+
+		public const int Max_UDPK = 500;
+
+		public const int MIN_LEN_PACK = 18;
+
+		public const int F_RecallVASZonePreset = 164;
+
+		public const int VasZoneColumnNum = 7;
+
+		public CUDPWatcher1 m_rpmLoaderWahter = new CUDPWatcher1(6, 6);
+
+		public bool loackFlag = false;
+
+		public struct CutInfo
+		{
+			public byte[] Data;
+
+			public DeviceProvision _DeviceProvision;
+
+			public int TotalLength;
+
+			public int curValidPackageLength;
+
+			public int PackageCount;
+
+			public int PartIndex;
+
+			public int CMD;
+		}
+	}
+}
