@@ -12,6 +12,7 @@ using LanleVio.Util;
 using LanleVio.common;
 using FFT;
 using Lib.Controls;
+using EQParam = FFT.EQParam;
 
 
 namespace LanleVio.page
