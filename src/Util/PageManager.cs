@@ -121,7 +121,7 @@ namespace LanleVio.Util
         /// <summary>
         /// 混音界面
         /// </summary>
-        public AutoMixerPage mixerPage;
+        public AutoMixerPageI mixerPage;
         /// <summary>
         /// dante路由页面
         /// </summary>
@@ -314,7 +314,7 @@ namespace LanleVio.Util
             }
             else if (page == AUTOMIX)
             {
-                mixerPage = new AutoMixerPage();
+                mixerPage = new AutoMixerPageI();
                 ret = mixerPage;
             }
             else if (page == SAVE_LOAD_COPY)

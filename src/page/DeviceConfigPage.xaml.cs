@@ -1,0 +1,104 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using CommLibrary;
+using LanleVio.bean;
+using LanleVio.common;
+using LanleVio.Util;
+
+namespace LanleVio.page
+{
+    /// <summary>
+    /// The "Edit" tab: the devices of the current system and, in a frame, the edit page of the one
+    /// selected. The Matrix gets the function buttons (PageManager ids 3-9, 15); a sub-device
+    /// becomes devManager.curSubDevice and its page is asked to recall (102).
+    /// </summary>
+    public partial class DeviceConfigPage : Page
+    {
+        private DeviceManager devManager;
+        private PageManager pageManager;
+        private MessageReceiver m_MsgRecver;
+        private Device shownMain;
+        private bool freshing;
+
+        public DeviceConfigPage()
+        {
+            InitializeComponent();
+            devManager = DeviceManager.getInstance();
+            pageManager = PageManager.getInstance();
+            m_MsgRecver = new MessageReceiver("DeviceConfigPage", null);
+            m_MsgRecver.WndProc += WindowMsg_receiverWndProc;
+            IsVisibleChanged += (s, e) => { if ((bool)e.NewValue) FreshList(); };
+        }
+
+        /// <summary>
+        /// Every message sent here (names, IDs, IO, recall, refresh or scan ended, MSG_IDENTY, the
+        /// lock state REC_LOCK/137, demo load, mode change 583) means the lists or their fields changed.
+        /// </summary>
+        private void WindowMsg_receiverWndProc(object sender, MessageEventArgs e)
+        {
+            FreshList();
+        }
+
+        /// <summary>
+        /// Shows the current system's devices again, keeping the selection; another system (or none,
+        /// after a mode change) clears the edit frame.
+        /// </summary>
+        public void FreshList()
+        {
+            Device main = devManager.GetMainDev(devManager.curDevPos);
+            freshing = true;
+            object selected = main == shownMain ? lb_devices.SelectedItem : null;
+            lb_devices.ItemsSource = DeviceInfoPage.DevicesOf(devManager, main);
+            lb_devices.SelectedItem = selected;
+            freshing = false;
+            if (main != shownMain)
+            {
+                shownMain = main;
+                sp_func.Visibility = Visibility.Collapsed;
+                frame_page.Content = null;
+            }
+            tb_lock.Text = main == null ? "" : (main.lockFlag != 0 ? "Matrix: Locked" : "Matrix: Unlocked");
+        }
+
+        private void Device_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            Device device = lb_devices.SelectedItem as Device;
+            if (freshing || device == null)
+            {
+                return;
+            }
+            if (device.AppId == DeviceManager.A8_ID || device.AppId == DeviceManager.A12_ID)
+            {
+                devManager.curSubDevice = null;
+                sp_func.Visibility = Visibility.Visible;
+                frame_page.Content = pageManager.changePage(PageManager.GAIN);
+                return;
+            }
+            sp_func.Visibility = Visibility.Collapsed;
+            devManager.curSubDevice = device;
+            Page page = pageManager.changePage(GetSubPageId(device.AppId));
+            frame_page.Content = page;
+            // The sub pages listen under their class name; SubPage has no receiver.
+            CommonUtil.sendMsgWithoutData(page.GetType().Name, Common.MY_WM_COPY, 102, 0);
+        }
+
+        private void Func_Click(object sender, RoutedEventArgs e)
+        {
+            frame_page.Content = pageManager.changePage(Convert.ToInt32(((Button)sender).Tag));
+        }
+
+        private int GetSubPageId(int appId)
+        {
+            if (appId == DeviceManager.RPM200_ID)
+                return PageManager.M800_RM;
+            if (appId == DeviceManager.RVA_200_ID || appId == DeviceManager.RVC1000_ID)
+                return PageManager.RC_200_1000;
+            if (appId == DeviceManager.RVC100D_ID)
+                return PageManager.RCT_800;
+            if (appId == DeviceManager.RIO_200_ID)
+                return PageManager.IO_822;
+            return PageManager.SUB;
+        }
+    }
+}
