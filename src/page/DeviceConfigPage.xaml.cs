@@ -50,6 +50,7 @@ namespace LanleVio.page
             freshing = true;
             object selected = main == shownMain ? lb_devices.SelectedItem : null;
             lb_devices.ItemsSource = DeviceInfoPage.DevicesOf(devManager, main);
+            tb_lock.Text = lb_devices.ItemsSource == null ? "" : (main.lockFlag != 0 ? "Matrix: Locked" : "Matrix: Unlocked");
             lb_devices.SelectedItem = selected;
             freshing = false;
             if (main != shownMain)
@@ -58,7 +59,6 @@ namespace LanleVio.page
                 sp_func.Visibility = Visibility.Collapsed;
                 frame_page.Content = null;
             }
-            tb_lock.Text = main == null ? "" : (main.lockFlag != 0 ? "Matrix: Locked" : "Matrix: Unlocked");
         }
 
         private void Device_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -86,8 +86,9 @@ namespace LanleVio.page
         }
 
         /// <summary>
-        /// Makes the selected system current: X86 opens its TCP session, Dante points the ACK
-        /// sender at its devices, demo needs nothing more. MainWindow then shows the Edit tab.
+        /// Makes the selected system current: X86 opens its TCP session (which recalls the scene),
+        /// Dante points the ACK sender at its devices and recalls the scene, demo needs nothing more.
+        /// MainWindow then shows the Edit tab.
         /// </summary>
         private void Connect_Click(object sender, RoutedEventArgs e)
         {
@@ -107,7 +108,10 @@ namespace LanleVio.page
             else if (Conn.mode == Conn.DANTE_MODE)
             {
                 DanteConn.getInstance().ResetDevList(devManager.devMap[device.Ip]);
+                CommonUtil.sendMsgWithoutData(Common.NAME_MAIN_WINDOW, Common.MY_WM_COPY, Common.RECALL_SCENE, 0);
             }
+            // The tab state that MainWindow's own tab buttons set; FRESH_DEVICEINFO only swaps the page.
+            mainWindow.pagePos = PageManager.getInstance().pagePos = PageManager.DEV_CONFIG;
             mainWindow.ChangeWidgetStats(PageManager.DEV_CONFIG);
             CommonUtil.sendMsgWithoutData(Common.NAME_MAIN_WINDOW, Common.MY_WM_COPY, Common.FRESH_DEVICEINFO, 0);
         }
