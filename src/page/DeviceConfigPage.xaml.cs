@@ -28,13 +28,21 @@ namespace LanleVio.page
             pageManager = PageManager.getInstance();
             m_MsgRecver = new MessageReceiver("DeviceConfigPage", null);
             m_MsgRecver.WndProc += WindowMsg_receiverWndProc;
-            IsVisibleChanged += (s, e) => { if ((bool)e.NewValue) FreshList(); };
+            IsVisibleChanged += Visibility_Change_Event;
         }
 
         /// <summary>
         /// Every message sent here (names, IDs, IO, recall, refresh or scan ended, MSG_IDENTY, the
         /// lock state REC_LOCK/137, demo load, mode change 583) means the lists or their fields changed.
         /// </summary>
+        private void Visibility_Change_Event(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if ((bool)e.NewValue)
+            {
+                FreshList();
+            }
+        }
+
         private void WindowMsg_receiverWndProc(object sender, MessageEventArgs e)
         {
             FreshList();

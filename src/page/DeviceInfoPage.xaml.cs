@@ -28,13 +28,21 @@ namespace LanleVio.page
             lb_system.ItemsSource = devManager.listMainDev;
             m_MsgRecver = new MessageReceiver("DeviceInfoPage", null);
             m_MsgRecver.WndProc += WindowMsg_receiverWndProc;
-            IsVisibleChanged += (s, e) => { if ((bool)e.NewValue) FreshList(); };
+            IsVisibleChanged += Visibility_Change_Event;
         }
 
         /// <summary>
         /// Every message sent here (scan/refresh ended, online status, names, IDs, IO, recall, demo
         /// load, mode change 583) means the device lists or their fields changed: show them again.
         /// </summary>
+        private void Visibility_Change_Event(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if ((bool)e.NewValue)
+            {
+                FreshList();
+            }
+        }
+
         private void WindowMsg_receiverWndProc(object sender, MessageEventArgs e)
         {
             FreshList();
