@@ -59,16 +59,15 @@ namespace Lib.Controls
         }
     }
 
-    /// <summary>Delay conversions: the device counts delay in samples at 48 kHz.</summary>
+    /// <summary>Delay conversion: the device counts delay in samples at 48 kHz.</summary>
     public static class CDelayControl
     {
         public const int SamplesPerMs = 48;
-        public const int DelayMax = 65342;
 
-        /// <summary>Milliseconds to a sample count (rounded), within 0..DelayMax.</summary>
+        /// <summary>Milliseconds to the nearest sample count, so a shown delay (4 decimals) types back to its count.</summary>
         public static int decodeDelayvalue(double ms)
         {
-            return CUlitity.limitValue((int)Math.Round(ms * SamplesPerMs, MidpointRounding.AwayFromZero), DelayMax, 0);
+            return (int)Math.Round(ms * SamplesPerMs, MidpointRounding.AwayFromZero);
         }
     }
 }
