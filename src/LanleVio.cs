@@ -380,36 +380,12 @@ namespace LanleVio {
 		}
 
 		public int checkPwdText() {
-			// The current password is accepted if it matches either the device password or the
-			// manager's superPwd. Checks run in order: wrong current password (0), empty new or
-			// confirm (1), pattern (2), mismatch (4), otherwise accepted (3).
-			if (curPwd.Password.Equals(device.password) || curPwd.Password.Equals(devManager.superPwd)) {
-				if (string.IsNullOrEmpty(newPwd.Password) || string.IsNullOrEmpty(confirmPwd.Password)) {
-					return 1;
-				}
-				else {
-					if (isInCharterOrNum(newPwd.Password) && isInCharterOrNum(confirmPwd.Password)) {
-						if (newPwd.Password.Equals(confirmPwd.Password)) {
-							return 3;
-						}
-						else {
-							return 4;
-						}
-					}
-					else {
-						return 2;
-					}
-				}
-			}
-			else {
-				return 0;
-			}
+			// The rule itself lives in PwdRule, which the matrix PasswordWindow shares.
+			return LanleVio.Util.PwdRule.CheckPwd(curPwd.Password, newPwd.Password, confirmPwd.Password, device.password, devManager.superPwd);
 		}
 
 		public bool isInCharterOrNum(string pwd) {
-			// Allows 1 to 4 ASCII letters or digits. For example, "a1B2" passes, while "abcde" and
-			// "ab c" fail.
-			return System.Text.RegularExpressions.Regex.IsMatch(pwd, "^[a-zA-Z\\d]{1,4}$");
+			return LanleVio.Util.PwdRule.IsInCharterOrNum(pwd);
 		}
 
 		public void ShowMsgHint(int flag) {
