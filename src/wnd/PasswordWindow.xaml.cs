@@ -83,7 +83,7 @@ namespace LanleVio
             else if (Conn.mode == Conn.DANTE_MODE)
             {
                 danteConn.NotifySendMulThread(command.CMD_Lock(device.lockFlag, pwds));
-                danteConn.CheckResend(CutCmdType.SET_PASSWORD, command.CMD_Lock(device.lockFlag, pwds), 3000);
+                danteConn.CheckResend(BaseConn.A8F_DeviceConfigPage_SetLockSingal, command.CMD_Lock(device.lockFlag, pwds), 3000);
             }
             else
             {
