@@ -156,6 +156,12 @@ namespace LanleVio
                 MessageBox.Show("No device to " + (type == SAVE ? "save" : "load") + " !");
                 return;
             }
+            // The stand-alone link reaches the connected system only (and the load restores it).
+            if (Conn.mode == Conn.SINGLE_MODE && (!connect.conn || devManager.curDevPos < 0))
+            {
+                MessageBox.Show("Current mode is stand alone , please connect device first !");
+                return;
+            }
             foreach (Device d in devs)
             {
                 d.IsRecall = false;
