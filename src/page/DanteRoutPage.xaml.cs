@@ -102,14 +102,15 @@ namespace LanleVio.page
                 switch (mystr.preWph)
                 {
                     case BaseConn.F_Dante_Rout_Rec_Recall:
-                        // A unit's whole routing arrived (RoutChName/RoutDevName/thirdRoutFlag):
-                        // it becomes the shown state and the status the edits start from.
+                        // A unit's whole routing arrived (RoutChName/RoutDevName and the edit
+                        // buffers RoutTemp*): it becomes the shown state, and the status the edits
+                        // start from follows the edit buffers.
                         foreach (Device dev in devManager.listMainDev)
                         {
                             for (int i = 0; i < MAX; i++)
                             {
-                                dev.RoutStatus[i] = string.IsNullOrEmpty(dev.RoutDevName[i]) ? 0 : 1;
-                                dev.routConnDevInfo[i] = dev.RoutStatus[i] == 0 ? NO_ROUT : dev.RoutChName[i] + "@@" + dev.RoutDevName[i];
+                                dev.RoutStatus[i] = string.IsNullOrEmpty(dev.RoutTempDevName[i]) ? 0 : 1;
+                                dev.routConnDevInfo[i] = string.IsNullOrEmpty(dev.RoutDevName[i]) ? NO_ROUT : dev.RoutChName[i] + "@@" + dev.RoutDevName[i];
                             }
                         }
                         FreshRouts();

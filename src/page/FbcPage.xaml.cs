@@ -117,7 +117,6 @@ namespace LanleVio.page
         {
             if (device == null) return;
             FreshSettings();
-            FreshFilters();
             FreshSelections();
         }
 
