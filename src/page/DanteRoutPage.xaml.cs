@@ -33,8 +33,8 @@ namespace LanleVio.page
         private Command command;
         private string[] txNames;
         /// <summary>
-        /// The Dante names of the units as the routing replies carry them (danteName-StrDevId),
-        /// in listMainDev order. Source combo index k + 1 is srcNames[k]; index 0 is no route.
+        /// The source combo's items: "None" (no route), then the Dante names of the units as the
+        /// routing replies carry them (danteName-StrDevId), in listMainDev order.
         /// </summary>
         private List<string> srcNames = new List<string>();
         private TextBlock[] tbRouts = new TextBlock[MAX];
