@@ -54,12 +54,18 @@ namespace FFT
             return best;
         }
 
+        /// <summary>A crossover band carries an XoverType code (getFilterWithType) in TypeFilter.</summary>
+        public static bool IsCrossover(EQParam p)
+        {
+            return p != null && p.TypeFilter >= FFTConstaint.TYPE_XOVER;
+        }
+
         private static double BandGain(EQParam p, int band, double f)
         {
             if (p.Freq <= 0)
                 return 0;
             double w = f / p.Freq;
-            if (band >= FFTConstaint.CEQ_MAX - 2)
+            if (IsCrossover(p))
                 return Crossover((FFTConstaint.XoverType)(p.TypeFilter - FFTConstaint.TYPE_XOVER),
                     band == FFTConstaint.CEQ_MAX - 2, w);
             Complex s = new Complex(0, w);

@@ -106,7 +106,7 @@ namespace FFT
                 Point c = PointOf(b);
                 Brush fill = bands[b].ByPass != 0 ? Brushes.Gray : BandBrushes[b % BandBrushes.Length];
                 dc.DrawEllipse(fill, new Pen(b == selectedBand ? Brushes.White : Brushes.Black, 1), c, PointRadius, PointRadius);
-                Label(dc, b < FFTConstaint.CEQ_MAX - 2 ? (b + 1).ToString() : (b == FFTConstaint.CEQ_MAX - 2 ? "H" : "L"),
+                Label(dc, !EQMath.IsCrossover(bands[b]) ? (b + 1).ToString() : (b == FFTConstaint.CEQ_MAX - 2 ? "H" : "L"),
                     c.X - 3, c.Y - 20);
             }
         }
@@ -114,7 +114,7 @@ namespace FFT
         private Point PointOf(int b)
         {
             // Crossover points sit on the 0 dB line at their corner frequency.
-            double db = b >= FFTConstaint.CEQ_MAX - 2 ? 0 : bands[b].Gain;
+            double db = EQMath.IsCrossover(bands[b]) ? 0 : bands[b].Gain;
             return new Point(X(Math.Max(20, bands[b].Freq)), Y(db));
         }
 
@@ -166,7 +166,7 @@ namespace FFT
             Point p = e.GetPosition(this);
             int freq = EQMath.Nearest(FFTConstaint.FreqTable, FreqAt(p.X));
             // Crossover bands have no gain: theirs stays as it is.
-            int gain = dragBand >= FFTConstaint.CEQ_MAX - 2 ? lastGain : EQMath.Nearest(FFTConstaint.EqGain, DbAt(p.Y));
+            int gain = EQMath.IsCrossover(bands[dragBand]) ? lastGain : EQMath.Nearest(FFTConstaint.EqGain, DbAt(p.Y));
             if (freq == lastFreq && gain == lastGain)
                 return;
             lastFreq = freq;
@@ -187,7 +187,7 @@ namespace FFT
             int b = HitBand(e.GetPosition(this));
             if (b < 0)
                 b = selectedBand;
-            if (b < 0 || b >= FFTConstaint.CEQ_MAX - 2 || bands[b] == null || QTable == null || QTable.Length == 0)
+            if (b < 0 || bands[b] == null || EQMath.IsCrossover(bands[b]) || QTable == null || QTable.Length == 0)
                 return;
             int q = EQMath.Nearest(QTable, bands[b].QValue) + (e.Delta > 0 ? 1 : -1);
             if (q < 0 || q >= QTable.Length)
