@@ -12,7 +12,6 @@ using System.Windows.Threading;
 using System.Collections.ObjectModel;
 using System.Threading;
 using CommLibrary;
-using LanleVio.Util.Command;
 using CSFileIO;
 using VAS3000.Adapter;
 using Lib.Controls;
@@ -36,6 +35,7 @@ namespace LanleVio.DRAMEVANPage
         private ObservableCollection<IPort> _OutputPorts = new ObservableCollection<IPort>();
 
         private DeviceManager devManager;
+        private Command command = Command.getInstance();
         private int currentMaxDevice;
 
         public DispatcherTimer SavetoD_senderTimer = new DispatcherTimer();

@@ -45,6 +45,7 @@ namespace LanleVio.bean
 		public int CopyPos { get; set; }
 		public int ScreenSaver { get; set; }
 		public int lockFlag { get; set; }
+		public bool Is_Get_PassWord { get; set; }
 		public int tempLockFlag { get; set; }
 		public int tempZonePos { get; set; }
 		public int rpmMode { get; set; }
