@@ -23,7 +23,6 @@ namespace LanleVio.DRAMEVANPage
         {
             InitializeComponent();
             IsChangePSWMode1 = false;
-            curPwd.Focus();
         }
 
         public bool IsChangePSWMode1
