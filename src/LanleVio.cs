@@ -559,7 +559,7 @@ namespace LanleVio {
 					mainWindow.ShowDialog();
 				}
 				catch (System.Exception e) {
-					LanleVio.Util.ConsoleUtil.Log(e.StackTrace.ToString());
+					LanleVio.ConsoleUtil.Log(e.StackTrace.ToString());
 				}
 			}
 		}

@@ -79,6 +79,15 @@ namespace LanleVio.Util
         public static int RIO_200_ID = 11;
         public static int RVC100D_ID = 33;
         public static int Extend_ID = 34;
+        public static int A12_ID = 58;
+        /// <summary>
+        /// Missed acknowledgements after which a unit counts as offline.
+        /// </summary>
+        public static int OFFLINE_COUNT = 4;
+        /// <summary>
+        /// No unit selected.
+        /// </summary>
+        public static int INIT_POSITION = -1;
 
         public string[] MELDARIA_MENU = new string[] { "M-8080D", "M-800RM", "M-822IO", "M-802RC", "M-800RC", "M-800RCT" };
         public string[] FOX_MENU = new string[] { "MPX-4088", "MPX-400MIC", "MPX-410ES", "MPX-430VS", "MPX-420V", "MPX-460P" };

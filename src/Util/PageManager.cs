@@ -86,6 +86,7 @@ namespace LanleVio.Util
         /// 窗体 first
         /// </summary>
         public const int FIRST = 0;
+        public const int FIRST_CONFIG_WINDOW = FIRST;
         /// <summary>
         /// 窗体main
         /// </summary>

@@ -1,6 +1,7 @@
 using Lib.Controls;
 using LanleVio.bean;
 using LanleVio.common;
+using Messenger = LanleVio.common.Messenger;
 using LanleVio.UICtrl;
 using LanleVio.Util;
 using System;

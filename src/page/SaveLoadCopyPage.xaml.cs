@@ -180,7 +180,7 @@ namespace LanleVio.page
                 COPYDATASTRUCT mystr = new COPYDATASTRUCT();
                 Type mytype = mystr.GetType();
                 mystr = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(e.lParam, mytype);
-                ushort cmd = mystr.preWph;
+                ushort cmd = (ushort)mystr.preWph;
                 switch (cmd)
                 {
                     case 102:
