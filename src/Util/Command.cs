@@ -109,6 +109,9 @@ namespace LanleVio.Util
         public const int F_EMG_OUT = 172;
         public const int F_EMG_BROAD = 173;
         public const int F_ALL_DANTE_ROUT = 180;
+        //A12 module AGC curve and ANC switch (AGC_ANC_Page)
+        public const int F_AGC_SET = 176;
+        public const int F_ANC = 177;
 
         public const int AP_Matrix_A8 = 6;
 
@@ -1413,6 +1416,55 @@ namespace LanleVio.Util
             {
                 data[i] = (byte)(chMatStatus[j]);
             }
+            CheckSum(ref data);
+            return data;
+        }
+
+        /// <summary>
+        /// CMD_MATRIX for the given device, which becomes the current one.
+        /// </summary>
+        public byte[] CMD_MATRIX(LanleVio.bean.Device device, int chPos)
+        {
+            this.device = device;
+            return CMD_MATRIX(chPos);
+        }
+
+        /// <summary>
+        /// AGC of module ch (sent 1-based): bytes 12 to 19 are the four curve points as x, y,
+        /// then attack, release and the bypass flag.
+        /// </summary>
+        public byte[] AGC_SET(LanleVio.bean.Device device, int ch)
+        {
+            bean.CHEdit edit = device.m_ChanelEdit[ch];
+            Cmd cmd = new Cmd();
+            cmd.Length = 28;
+            cmd.CmdType = F_AGC_SET;
+            var data = getDefData2(cmd, device);
+            data[11] = (byte)(ch + 1);
+            int index = 12;
+            for (int i = 0; i < bean.CHEdit.AGC_POINTS; i++)
+            {
+                data[index++] = (byte)edit.AGC_Datas[i][0];
+                data[index++] = (byte)edit.AGC_Datas[i][1];
+            }
+            data[index++] = (byte)edit.AGC_Attack;
+            data[index++] = (byte)edit.AGC_Release;
+            data[index] = (byte)edit.AGC_bypass;
+            CheckSum(ref data);
+            return data;
+        }
+
+        /// <summary>
+        /// ANC bypass flag of module ch (sent 1-based).
+        /// </summary>
+        public byte[] ANC_C(LanleVio.bean.Device device, int ch)
+        {
+            Cmd cmd = new Cmd();
+            cmd.Length = 0x13;
+            cmd.CmdType = F_ANC;
+            var data = getDefData2(cmd, device);
+            data[11] = (byte)(ch + 1);
+            data[12] = (byte)device.m_ChanelEdit[ch].ANCPassby;
             CheckSum(ref data);
             return data;
         }
