@@ -56,17 +56,7 @@ namespace LanleVio.Util
         /// </summary>
         public static void InvokeDelayTask(Action action, int delay)
         {
-            Task.Delay(delay).ContinueWith(t =>
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception ex)
-                {
-                    ConsoleUtil.Log("InvokeDelayTask error: " + ex.Message);
-                }
-            });
+            TaskExecute.getInstance().DelayExecute(delay, action);
         }
 
         public static void printAryByte(string prestr, byte[] mdata)
@@ -207,52 +197,34 @@ namespace LanleVio.Util
         private static extern int SendARP(int destIp, int srcIp, byte[] macAddr, ref int macLen);
 
         /// <summary>
-        /// MAC of a LAN host as "XX-XX-XX-XX-XX-XX" from the ARP table, or "" when unknown.
+        /// MAC of a LAN host as "XX-XX-XX-XX-XX-XX", asked by ARP; "" when it does not answer.
         /// </summary>
         public static string GetRemoteMac(string ip)
         {
             try
             {
-                if (OperatingSystem.IsWindows())
-                {
-                    byte[] mac = new byte[6];
-                    int len = mac.Length;
-                    int dest = BitConverter.ToInt32(IPAddress.Parse(ip).GetAddressBytes(), 0);
-                    if (SendARP(dest, 0, mac, ref len) != 0) return "";
-                    return BitConverter.ToString(mac, 0, len);
-                }
-                foreach (string line in File.ReadAllLines("/proc/net/arp"))
-                {
-                    string[] cols = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (cols.Length > 3 && cols[0] == ip) return cols[3].Replace(':', '-').ToUpper();
-                }
+                byte[] mac = new byte[6];
+                int len = mac.Length;
+                int dest = BitConverter.ToInt32(IPAddress.Parse(ip).GetAddressBytes(), 0);
+                if (SendARP(dest, 0, mac, ref len) != 0) return "";
+                return BitConverter.ToString(mac, 0, len);
             }
             catch (Exception ex)
             {
                 ConsoleUtil.Log("GetRemoteMac error: " + ex.Message);
+                return "";
             }
-            return "";
         }
 
         /// <summary>
-        /// Loads Resources/Images/fileName, from the application's resources or from the folder
-        /// beside the program, frozen so any thread may use it. Null when the file is missing.
+        /// Loads the program's picture Resources/Images/fileName, frozen so any thread may use it.
+        /// Null when there is no such picture.
         /// </summary>
         public static BitmapImage getImageFromStream(string fileName)
         {
             try
             {
-                Stream stream = null;
-                string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Images", fileName);
-                if (File.Exists(path))
-                {
-                    stream = File.OpenRead(path);
-                }
-                else if (Application.Current != null)
-                {
-                    var info = Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/" + fileName));
-                    stream = info?.Stream;
-                }
+                Stream stream = Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/" + fileName))?.Stream;
                 if (stream == null) return null;
                 using (stream)
                 {
