@@ -535,7 +535,7 @@ namespace LanleVio {
 					mainWindow.ShowDialog();
 				}
 				catch (System.Exception e) {
-					LanleVio.Util.ConsoleUtil.Log(e.StackTrace.ToString());
+					LanleVio.ConsoleUtil.Log(e.StackTrace.ToString());
 				}
 			}
 		}
