@@ -407,9 +407,9 @@ namespace LanleVio {
 		}
 
 		public bool isInCharterOrNum(string pwd) {
-			// Allows 1 to 4 ASCII letters or digits. For example, "a1B2" passes, while "abcde" and
-			// "ab c" fail.
-			return System.Text.RegularExpressions.Regex.IsMatch(pwd, "^[a-zA-Z\\d]{1,4}$");
+			// Allows exactly 4 ASCII letters or digits, the 4 password bytes the commands send. For
+			// example, "a1B2" passes, while "abc", "abcde" and "ab c" fail.
+			return System.Text.RegularExpressions.Regex.IsMatch(pwd, "^[a-zA-Z\\d]{4}$");
 		}
 
 		public void ShowMsgHint(int flag) {

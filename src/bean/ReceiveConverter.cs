@@ -721,7 +721,7 @@ namespace LanleVio.bean
                 byte name = CommonUtil.IsNotInAscllRange(datas[i]) ? (byte)ASCII.SpaceChar : datas[i];
                 names[j] = name;
             }
-            devManager.strChNames[channel] = CommonUtil.ConverASCIIByte2String(names).Trim();
+            devManager.strChNames[channel] = device.strChNames[channel] = CommonUtil.ConverASCIIByte2String(names).Trim();
         }
 
         /// <summary>
@@ -1364,7 +1364,7 @@ namespace LanleVio.bean
             Device device = devManager.GetDevFromAppID(appId, devId);
             CommonUtil.Echo(obj, new Action(() =>
             {
-                device.DeviceName = devManager.tempName;
+                device.DeviceName = device.TempDevName;
             }));
         }
 
@@ -1584,7 +1584,7 @@ namespace LanleVio.bean
         public void FreshRecallSceneAutoMix(Device device, byte[] datas, int index)
         {
             index += 2;
-            device.autoMix.autoMixTime = (datas[index++] / 100) + datas[index++];
+            device.autoMix.autoMixTime = datas[index++] * 100 + datas[index++];
             index++;
             device.autoMix.autoMixPower = datas[index++];
 
@@ -1732,7 +1732,7 @@ namespace LanleVio.bean
                     }
                 }
 
-                devManager.strChNames[i] = CommonUtil.ConverASCIIByte2String(names).Trim();
+                devManager.strChNames[i] = device.strChNames[i] = CommonUtil.ConverASCIIByte2String(names).Trim();
                 ConsoleUtil.Log("i===="+ CommonUtil.ConverASCIIByte2String(names).Trim());
 
                 

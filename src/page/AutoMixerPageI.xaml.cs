@@ -124,7 +124,7 @@ namespace LanleVio.page
             for (int i = 0; i < 4; i++)
             {
                 AutoMixerPageI_P1 EE = new AutoMixerPageI_P1();
-                EE.Channel_Name.Text = "IN0" + (i + 8);
+                EE.Channel_Name.Text = "IN" + (i + 9).ToString("00");
                 EE.SetValue(Grid.RowProperty, 1);
                 EE.SetValue(Grid.ColumnProperty, i);
                 EE.Margin = new Thickness(5);

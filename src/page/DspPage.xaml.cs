@@ -1199,9 +1199,9 @@ namespace LanleVio.page
             if (bean.ByPass==1)
                 return;
             // The drawer marks Q-only drags with freqindex -101 and frequency/gain drags with
-            // qindex -100. Q is changed only when TypeFilter is 0; any other combination still
+            // qindex -100. Q is changed only when TypeIndex is 0; any other combination still
             // sends the unchanged band.
-            if (freqindex == -101 && qindex != -100 && bean.TypeFilter == 0)
+            if (freqindex == -101 && qindex != -100 && bean.TypeIndex == 0)
             {
                 bean.QIndex = qindex;
             }

@@ -157,12 +157,14 @@ namespace LanleVio.page
 
                 controlName = "Ducker_Depth_" + j;
                 SpinnerControl spinDepth = FindName(controlName) as SpinnerControl;
+                spinDepth.iTg = 1;
                 depthLists.Add(spinDepth);
                 spinDepth.onSpinValueClickChangeEvent += DuckerChanged;
                 spinDepth.onStrToValue += Depth_onStrToValue;
 
                 controlName = "Ducker_Time_" + j;
                 SpinnerControl spinTime = FindName(controlName) as SpinnerControl;
+                spinTime.iTg = 2;
                 // Only the time spinners accept double-click entry.
                 spinTime.IsCanDoubleClick = true;
                 actLists.Add(spinTime);
