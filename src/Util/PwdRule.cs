@@ -17,11 +17,6 @@ namespace LanleVio.Util
         public const int NOT_SAME = 4;
 
         /// <summary>
-        /// The matrix lock frame (Command.CMD_Lock) carries exactly this many password bytes.
-        /// </summary>
-        public const int MATRIX_PWD_LEN = 4;
-
-        /// <summary>
         /// The current password is accepted if it matches either the device password or the
         /// super password. Checks run in order: wrong current password (0), empty new or confirm
         /// (1), pattern (2), mismatch (4), otherwise accepted (3).
@@ -60,26 +55,12 @@ namespace LanleVio.Util
         }
 
         /// <summary>
-        /// CheckPwd for the matrix password, which must also be exactly 4 characters long, because
-        /// the lock frame copies 4 bytes. A shorter accepted password gives WARN.
-        /// </summary>
-        public static int CheckMatrixPwd(string curPwd, string newPwd, string confirmPwd, string devPwd, string superPwd)
-        {
-            int d = CheckPwd(curPwd, newPwd, confirmPwd, devPwd, superPwd);
-            if (d == CORRECT && newPwd.Length != MATRIX_PWD_LEN)
-            {
-                return WARN;
-            }
-            return d;
-        }
-
-        /// <summary>
-        /// Allows 1 to 4 ASCII letters or digits. For example, "a1B2" passes, while "abcde" and
-        /// "ab c" fail.
+        /// Allows exactly 4 ASCII letters or digits, the 4 password bytes the commands send. For
+        /// example, "a1B2" passes, while "abc", "abcde" and "ab c" fail.
         /// </summary>
         public static bool IsInCharterOrNum(string pwd)
         {
-            return System.Text.RegularExpressions.Regex.IsMatch(pwd, "^[a-zA-Z\\d]{1,4}$");
+            return System.Text.RegularExpressions.Regex.IsMatch(pwd, "^[a-zA-Z\\d]{4}$");
         }
 
         /// <summary>

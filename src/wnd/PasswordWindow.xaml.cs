@@ -68,7 +68,7 @@ namespace LanleVio
                 this.Close();
                 return;
             }
-            int d = PwdRule.CheckMatrixPwd(curPwd.Password, newPwd.Password, confirmPwd.Password, device.password, devManager.superPwd);
+            int d = PwdRule.CheckPwd(curPwd.Password, newPwd.Password, confirmPwd.Password, device.password, devManager.superPwd);
             if (d != PwdRule.CORRECT)
             {
                 ShowMsgHint(d);
