@@ -63,6 +63,8 @@ namespace LanleVio
         private OpenFileDialog openDlg;
         private SaveFileDialog saveDlg;
         private List<Device> saveAllDevs = new List<Device>();
+        private string sysFilePath = null;
+        private bool resave = false;
         private int testMeter = 1;
         private readonly TaskScheduler _syncContextTaskScheduler = TaskScheduler.FromCurrentSynchronizationContext();
         public MainWindow()
@@ -78,6 +80,7 @@ namespace LanleVio
         public void init()
         {
             initData();
+            initDirectory();
             initPage();
             initEvent();
             initDefault();
@@ -901,10 +904,12 @@ namespace LanleVio
 
         private void saveOffLine_Click(object sender, RoutedEventArgs e)
         {
+            mSaveAs_Click(sender, e);
         }
 
         private void loadOffLine_Click(object sender, RoutedEventArgs e)
         {
+            mOpen_Click(sender, e);
         }
 
         private void mItemConfigId_Click(object sender, RoutedEventArgs e)
@@ -961,7 +966,8 @@ namespace LanleVio
                   
                     if(File.Exists(strp)){
                         List<Device> devices = FileIOUtility.ReadFromBinaryFile<List<Device>>(strp);
-                        if(Conn.mode == Conn.DEMO_MODE){
+                        sysFilePath = strp;
+                        if(Conn.mode == Conn.DEMO_MODE || sender == loadOffLine){
                             ResetLoadAllDemo();
                             recConverter.LoadAllDemoDevice(devices);    
                         }else
@@ -1122,7 +1128,7 @@ namespace LanleVio
         private void mSaveAs_Click(object sender, RoutedEventArgs e)
         {
             if(pageManager.pagePos == 0){
-                     if(Conn.mode == Conn.SINGLE_MODE || Conn.mode ==Conn.DANTE_MODE){
+                     if((Conn.mode == Conn.SINGLE_MODE || Conn.mode ==Conn.DANTE_MODE) && sender != saveOffLine){
                             AllSaveWindow win = new AllSaveWindow(AllSaveWindow.SAVE);
                             win.ShowDialog(); 
                            
@@ -1776,6 +1782,9 @@ namespace LanleVio
 
         private void mSave_Click(object sender, RoutedEventArgs e)
         {
+            resave = sysFilePath != null;
+            mSaveAs_Click(sender, e);
+            resave = false;
         }
 
         public void ChangeLoadingContent(String content)
@@ -1784,6 +1793,11 @@ namespace LanleVio
         }
 
         public void SaveAllDialog(List<Device> devices){
+                if (resave)
+                {
+                    FileIOUtility.WriteToBinaryFile<List<Device>>(sysFilePath, devices);
+                    return;
+                }
                 saveDlg.InitialDirectory = presetAllPath;
                 saveDlg.Filter =devManager.devName+"SystemPreset File|*.MSPF";
                 saveDlg.OverwritePrompt = true;
@@ -1793,7 +1807,23 @@ namespace LanleVio
                     string strp = saveDlg.FileName;
                     ConsoleUtil.Log("strp========="+strp);
                  FileIOUtility.WriteToBinaryFile<List<Device>>(strp, devices);
+                    sysFilePath = strp;
                 }
+        }
+
+        public void initDirectory()
+        {
+            try
+            {
+                if (!Directory.Exists(presetAllPath))
+                {
+                    Directory.CreateDirectory(presetAllPath);
+                }
+            }
+            catch (Exception)
+            {
+                ConsoleUtil.Log("presetAllPath異常==" + presetAllPath);
+            }
         }
 
         public void ResetLoadAllDemo(){
