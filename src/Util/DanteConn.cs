@@ -20,7 +20,6 @@ namespace LanleVio.Util
         IPEndPoint groupEP;
         public delegate void onReceive(string ip, byte[] datas, EventArgs e);
         public event onReceive onReceiveEvent;
-        public bool ackLock = false;
         public int timerFlag;
         AutoResetEvent lockEvent;
         AutoResetEvent timerEvent;
@@ -30,14 +29,12 @@ namespace LanleVio.Util
         CancellationToken token;
         public int sendCount = 0;
         public const  int RESEND_BUF_MAX = 10;
-        ObservableCollection<Device> devList;
 
         public void ResetDevList(ObservableCollection<Device> devList)
         {
             this.devList = devList;
         }
 
-        public bool conn = false;
         public string pcAddress = "";
         public List<byte[]> cmdList;
 
@@ -45,9 +42,6 @@ namespace LanleVio.Util
         public int nextSendPos = 0;
         public int cmdType;
         public int countMax = 6;
-        public int maxResend = 4;
-        public int curResend = 0;
-        public int delayResendTime = 5000;
 
 
         public int repeatCount = 0;
@@ -55,84 +49,12 @@ namespace LanleVio.Util
 
         public bool isLoadAll = false;
 
-        public Dictionary<int, bool> resendBuffer;
         public byte[] resendCmd;
 
         public DanteConn()
         {
             cmdList = new List<byte[]>();
-            resendBuffer = new Dictionary<int, bool>();
-            for(int i = 0; i < 30; i++)
-            {
-                resendBuffer.Add(i, false);
-            }
         }
-
-        public void changeBool(int id, bool flag)
-        {
-            resendBuffer[id] = flag;
-        }
-
-        public bool getResendFlag(int id)
-        {
-            return resendBuffer[id];
-        }
-
-
-        public void ResetDelayTime(int time)
-        {
-            this.delayResendTime = time;
-        }
-
-
-        /// <summary>
-        /// Runs on a pool thread. It resends cmdDatas every `time` ms until resendBuffer[cmdType]
-        /// is cleared elsewhere through changeBool. With maxResend 4, the pre-increment loop sends
-        /// 3 resends; after a further time+1000 ms with the flag still set, MainWindow gets message
-        /// 592. cmdType must be a key from 0 to 29, or the indexer throws.
-        /// </summary>
-        public void CheckResend(int cmdType,byte[] cmdDatas,int time)
-        {
-            Task.Factory.StartNew(() =>
-            {
-                // curResend is one shared field, so two overlapping CheckResend calls advance the
-                // same counter and each loop ends early.
-                curResend = 0;
-                this.delayResendTime = time;
-                resendBuffer[cmdType] = true;
-                try
-                {
-                    while (++curResend < maxResend)
-                    {
-                        Thread.Sleep(delayResendTime);
-                        if (resendBuffer[cmdType])
-                        {
-                            NotifySendThread(cmdDatas);
-                        }
-                        else
-                        {
-                            return;
-                        }
-                    }
-                    Thread.Sleep(delayResendTime + 1000);
-                    if (getResendFlag(cmdType))
-                    {
-                        if (curResend >= maxResend)
-                        {
-                            //當前cmdType 超過最大試發次數
-                            CommonUtil.sendMsgWithoutData("MainWindow", 500, 592, cmdType);
-                        }
-                    }
-                }
-                catch (Exception e)
-                {
-                    ConsoleUtil.Log("Resend cmd error==" + e.StackTrace.ToString());
-                }
-
-            });
-        }
-    
-
 
         /// <summary>
         /// Each executeXxxTimer overload overwrites the timer field without disposing the previous
@@ -419,7 +341,7 @@ namespace LanleVio.Util
                 device.MeterFlag = flag;
         }
 
-        public void NotifySendThread(byte[] cmd)
+        public override void NotifySendThread(byte[] cmd)
         {
             sendCount = 1;
             this.dymCMD = cmd;
@@ -446,50 +368,16 @@ namespace LanleVio.Util
                 lockEvent.Set();
         }
 
-        /// <summary>
-        /// Each cycle with devices takes about 3.5 s (1500 ms after the send plus 2000 ms), then
-        /// signals MainWindow with 106. ackLock only skips the send; the loop keeps sleeping 2 s.
-        /// The ACK is built from devList[0] alone.
-        /// </summary>
-        public void SendACK()
+        protected override void SendFrame(byte[] cmd)
         {
-            try
-            {
-                while (conn)
-                {
-                    if (!ackLock)
-                    {
-                        if (devList !=null && devList.Count >0)
-                        {
-                            Command cmd = Command.getInstance();
-                            if (client != null)
-                                ConsoleUtil.Log("发送dante Ack======" + devList[0].MeterFlag);
-                            client.Send(cmd.CMD_ACK(devList[0]), cmd.CMD_ACK(devList[0]).Length, groupEP);
-                            Thread.Sleep(1500);
-                            CommonUtil.sendMsgWithoutData("MainWindow", 500, 106, 0);
-                        }
-                        else
-                        {
-                            Thread.Sleep(1000);
-                            ConsoleUtil.Log("ack null.....");
-                        }
-                    }
-                    Thread.Sleep(2000);
-                }
-            }
-            catch (Exception e)
-            {
-                ConsoleUtil.Log("發送ACK異常");
-                ConsoleUtil.Log(e.StackTrace.ToString());
-                closeSocket();
-            }
+            client.Send(cmd, cmd.Length, groupEP);
         }
 
         /// <summary>
         /// Any send loop failing closes the shared client, and the cleared conn stops every other
         /// loop. The socket is not recreated here; init must be called again.
         /// </summary>
-        public void closeSocket()
+        public override void closeSocket()
         {
             try
             {
@@ -515,11 +403,6 @@ namespace LanleVio.Util
             }
         }
 
-        public void FreshAckLock(bool ackLock)
-        {
-            this.ackLock = ackLock;
-        }
-        
         public void AddCmd(byte[] cmd)
         {
             cmdList.Add(cmd);

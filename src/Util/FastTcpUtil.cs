@@ -22,7 +22,7 @@ namespace LanleVio.Util
         public static int count;
         private CancellationTokenSource endConnToken;
 
-        public const int TCP_PORT = 5000;
+        public static int TCP_PORT = 5000;
         public byte[] SCAN_CMD;
         private string ip;
 
@@ -40,7 +40,7 @@ namespace LanleVio.Util
         }
 
         /// <summary>
-        /// The token cancels after TCP_PORT milliseconds, which is 5000 ms. On cancel the socket is
+        /// The token cancels after 5000 ms. On cancel the socket is
         /// closed, which ends the blocking Receive, and onFastEndEvent always fires, even if the
         /// close fails.
         /// </summary>
@@ -48,7 +48,7 @@ namespace LanleVio.Util
         {
             endConnToken =
                 new CancellationTokenSource();
-            endConnToken.CancelAfter(TCP_PORT);
+            endConnToken.CancelAfter(5000);
             endConnToken.Token.Register(() =>
             {
                 try

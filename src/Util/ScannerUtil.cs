@@ -13,8 +13,12 @@ namespace LanleVio.Util
     /// raises onUDPScanEvent with its "ip:port" text. A scan always ends five seconds after
     /// initCancellationToken, when both sockets are closed.
     /// </summary>
-    class ScannerUtil
+    public class ScannerUtil
     {
+        /// <summary>
+        /// Where both probes are sent; a test points it at 127.0.0.1.
+        /// </summary>
+        public static IPAddress broadcastAddress = IPAddress.Broadcast;
         public delegate void onDeviceScan(string ip, EventArgs e);
         public delegate void onEndScan(EventArgs e);
         public event ScannerUtil.onDeviceScan onUDPScanEvent;
@@ -135,7 +139,7 @@ namespace LanleVio.Util
             udpSock_IP210.Bind(theEndPoint);
             udpSock_IP210.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
             //定义网络类型，数据连接类型和网络协议UDP
-            IPEndPoint point = new IPEndPoint(IPAddress.Broadcast, Port_IP210);
+            IPEndPoint point = new IPEndPoint(broadcastAddress, Port_IP210);
             remotePoint_IP210 = point;
 
         }
@@ -147,7 +151,7 @@ namespace LanleVio.Util
             udpSock_HAF11.Bind(theEndPoint);
             udpSock_HAF11.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
             //定义网络类型，数据连接类型和网络协议UDP
-            IPEndPoint point = new IPEndPoint(IPAddress.Broadcast, Port_HAF11);
+            IPEndPoint point = new IPEndPoint(broadcastAddress, Port_HAF11);
             remotePoint_HAF11 = point;
         }
 
