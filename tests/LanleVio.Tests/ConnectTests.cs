@@ -1,0 +1,329 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Threading;
+using CommLibrary;
+using LanleVio.bean;
+using LanleVio.Util;
+using Xunit;
+
+namespace LanleVio.Tests
+{
+    /// <summary>
+    /// The X86 link (Connect) and the scan (ScannerUtil, FastTcpUtil) against a unit played on
+    /// 127.0.0.1. The tests share the Connect singleton and FastTcpUtil.TCP_PORT, so they run one
+    /// after another in this class.
+    /// </summary>
+    public class ConnectTests
+    {
+        // What the program posts to "MainWindow" (wph, wpl).
+        private static readonly BlockingCollection<int[]> mainMsgs = new BlockingCollection<int[]>();
+        private static readonly MessageReceiver mainWindow = Register();
+
+        private static MessageReceiver Register()
+        {
+            MessageReceiver r = new MessageReceiver("MainWindow");
+            r.WndProc += (s, e) =>
+            {
+                COPYDATASTRUCT cds = Marshal.PtrToStructure<COPYDATASTRUCT>(e.lParam);
+                mainMsgs.Add(new[] { cds.preWph, cds.preWpl });
+            };
+            return r;
+        }
+
+        private static bool WaitMsg(int wph, int wpl, int ms)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (mainMsgs.TryTake(out int[] m, Math.Max(0, (int)(end - DateTime.Now).TotalMilliseconds)))
+            {
+                if (m[0] == wph && m[1] == wpl) return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The unit: accepts the program's TCP connection on FastTcpUtil.TCP_PORT and collects the
+        /// frames it receives, cut by the length in bytes 3-4.
+        /// </summary>
+        private sealed class Unit : IDisposable
+        {
+            public readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            public readonly BlockingCollection<byte[]> frames = new BlockingCollection<byte[]>();
+            public TcpClient client;
+
+            public Unit()
+            {
+                listener.Start();
+                FastTcpUtil.TCP_PORT = ((IPEndPoint)listener.LocalEndpoint).Port;
+            }
+
+            public void Accept()
+            {
+                client = listener.AcceptTcpClient();
+                NetworkStream stream = client.GetStream();
+                new Thread(() =>
+                {
+                    try
+                    {
+                        while (true)
+                        {
+                            byte[] head = Read(stream, 5);
+                            byte[] rest = Read(stream, head[3] * 256 + head[4] - 5);
+                            frames.Add(head.Concat(rest).ToArray());
+                        }
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }) { IsBackground = true }.Start();
+            }
+
+            private static byte[] Read(NetworkStream stream, int n)
+            {
+                byte[] b = new byte[n];
+                for (int got = 0; got < n;)
+                {
+                    int r = stream.Read(b, got, n - got);
+                    if (r == 0) throw new EndOfStreamException();
+                    got += r;
+                }
+                return b;
+            }
+
+            public byte[] Next(int ms)
+            {
+                frames.TryTake(out byte[] f, ms);
+                return f;
+            }
+
+            public void Dispose()
+            {
+                if (client != null) client.Close();
+                listener.Stop();
+            }
+        }
+
+        private static byte[] Frame(int cmd, int length)
+        {
+            byte[] f = new byte[length];
+            f[0] = 0x01; f[1] = 0x20; f[2] = 0x03;
+            f[3] = (byte)(length / 256); f[4] = (byte)(length % 256);
+            f[9] = (byte)(cmd / 256); f[10] = (byte)(cmd % 256);
+            for (int i = 11; i < length - 5; i++) f[i] = (byte)i;
+            f[length - 4] = 0x0A; f[length - 3] = 0xF4; f[length - 2] = 0xAA; f[length - 1] = 0x40;
+            return f;
+        }
+
+        private static Connect Open(Unit unit, ObservableCollection<Device> devList)
+        {
+            Connect connect = Connect.getInstance();
+            connect.FreshAckLock(false);
+            connect.init("127.0.0.1");
+            unit.Accept();
+            connect.startTcpConn(devList);
+            Assert.True(connect.conn);
+            return connect;
+        }
+
+        [Fact]
+        public void CommandsSentBackToBackArriveWholeAndInOrder()
+        {
+            using (Unit unit = new Unit())
+            {
+                Connect connect = Open(unit, new ObservableCollection<Device>());
+                try
+                {
+                    byte[] recall = Frame(96, 19);
+                    byte[] import = Frame(105, 4113);
+                    connect.NotifySendThread(recall);
+                    connect.NotifySendThread(import);
+                    Assert.Equal(recall, unit.Next(3000));
+                    Assert.Equal(import, unit.Next(3000));
+                }
+                finally
+                {
+                    connect.closeSocket();
+                }
+            }
+        }
+
+        [Fact]
+        public void FrameFromUnitReachesOnReceiveWithItsIp()
+        {
+            using (Unit unit = new Unit())
+            {
+                BlockingCollection<Tuple<string, byte[]>> got = new BlockingCollection<Tuple<string, byte[]>>();
+                Connect.onReceive handler = (ip, datas, e) => got.Add(Tuple.Create(ip, datas));
+                Connect connect = Open(unit, new ObservableCollection<Device>());
+                connect.onReceiveEvent += handler;
+                try
+                {
+                    byte[] scene = Frame(96, 40);
+                    unit.client.GetStream().Write(scene, 0, scene.Length);
+                    byte[] all = new byte[0];
+                    while (all.Length < scene.Length && got.TryTake(out Tuple<string, byte[]> chunk, 3000))
+                    {
+                        Assert.Equal("127.0.0.1", chunk.Item1);
+                        all = all.Concat(chunk.Item2).ToArray();
+                    }
+                    Assert.Equal(scene, all);
+                }
+                finally
+                {
+                    connect.onReceiveEvent -= handler;
+                    connect.closeSocket();
+                }
+            }
+        }
+
+        [Fact]
+        public void AckGoesOutOnItsOwnAndStopsWhileLocked()
+        {
+            using (Unit unit = new Unit())
+            {
+                Device main = new Device();
+                main.MeterFlag = 1;
+                Connect connect = Open(unit, new ObservableCollection<Device> { main });
+                try
+                {
+                    byte[] ack = unit.Next(3000);
+                    Assert.NotNull(ack);
+                    Assert.Equal(82, ack[9] * 256 + ack[10]);
+                    Assert.Equal(1, ack[11]);
+                    Assert.True(WaitMsg(106, 0, 3000));
+
+                    connect.FreshAckLock(true);
+                    // An ACK already past the lock check may still go out; after that none.
+                    Thread.Sleep(4000);
+                    while (unit.Next(0) != null) { }
+                    Assert.Null(unit.Next(4500));
+
+                    connect.FreshAckLock(false);
+                    Assert.NotNull(unit.Next(4500));
+                }
+                finally
+                {
+                    connect.FreshAckLock(false);
+                    connect.closeSocket();
+                }
+            }
+        }
+
+        [Fact]
+        public void ResendRepeatsUntilRetriesRunOutThenReports592()
+        {
+            using (Unit unit = new Unit())
+            {
+                Connect connect = Open(unit, new ObservableCollection<Device>());
+                try
+                {
+                    byte[] restore = Frame(95, 19);
+                    connect.CheckResend(18, restore, 200);
+                    for (int i = 0; i < 3; i++)
+                    {
+                        Assert.Equal(restore, unit.Next(2000));
+                    }
+                    Assert.True(WaitMsg(592, 18, 3000));
+                    Assert.Null(unit.Next(500));
+                }
+                finally
+                {
+                    connect.changeBool(18, false);
+                    connect.closeSocket();
+                }
+            }
+        }
+
+        [Fact]
+        public void LostLinkReportsFalseThenTrueWhenTheUnitAnswersAgain()
+        {
+            using (Unit unit = new Unit())
+            {
+                BlockingCollection<bool> status = new BlockingCollection<bool>();
+                Connect.onConnectStatus handler = (s, e) => status.Add(s);
+                Connect connect = Open(unit, new ObservableCollection<Device>());
+                connect.onConnectStatusEvent += handler;
+                try
+                {
+                    unit.client.Close();
+                    Assert.True(status.TryTake(out bool down, 3000));
+                    Assert.False(down);
+                    Assert.False(connect.conn);
+
+                    // The unit still listens: the next probe gets through, as MainWindow then
+                    // restarts the session.
+                    unit.Accept();
+                    Assert.True(status.TryTake(out bool up, Connect.RETRY_TIME + 3000));
+                    Assert.True(up);
+                    connect.startTcpConn(new ObservableCollection<Device>());
+                    Assert.True(connect.conn);
+                    byte[] recall = Frame(96, 19);
+                    connect.NotifySendThread(recall);
+                    Assert.Equal(recall, unit.Next(3000));
+                }
+                finally
+                {
+                    connect.onConnectStatusEvent -= handler;
+                    connect.closeSocket();
+                }
+            }
+        }
+
+        [Fact]
+        public void ScanFindsUnitAndAsksItForItsInfo()
+        {
+            ScannerUtil.broadcastAddress = IPAddress.Loopback;
+            DeviceManager.getInstance().localIp = "127.0.0.1";
+            using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 8000)))
+            using (Unit unit = new Unit())
+            {
+                BlockingCollection<string> found = new BlockingCollection<string>();
+                ScannerUtil scanner = ScannerUtil.getInstance();
+                ScannerUtil.onDeviceScan onFound = (ip, e) => found.Add(ip);
+                scanner.onUDPScanEvent += onFound;
+                try
+                {
+                    udp.Client.ReceiveTimeout = 5000;
+                    scanner.initSocket();
+                    scanner.start();
+                    IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                    byte[] probe = udp.Receive(ref from);
+                    Assert.Equal(new byte[] { 0x01, 0x02, 0x00, 0x0C, 0x00, 0x00, 0x00, 0x00, 0x00, 0x01, 0xFF, 0xFF }, probe);
+                    udp.Send(new byte[] { 0x01 }, 1, from);
+                    string hit = null;
+                    while (hit == null && found.TryTake(out string s, 3000))
+                    {
+                        if (s == "127.0.0.1:8000") hit = s;
+                    }
+                    Assert.NotNull(hit);
+
+                    // As MainWindow.OnEndUdpScanDevice does with each address found.
+                    string devIp = hit.Split(':')[0];
+                    FastTcpUtil fast = new FastTcpUtil(devIp);
+                    BlockingCollection<Tuple<string, byte[]>> info = new BlockingCollection<Tuple<string, byte[]>>();
+                    fast.onFastReceiveEvent += (ip, datas, e) => info.Add(Tuple.Create(ip, datas));
+                    fast.init();
+                    unit.Accept();
+                    fast.startTcpConn();
+                    byte[] ask = unit.Next(3000);
+                    Assert.NotNull(ask);
+                    Assert.Equal(3, ask[9] * 256 + ask[10]);
+                    byte[] reply = Frame(3, 45);
+                    unit.client.GetStream().Write(reply, 0, reply.Length);
+                    Assert.True(info.TryTake(out Tuple<string, byte[]> r, 3000));
+                    Assert.Equal("127.0.0.1", r.Item1);
+                    Assert.Equal(reply, r.Item2);
+                }
+                finally
+                {
+                    scanner.onUDPScanEvent -= onFound;
+                }
+            }
+        }
+    }
+}
