@@ -49,8 +49,7 @@ namespace LanleVio.Util
         }
 
         /// <summary>
-        /// Ends any running session and connects to ip. A failed connect is only logged; conn
-        /// stays false and startTcpConn reports the link as down.
+        /// Ends any running session and takes ip as the unit to connect to.
         /// </summary>
         public void init(string ip)
         {
@@ -58,13 +57,13 @@ namespace LanleVio.Util
             lock (locker)
             {
                 this.ip = ip;
-                socket = Open(ip);
             }
         }
 
         /// <summary>
-        /// Starts the receive, send and ACK threads on the open socket, reconnecting to the last IP
-        /// first if the socket is gone. A running session is left as it is.
+        /// Starts the receive, send and ACK threads, connecting to the last IP first unless the
+        /// probe after a lost link already did. A running session is left as it is. When the unit
+        /// cannot be reached, the link is reported down and probed as after a loss.
         /// </summary>
         public void startTcpConn(ObservableCollection<Device> devList)
         {

@@ -54,7 +54,8 @@ namespace LanleVio.Tests
         {
             public readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             public readonly BlockingCollection<byte[]> frames = new BlockingCollection<byte[]>();
-            public TcpClient client;
+            private TcpClient client;
+            private readonly ManualResetEventSlim accepted = new ManualResetEventSlim();
 
             public Unit()
             {
@@ -62,14 +63,28 @@ namespace LanleVio.Tests
                 FastTcpUtil.TCP_PORT = ((IPEndPoint)listener.LocalEndpoint).Port;
             }
 
+            /// <summary>
+            /// The connection accepted by the last Accept call, once it is there.
+            /// </summary>
+            public TcpClient Client
+            {
+                get
+                {
+                    Assert.True(accepted.Wait(5000));
+                    return client;
+                }
+            }
+
             public void Accept()
             {
-                client = listener.AcceptTcpClient();
-                NetworkStream stream = client.GetStream();
+                accepted.Reset();
                 new Thread(() =>
                 {
                     try
                     {
+                        client = listener.AcceptTcpClient();
+                        accepted.Set();
+                        NetworkStream stream = client.GetStream();
                         while (true)
                         {
                             byte[] head = Read(stream, 5);
@@ -123,8 +138,8 @@ namespace LanleVio.Tests
         {
             Connect connect = Connect.getInstance();
             connect.FreshAckLock(false);
-            connect.init("127.0.0.1");
             unit.Accept();
+            connect.init("127.0.0.1");
             connect.startTcpConn(devList);
             Assert.True(connect.conn);
             return connect;
@@ -164,7 +179,7 @@ namespace LanleVio.Tests
                 try
                 {
                     byte[] scene = Frame(96, 40);
-                    unit.client.GetStream().Write(scene, 0, scene.Length);
+                    unit.Client.GetStream().Write(scene, 0, scene.Length);
                     byte[] all = new byte[0];
                     while (all.Length < scene.Length && got.TryTake(out Tuple<string, byte[]> chunk, 3000))
                     {
@@ -250,7 +265,7 @@ namespace LanleVio.Tests
                 connect.onConnectStatusEvent += handler;
                 try
                 {
-                    unit.client.Close();
+                    unit.Client.Close();
                     Assert.True(status.TryTake(out bool down, 3000));
                     Assert.False(down);
                     Assert.False(connect.conn);
@@ -307,14 +322,14 @@ namespace LanleVio.Tests
                     FastTcpUtil fast = new FastTcpUtil(devIp);
                     BlockingCollection<Tuple<string, byte[]>> info = new BlockingCollection<Tuple<string, byte[]>>();
                     fast.onFastReceiveEvent += (ip, datas, e) => info.Add(Tuple.Create(ip, datas));
-                    fast.init();
                     unit.Accept();
+                    fast.init();
                     fast.startTcpConn();
                     byte[] ask = unit.Next(3000);
                     Assert.NotNull(ask);
                     Assert.Equal(3, ask[9] * 256 + ask[10]);
                     byte[] reply = Frame(3, 45);
-                    unit.client.GetStream().Write(reply, 0, reply.Length);
+                    unit.Client.GetStream().Write(reply, 0, reply.Length);
                     Assert.True(info.TryTake(out Tuple<string, byte[]> r, 3000));
                     Assert.Equal("127.0.0.1", r.Item1);
                     Assert.Equal(reply, r.Item2);
