@@ -14,7 +14,6 @@ namespace LanleVio.Tests
     /// The program's files, written and read through CSFileIO as MainWindow, SaveLoadCopyPage and the
     /// sub-device pages do. The dialogs and the pages themselves are WPF and are not run here.
     /// </summary>
-    [Collection("DeviceManager")]
     public class FileTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "LanleVioFiles" + Guid.NewGuid().ToString("N"));
