@@ -1371,6 +1371,7 @@ namespace LanleVio
                             break;
                         case 0x4C:
                             CommonUtil.printAryByte("接收到Ducker Priority返回===", recs);
+                            recConverter.convertDuckerPriorityData(recs);
                             break;
                         case 0x86:
                             CommonUtil.printAryByte("接收到AutoMixer返回===", recs);

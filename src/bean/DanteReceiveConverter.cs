@@ -566,6 +566,7 @@ namespace LanleVio.bean
                             break;
                         case BaseConn.A8F_GET_DUCK_PRIORITY:
                             CommonUtil.printAryByte("接收到Ducker Priority返回===", datas);
+                            dataConvert.convertDuckerPriorityData(datas);
                             break;
                         case BaseConn.A8F_DUCKER:
                             CommonUtil.printAryByte("接收到Ducker返回===", datas);

@@ -2471,11 +2471,11 @@ namespace LanleVio.bean
             if (signalPos >= 8) return;
             int j = 12;
             this.device.duckPos = signalPos;
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < 20; i++)
             {
                 if (i % 2 == 0)
                 {
-                    temp = Convert.ToString(datas[j++], 16);
+                    temp = datas[j++].ToString("x2");
                 }
                 else
                 {

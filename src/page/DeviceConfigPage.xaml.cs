@@ -79,6 +79,9 @@ namespace LanleVio.page
             if (device.AppId == DeviceManager.A8_ID || device.AppId == DeviceManager.A12_ID)
             {
                 devManager.curSubDevice = null;
+                // The Matrix pages build their frames from Command's device, which a sub-device
+                // page may have pointed elsewhere.
+                Command.getInstance().FreshDevice(devManager.GetMainDev(devManager.curDevPos));
                 sp_func.Visibility = Visibility.Visible;
                 frame_page.Content = pageManager.changePage(PageManager.GAIN);
                 return;

@@ -311,6 +311,8 @@ namespace LanleVio.page
             limit_spin_7.onStrToValue += ReleaseSpin_onStrToValue;
             delaySpin.onStrToValue += Delay_onStrToValue;
             sensiSpin.onStrToValue += SensiSpin_onStrToValue;
+            delaySpin.Maximum = DelayMax;
+            sensiSpin.Maximum = Tables.Sensitivity.Length - 1;
             this.IsVisibleChanged += Visibility_Change_Event;
         }
 
@@ -840,6 +842,7 @@ namespace LanleVio.page
                 if (spinFreq != null)
                 {
                     spFreqList.Add(spinFreq);
+                    spinFreq.Maximum = Tables.FreqTable.Length - 1;
                     // Initial values come from chPos before any freshAllData runs, so they reflect
                     // channel 0 of the page field's default.
                     spinFreq.Value = eqBean.FreqIndex;
@@ -851,6 +854,7 @@ namespace LanleVio.page
                 if (spinGain != null)
                 {
                     spGainList.Add(spinGain);
+                    spinGain.Maximum = Tables.EqGain.Length - 1;
                     spinGain.Value = eqBean.GainIndex;
                     spinGain.valueTxt = Tables.strGainTable[eqBean.GainIndex];
                     spinGain.onSpinValueClickChangeEvent += new SpinnerControl.spinValueClickChange(onSpinChangeHandle);
@@ -879,6 +883,7 @@ namespace LanleVio.page
                 if (spinQfactor != null)
                 {
                     spQfactorList.Add(spinQfactor);
+                    spinQfactor.Maximum = Tables.QVFactorTable.Length - 1;
                     int eqQIndex = eqBean.QIndex;
                     spinQfactor.Value = eqQIndex;
                     int typeIndex = eqBean.TypeIndex;
@@ -910,6 +915,8 @@ namespace LanleVio.page
                 spinfreqStr = string.Format("limit_spin_{0}", j);
                 SpinnerControl limit = this.FindName(spinfreqStr) as SpinnerControl;
                 limiterList.Add(limit);
+                // Thresholds are dB above GATE_THRES / COMP_THRES up to 20 dB; the rest index tables.
+                limit.Maximum = new[] { j < 4 ? 20 - GATE_THRES : 20 - COMP_THRES, Tables.StrAttackTable.Length - 1, Tables.StrCRatioTable.Length - 1, Tables.StrReleaseTable.Length - 1 }[j % 4];
                 // Every limiter spinner reports its position through itg, which is taken from iTg
                 // in the XAML and equals its list index.
                 limiterList[j].onSpinValueClickChangeEvent += new SpinnerControl.spinValueClickChange(onLimiterSpinnerValue);

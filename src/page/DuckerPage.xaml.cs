@@ -152,6 +152,7 @@ namespace LanleVio.page
                 controlName = "Ducker_Threshold_" + j;
                 SpinnerControl spinThreshould = FindName(controlName) as SpinnerControl;
                 threshLists.Add(spinThreshould);
+                spinThreshould.Maximum = 80;
                 spinThreshould.onSpinValueClickChangeEvent += DuckerChanged;
                 spinThreshould.onStrToValue += Threshold_onStrToValue;
 
@@ -159,6 +160,7 @@ namespace LanleVio.page
                 SpinnerControl spinDepth = FindName(controlName) as SpinnerControl;
                 spinDepth.iTg = 1;
                 depthLists.Add(spinDepth);
+                spinDepth.Maximum = 60;
                 spinDepth.onSpinValueClickChangeEvent += DuckerChanged;
                 spinDepth.onStrToValue += Depth_onStrToValue;
 
@@ -168,6 +170,7 @@ namespace LanleVio.page
                 // Only the time spinners accept double-click entry.
                 spinTime.IsCanDoubleClick = true;
                 actLists.Add(spinTime);
+                spinTime.Maximum = Tables.Duck_AcTime_Tables.Length - 1;
                 spinTime.onSpinValueClickChangeEvent += DuckerChanged;
                 spinTime.onStrToValue += DuckTime_onStrToValue;
 

@@ -82,6 +82,7 @@ namespace LanleVio.page
             if ((Boolean)(e.NewValue))
             {
                 ConsoleUtil.Log("gain 可见");
+                device = devManager.GetMainDev(devManager.curDevPos);
                 UpdateAllChNames();
             }
         }

@@ -382,6 +382,7 @@ namespace LanleVio.page
             }
             sp_zone_set.onSpinValueClickChangeEvent += new SpinnerControl.spinValueClickChange(onSpinChangeHandle);
             sp_zone_set.onStrToValue += ZoneChange_onStrToValue;
+            sp_zone_set.Maximum = ZONE_MAX_INT.Length;
 
             tb_matrix.ItemsSource = devManager.GetMainDevAndIDNames();
             tb_matrix.setSelectindex(0);
