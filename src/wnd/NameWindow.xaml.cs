@@ -127,7 +127,7 @@ namespace LanleVio
             }
             else
             {
-                devManager.strChNames[chPos] = name;
+                devManager.strChNames[chPos] = device.strChNames[chPos] = name;
                 if (type == CH)
                 {
                     CommonUtil.sendMsgWithoutData("MatrixPage", 500, 90, chPos);
