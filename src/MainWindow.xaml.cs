@@ -1425,6 +1425,13 @@ namespace LanleVio
                         recConverter.convertLockData(recs);
                         CommonUtil.sendMsgWithoutData(Common.DEVICE_CONFIG_PAGE, Common.MY_WM_COPY, Common.REC_LOCK, 0);
                             break;
+                        case 0x5F:
+                        case 0x87:
+                            // The unit answers a restore default (95) or factory reset (135) with its code.
+                            connect.changeBool(CutCmdType.RESTORE_DEFAULT_FACTORY, false);
+                            connect.FreshAckLock(false);
+                            CommonUtil.sendMsgWithoutData(Common.NAME_MAIN_WINDOW, Common.MY_WM_COPY, Common.RESTORE_SUCCESS_LOAD, 1);
+                            break;
                         case 0x61:
                             CommonUtil.printAryByte("接收到Device_Save_Preset_Name返回===", recs);
                         recConverter.convertDevPresetNameData(this,appID, hid,recs);

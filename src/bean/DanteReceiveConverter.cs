@@ -682,6 +682,11 @@ namespace LanleVio.bean
                             CommonUtil.printAryByte("接收到F_STOP_METER返回===", datas);
                             dataConvert.convertSwitchMeter(appId, devId, ip, datas);
                             break;
+                        case Command.F_RESTORE_DEF_SET:
+                        case Command.F_RESET_FACTORY:
+                            danteConn.changeBool(CutCmdType.RESTORE_DEFAULT_FACTORY, false);
+                            CommonUtil.sendMsgWithoutData("MainWindow", 500, 584, 1);
+                            break;
                         case BaseConn.A8F_GET_LOCK:
                             CommonUtil.printAryByte("接收到Lock返回===", datas);
                             dataConvert.convertLockData(datas);
