@@ -611,7 +611,7 @@ namespace LanleVio
         }
         public void StartToConnectDev(Device device)
         {
-              
+                command.FreshDevice(device);
                 connect.init(device.Ip);
                 connect.startTcpConn(devManager.devMap[device.Ip]);
                 connect.NotifySendThread(command.CMD_RECALL(),true,1500);
@@ -1628,6 +1628,7 @@ namespace LanleVio
             }
             else
             {
+                devManager.ClearFastMap();
                 for (int i = 0; i < devManager.ipLists.Count; i++)
                 {
                     devManager.AddMapByte(devManager.ipLists[i]);

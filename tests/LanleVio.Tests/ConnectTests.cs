@@ -290,6 +290,32 @@ namespace LanleVio.Tests
         }
 
         [Fact]
+        public void ModeSwitchClosesTheLinkForGood()
+        {
+            using (Unit unit = new Unit())
+            {
+                BlockingCollection<bool> status = new BlockingCollection<bool>();
+                Connect.onConnectStatus handler = (s, e) => status.Add(s);
+                Connect connect = Open(unit, new ObservableCollection<Device>());
+                connect.onConnectStatusEvent += handler;
+                try
+                {
+                    Assert.NotNull(unit.Client);
+                    // As MainWindow does on 583 (CLOSE_TCP_FROM_ADDDEVICEWINDOW) from FirstWindow.
+                    connect.closeSocket();
+                    Assert.False(connect.conn);
+                    // The unit still listens: no reconnect attempt, no status report.
+                    Assert.False(status.TryTake(out bool any, Connect.RETRY_TIME + 1500));
+                    Assert.False(unit.listener.Pending());
+                }
+                finally
+                {
+                    connect.onConnectStatusEvent -= handler;
+                }
+            }
+        }
+
+        [Fact]
         public void ScanFindsUnitAndAsksItForItsInfo()
         {
             ScannerUtil.broadcastAddress = IPAddress.Loopback;
@@ -306,6 +332,9 @@ namespace LanleVio.Tests
                     udp.Client.ReceiveTimeout = 5000;
                     scanner.initSocket();
                     scanner.start();
+                    // The scan's sockets are bound; the address the filter drops as the PC's own is
+                    // put elsewhere, so the unit played on this machine is kept.
+                    DeviceManager.getInstance().localIp = "127.0.0.2";
                     IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
                     byte[] probe = udp.Receive(ref from);
                     Assert.Equal(new byte[] { 0x01, 0x02, 0x00, 0x0C, 0x00, 0x00, 0x00, 0x00, 0x00, 0x01, 0xFF, 0xFF }, probe);
@@ -316,6 +345,8 @@ namespace LanleVio.Tests
                         if (s == "127.0.0.1:8000") hit = s;
                     }
                     Assert.NotNull(hit);
+                    DeviceManager.getInstance().AddIpAddress(hit);   // MainWindow.OnUdpScanDevice
+                    Assert.Equal(new[] { "127.0.0.1" }, DeviceManager.getInstance().ipLists);
 
                     // As MainWindow.OnEndUdpScanDevice does with each address found.
                     string devIp = hit.Split(':')[0];
@@ -337,6 +368,8 @@ namespace LanleVio.Tests
                 finally
                 {
                     scanner.onUDPScanEvent -= onFound;
+                    DeviceManager.getInstance().ipLists.Clear();
+                    DeviceManager.getInstance().localIp = "127.0.0.1";
                 }
             }
         }
