@@ -967,7 +967,7 @@ namespace LanleVio.bean
                                 if (appId == DeviceManager.RIO_200_ID)
                                 {
                                     dataConvert.convertSubDevNameData(obj, appId, devId, datas);
-                                    CommonUtil.sendMsgWithoutData("IO822Page", 500, BaseConn.F_SUB_ACK, 0);
+                                    CommonUtil.sendMsgWithoutData("IO822Page", 500, BaseConn.F_SUB_ACK, devId);
                                 }
                                 CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.F_SUB_ACK, 0);
                                 CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.F_SUB_ACK, 0);

@@ -58,6 +58,8 @@ namespace LanleVio
                 MessageBox.Show("Password Error , Please check");
                 return;
             }
+            // The pages resend their settings frame with tempLockFlag as the lock byte.
+            device.tempLockFlag = 0;
             if (device.AppId == DeviceManager.RVA_200_ID || device.AppId == DeviceManager.RVC1000_ID)
                 CommonUtil.sendMsgWithoutData("RcPage", 500, 104, 0);
             else if (device.AppId == DeviceManager.RVC100D_ID)

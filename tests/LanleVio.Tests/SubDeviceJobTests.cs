@@ -1,0 +1,178 @@
+using System;
+using System.Linq;
+using System.Text;
+using LanleVio.bean;
+using LanleVio.Util;
+using Xunit;
+
+namespace LanleVio.Tests
+{
+    /// <summary>
+    /// The jobs of the sub-device pages (RcPage, RctPage, M800RMPage, IO822Page). Shown by
+    /// DeviceConfigPage (500/102), each page points Command at devManager.curSubDevice and builds its
+    /// frames from that device's model: recall, save, default, lock/unlock and password all send the
+    /// one settings frame, with tempLockFlag and tempPassword in it. The replies' parsers take a
+    /// DispatcherObject, so they can't run here without WPF.
+    /// </summary>
+    public class SubDeviceJobTests : IDisposable
+    {
+        private readonly Command command = Command.getInstance();
+        private readonly DeviceManager devManager = DeviceManager.getInstance();
+        private readonly Device before;
+        private readonly string[] names;
+
+        public SubDeviceJobTests()
+        {
+            before = command.device;
+            names = (string[])devManager.strChNames.Clone();
+        }
+
+        public void Dispose()
+        {
+            command.device = before;
+            names.CopyTo(devManager.strChNames, 0);
+        }
+
+        /// <summary>
+        /// The sub-device as the page has it, Command pointed at it as the page does when shown.
+        /// </summary>
+        private Device Shown(int appId)
+        {
+            Device dev = new Device { AppId = appId, HDevId = 0x12, LDevId = 0x34, TempDevName = "Lobby", tempLockFlag = 1, tempPassword = "ab12" };
+            command.FreshDevice(dev);
+            return dev;
+        }
+
+        /// <summary>
+        /// Length, the sub-device's address and the command code; the tail.
+        /// </summary>
+        private static void Frame(byte[] frame, int appId, int length, int code)
+        {
+            Assert.Equal(length, frame.Length);
+            Assert.Equal(new byte[] { 1, 0x20, 3, (byte)(length / 256), (byte)(length % 256), 0, (byte)appId, 0x12, 0x34, (byte)(code / 256), (byte)(code % 256) }, frame.Take(11));
+            Assert.Equal(new byte[] { 10, 244, 170, 64 }, frame.Skip(length - 4));
+        }
+
+        private static int Xor(byte[] frame)
+        {
+            return frame.Aggregate(0, (x, b) => x ^ b);
+        }
+
+        private static string Ascii(byte[] frame, int start, int count)
+        {
+            return Encoding.ASCII.GetString(frame, start, count);
+        }
+
+        // RcPage.SendCmdToDevice (Save, Default, Lock, unlock 104, password 103, PC file).
+        [Fact]
+        public void RcSave_SendsFlagsNameLockPasswordAndTheChannelNames()
+        {
+            Device rc = Shown(DeviceManager.RVA_200_ID);
+            rc.Rva200_Status[30] = 0;
+            rc.ScreenSaver = 1;
+            devManager.strChNames[23] = "Stage";
+
+            byte[] frame = command.CMD_LOAD_RcPage(rc);
+
+            Frame(frame, DeviceManager.RVA_200_ID, 559, 93);
+            Assert.Equal(0, Xor(frame));
+            Assert.Equal(Enumerable.Repeat((byte)1, 36).Select((b, i) => i == 30 ? (byte)0 : b), frame.Skip(11).Take(36));
+            Assert.Equal("Lobby" + new string('\0', 15), Ascii(frame, 47, 20));
+            Assert.Equal(new byte[] { 1, 1 }, new[] { frame[68], frame[69] });
+            Assert.Equal("ab12", Ascii(frame, 70, 4));
+            Assert.Equal("Stage", Ascii(frame, 74 + 23 * 20, 5));
+            // In Dante RcPage sends cut packets 0 and 1 of this frame.
+            Assert.Equal(2, command.GetCutDataSum(frame));
+        }
+
+        // RctPage.SendCmdToDevice: inputs pack route << 4 | volume; Dante inputs 9-16 follow the outputs.
+        [Fact]
+        public void RctSave_PacksRouteAndVolumeAndSendsLockPasswordPagesAndNames()
+        {
+            Device rct = Shown(DeviceManager.RVC100D_ID);
+            rct.RctVolIn[2] = 0;
+            rct.RctRoutIn[3] = 0;
+            rct.RctNetIn[9] = 0;
+            rct.RctPageEnable[1] = 0;
+            rct.ScreenSaver = 1;
+            devManager.strChNames[0] = "Podium";
+
+            byte[] frame = command.CMD_LOAD_RCTPage(rct);
+
+            // No checksum pass: the slot stays as built (X86 sends it so; the Dante packets carry their own).
+            Frame(frame, DeviceManager.RVC100D_ID, 571, 155);
+            Assert.Equal(new byte[] { 0xFF, 1, 1 }, frame.Skip(11).Take(3));
+            Assert.Equal("ab12", Ascii(frame, 14, 4));
+            Assert.Equal(new byte[] { 1, 0, 1 }, frame.Skip(18).Take(3));
+            Assert.Equal("Lobby", Ascii(frame, 21, 5));
+            Assert.Equal(new byte[] { 0x11, 0x11, 0x10, 0x01, 0x11 }, frame.Skip(41).Take(5));
+            Assert.Equal(new byte[] { 1, 0 }, new[] { frame[73], frame[74] });
+            Assert.Equal("Podium", Ascii(frame, 81, 6));
+            Assert.Equal(1, frame[562]);
+            Assert.Equal(2, command.GetCutDataSum(frame));
+        }
+
+        // M800RMPage.SendSaveToDevice / SendDanteSave (Save, Default, PC file) and SendBasicData (lock, password).
+        [Fact]
+        public void RpmSave_SendsBasicFrameAndBothZoneHalvesUnderThePagesCodes()
+        {
+            Device rpm = Shown(DeviceManager.RPM200_ID);
+            rpm.RmZoneNames[63] = "Exit";
+            rpm.RmParams = new[] { 10, 11, 12, 3, 40, 1 };
+            rpm.MaxZone = 20;
+            rpm.Rm800Out[0][0][9] = 1;
+            rpm.Rm800Out[40][2][11] = 1;
+
+            byte[] basic = command.CMD_RM_BASIC(rpm);
+            byte[] zone1 = command.CMD_RM_ZONE(rpm, ConstString.CMD_WND_BTN_SAVE_M800PRE);
+            byte[] zone2 = command.CMD_RM_ZONE(rpm, ConstString.CMD_WND_SELECT_GET_M800PRE);
+
+            Frame(basic, DeviceManager.RPM200_ID, 1329, ConstString.CMD_WND_BTN_BASIC_M800PRE);
+            Assert.Equal(0, Xor(basic));
+            Assert.Equal("Lobby", Ascii(basic, 11, 5));
+            Assert.Equal("Exit", Ascii(basic, 31 + 63 * 20, 4));
+            // Priority and chime time go out one up; the parse takes the one off again.
+            Assert.Equal(new byte[] { 10, 11, 12, 4, 41, 20, 0, 1 }, basic.Skip(1311).Take(8));
+            Assert.Equal("ab12", Ascii(basic, 1319, 4));
+            Assert.Equal(1, basic[1323]);
+
+            // Zones 1-32, then 33-64; per zone 16 matrices, outputs 9-12 in the high byte first.
+            Frame(zone1, DeviceManager.RPM200_ID, 1041, 151);
+            Frame(zone2, DeviceManager.RPM200_ID, 1041, 152);
+            Assert.Equal(0, Xor(zone1) | Xor(zone2));
+            Assert.Equal(new byte[] { 32, 0x02, 0x01 }, zone1.Skip(11).Take(3));
+            Assert.Equal(64, zone2[11]);
+            Assert.Equal(new byte[] { 0x08, 0 }, zone2.Skip(12 + 8 * 32 + 2 * 2).Take(2));
+            // M800RMPage cuts each of the three frames into 3 Dante packets.
+            Assert.Equal(new[] { 3, 3 }, new[] { command.GetCutDataSum(basic), command.GetCutDataSum(zone1) });
+        }
+
+        // Every sub page recalls with CMD_RECALL() once shown; IO822Page's Apply renames with CMD_CHANGE_DEV_NAME.
+        [Fact]
+        public void RecallAndRename_GoToTheSubDeviceThePageWasShownFor()
+        {
+            Shown(DeviceManager.RPM200_ID);
+            byte[] recall = command.CMD_RECALL();
+            Shown(DeviceManager.RIO_200_ID);
+            byte[] rename = command.CMD_CHANGE_DEV_NAME(CommonUtil.ConverStr2ByteArray("Box-2"));
+
+            Frame(recall, DeviceManager.RPM200_ID, 19, 96);
+            Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF }, recall.Skip(11).Take(3));
+            Frame(rename, DeviceManager.RIO_200_ID, 39, 88);
+            Assert.Equal("Box-2" + new string(' ', 11), Ascii(rename, 11, 16));
+            Assert.Equal(0, Xor(recall) | Xor(rename));
+        }
+
+        // M800RMPage switches on ConstString; these are the ids its senders post.
+        [Fact]
+        public void M800Page_ListensUnderTheIdsItsSendersPost()
+        {
+            // MainWindow (0x96, 0x98) and DanteReceiveConverter: basic and second zone half arrived.
+            Assert.Equal(BaseConn.F_RM800_BASIC, ConstString.CMD_WND_SEL);
+            Assert.Equal(BaseConn.F_RM800_ZONE_2, ConstString.CMD_WND_SELECT_GET_M800PRE);
+            // DeviceConfigPage 102, SubPasswordWindow 103, SubNameWindow 581, the online status 106.
+            Assert.Equal(new[] { 102, 103, 581, BaseConn.A8F_INIT_DEV_DATA },
+                new[] { ConstString.CMD_WND_QUERY_M800PRE, ConstString.CMD_WND_BTN_PWD_M800PRE, ConstString.CMD_WND_LOAD_EDIT_NAME, ConstString.CMD_WND_CONN_M800PRE });
+        }
+    }
+}
