@@ -11,7 +11,9 @@ namespace LanleVio.Tests
 {
     /// <summary>
     /// The A8 (Dante) send side without a socket: a large command cut into 500-byte packets and
-    /// played from DanteConn's timer. No test calls DanteConn.init, so nothing is multicast.
+    /// played from DanteConn's timer. No test calls DanteConn.init, so nothing is multicast. The
+    /// receive side (DanteReceiveConverter.ConvertBytes, convertRefreshDevData) takes a WPF
+    /// DispatcherObject, so it can't be called here.
     /// </summary>
     public class DanteTests : IDisposable
     {
