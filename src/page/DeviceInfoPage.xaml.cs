@@ -116,6 +116,8 @@ namespace LanleVio.page
             else if (Conn.mode == Conn.DANTE_MODE)
             {
                 DanteConn.getInstance().ResetDevList(devManager.devMap[device.Ip]);
+                // RecallData sends Command's argument-less CMD_RECALL, addressed to Command's device.
+                Command.getInstance().FreshDevice(device);
                 CommonUtil.sendMsgWithoutData(Common.NAME_MAIN_WINDOW, Common.MY_WM_COPY, Common.RECALL_SCENE, 0);
             }
             // The tab state that MainWindow's own tab buttons set; FRESH_DEVICEINFO only swaps the page.
