@@ -9,7 +9,7 @@ namespace Lib.Controls
     public static class LocalizationXamManager
     {
         /// <summary>Culture name of the strings GetString returns.</summary>
-        public static string Language { get; set; } = "en-US";
+        public static string Language { get; } = "en-US";
 
         private static readonly Dictionary<string, string> English = new Dictionary<string, string>
         {
@@ -30,6 +30,7 @@ namespace Lib.Controls
             { "MSGBOX_EDN", "Please enter a device name." },
             { "MSGBOX_STS", "Saved successfully." },
             { "MSGLoadData", "Load the data? The current settings will be replaced." },
+            { "MSGInvalidFilePreset", "The file is not a valid preset file." },
             { "MSGDanteData", "Send the data to the device over Dante?" },
             { "Data_requestRetry", "Requesting data failed, retrying..." },
             { "Data_uploadRetry", "Uploading data failed, retrying..." },
