@@ -10,8 +10,8 @@ namespace Lib.Controls
     /// </summary>
     public class CLimitGDSlider : FrameworkElement
     {
-        public const double GateThresBase = -80;
-        public const double CompThresBase = -30;
+        private const double GateThresBase = -80;
+        private const double CompThresBase = -30;
         private const double Lo = -80, Hi = 20;
 
         public static readonly DependencyProperty IsCompressorProperty =
@@ -46,7 +46,7 @@ namespace Lib.Controls
         }
 
         /// <summary>Output level for an input level; the last ratio entry (Limit/Gate) acts as infinite.</summary>
-        public static double Transfer(double input, double threshold, double ratio, bool compressor)
+        private static double Transfer(double input, double threshold, double ratio, bool compressor)
         {
             bool hard = ratio >= Tables.strNoiseRatioTableStrIndex[Tables.strNoiseRatioTableStrIndex.Length - 1];
             if (compressor)

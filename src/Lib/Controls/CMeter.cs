@@ -7,7 +7,7 @@ namespace Lib.Controls
     /// <summary>A vertical LED level meter: posvalue 0..16 lights that many of 16 segments.</summary>
     public class CMeter : FrameworkElement
     {
-        public const int Segments = 16;
+        private const int Segments = 16;
 
         public static readonly DependencyProperty posvalueProperty =
             DependencyProperty.Register("posvalue", typeof(int), typeof(CMeter),

@@ -62,7 +62,7 @@ namespace Lib.Controls
     /// <summary>Delay conversion: the device counts delay in samples at 48 kHz.</summary>
     public static class CDelayControl
     {
-        public const int SamplesPerMs = 48;
+        private const int SamplesPerMs = 48;
 
         /// <summary>Milliseconds to the nearest sample count, so a shown delay (4 decimals) types back to its count.</summary>
         public static int decodeDelayvalue(double ms)

@@ -6,7 +6,7 @@ using System.Windows.Media;
 namespace Lib.Controls
 {
     /// <summary>
-    /// A fader over Minimum..Maximum (default 0..190, the gain codes). It lies horizontally when
+    /// A fader over the gain codes 0..190. It lies horizontally when
     /// it is wider than high. Dragging or the wheel moves the knob and raises
     /// OnKaCs_SliderValueChanged; setting ValueNum only moves the knob.
     /// </summary>
@@ -17,15 +17,10 @@ namespace Lib.Controls
         public static readonly DependencyProperty ValueNumProperty =
             DependencyProperty.Register("ValueNum", typeof(int), typeof(Cs_Slider),
                 new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.AffectsRender));
-        public static readonly DependencyProperty MinimumProperty =
-            DependencyProperty.Register("Minimum", typeof(int), typeof(Cs_Slider),
-                new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.AffectsRender));
-        public static readonly DependencyProperty MaximumProperty =
-            DependencyProperty.Register("Maximum", typeof(int), typeof(Cs_Slider),
-                new FrameworkPropertyMetadata(190, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public event Cs_SliderValueChanged OnKaCs_SliderValueChanged;
 
+        private const int Minimum = 0, Maximum = 190;
         private const double Knob = 12;
         private static readonly Pen TrackPen = new Pen(Brushes.DimGray, 4);
         private static readonly Brush KnobBrush = Brushes.SteelBlue;
@@ -34,18 +29,6 @@ namespace Lib.Controls
         {
             get { return (int)GetValue(ValueNumProperty); }
             set { SetValue(ValueNumProperty, value); }
-        }
-
-        public int Minimum
-        {
-            get { return (int)GetValue(MinimumProperty); }
-            set { SetValue(MinimumProperty, value); }
-        }
-
-        public int Maximum
-        {
-            get { return (int)GetValue(MaximumProperty); }
-            set { SetValue(MaximumProperty, value); }
         }
 
         public int iTag { get; set; }
@@ -63,8 +46,7 @@ namespace Lib.Controls
         {
             get
             {
-                int span = Maximum - Minimum;
-                return span <= 0 ? 0 : Math.Min(1, Math.Max(0, (ValueNum - Minimum) / (double)span));
+                return Math.Min(1, Math.Max(0, (ValueNum - Minimum) / (double)(Maximum - Minimum)));
             }
         }
 

@@ -65,9 +65,8 @@ namespace Lib.Controls
 
 namespace Lib.Controls.MyControls
 {
-    /// <summary>The namespace LanleVio.cs names with a using; the controls themselves are in Lib.Controls.</summary>
-    public static class MyControlsInfo
+    /// <summary>LanleVio.cs imports this namespace and uses none of its types; this marks it.</summary>
+    internal static class NamespaceDoc
     {
-        public const string XamlNamespace = "clr-namespace:Lib.Controls;assembly=Lib.Controls.MyControls";
     }
 }

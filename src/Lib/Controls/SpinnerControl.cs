@@ -10,7 +10,7 @@ namespace Lib.Controls
     /// A value text with up/down buttons. Up/down (buttons, arrow keys, wheel) and typed entry
     /// (double-click the text when IsCanDoubleClick, Enter to commit) raise
     /// onSpinValueClickChangeEvent with the new value; the page stores it and writes Value and
-    /// valueTxt back. Clicks stay within Minimum..Maximum.
+    /// valueTxt back. Clicks stay within 0..Maximum.
     /// </summary>
     public class SpinnerControl : UserControl
     {
@@ -22,8 +22,6 @@ namespace Lib.Controls
         public static readonly DependencyProperty valueTxtProperty =
             DependencyProperty.Register("valueTxt", typeof(string), typeof(SpinnerControl),
                 new PropertyMetadata("", (d, e) => ((SpinnerControl)d).ShowText()));
-        public static readonly DependencyProperty MinimumProperty =
-            DependencyProperty.Register("Minimum", typeof(int), typeof(SpinnerControl), new PropertyMetadata(0));
         public static readonly DependencyProperty MaximumProperty =
             DependencyProperty.Register("Maximum", typeof(int), typeof(SpinnerControl), new PropertyMetadata(int.MaxValue));
 
@@ -42,12 +40,6 @@ namespace Lib.Controls
         {
             get { return (string)GetValue(valueTxtProperty); }
             set { SetValue(valueTxtProperty, value); }
-        }
-
-        public int Minimum
-        {
-            get { return (int)GetValue(MinimumProperty); }
-            set { SetValue(MinimumProperty, value); }
         }
 
         public int Maximum
@@ -93,10 +85,10 @@ namespace Lib.Controls
             return b;
         }
 
-        /// <summary>Raises the change event for Value + delta, kept within Minimum..Maximum.</summary>
-        public void Step(int delta)
+        /// <summary>Raises the change event for Value + delta, kept within 0..Maximum.</summary>
+        private void Step(int delta)
         {
-            long v = Math.Min(Math.Max((long)Value + delta, Minimum), Maximum);
+            long v = Math.Min(Math.Max((long)Value + delta, 0), Maximum);
             if (v != Value)
                 Raise((int)v);
         }
