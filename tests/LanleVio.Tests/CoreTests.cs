@@ -66,12 +66,13 @@ namespace LanleVio.Tests
                 { DeviceManager.RPM200_ID, "M800RMPage" },
             };
             List<string> got = new List<string>();
+            Dictionary<MessageReceiver, string> names = pages.Values.Distinct().ToDictionary(n => new MessageReceiver(n, null));
             EventHandler<MessageEventArgs> listen = (s, e) =>
             {
                 COPYDATASTRUCT cds = Marshal.PtrToStructure<COPYDATASTRUCT>(e.lParam);
-                got.Add(((MessageReceiver)s).ClassName + ":" + e.Message + "/" + cds.preWph + "/" + cds.preWpl);
+                got.Add(names[(MessageReceiver)s] + ":" + e.Message + "/" + cds.preWph + "/" + cds.preWpl);
             };
-            List<MessageReceiver> receivers = pages.Values.Distinct().Select(n => new MessageReceiver(n, null)).ToList();
+            List<MessageReceiver> receivers = names.Keys.ToList();
             receivers.ForEach(r => r.WndProc += listen);
             try
             {

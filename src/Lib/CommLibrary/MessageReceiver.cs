@@ -24,16 +24,13 @@ namespace CommLibrary
         /// <summary>
         /// The receiver's handle, as FindWindow returns it.
         /// </summary>
-        public IntPtr Handle { get; }
-
-        public string ClassName { get; }
+        internal IntPtr Handle { get; }
 
         /// <summary>
         /// Registers the receiver under className. The title is not used.
         /// </summary>
         public MessageReceiver(string className, string title = null)
         {
-            ClassName = className;
             context = SynchronizationContext.Current;
             threadId = Environment.CurrentManagedThreadId;
             Handle = new IntPtr(Interlocked.Increment(ref lastHandle));
