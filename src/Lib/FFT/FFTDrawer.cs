@@ -13,7 +13,7 @@ namespace FFT
     /// <item><c>CEQNumber</c>: number of bands (default FFTConstaint.CEQ_MAX).</item>
     /// <item><c>QTable</c>: the Q values that Q indices point at; the wheel steps through it.</item>
     /// <item><c>SetBand(band, param, visible)</c>: stores the band's point (Freq, Gain, QValue,
-    /// ByPass) and computes its curve on <c>Frequencies</c>; a hidden band draws nothing and
+    /// ByPass) and computes its curve on a log frequency grid; a hidden band draws nothing and
     /// adds nothing to the sum.</item>
     /// <item><c>Redraw()</c>: sums the visible band curves and repaints.</item>
     /// </list>
@@ -40,7 +40,7 @@ namespace FFT
         private int dragBand = -1, selectedBand = -1, lastFreq, lastGain;
 
         /// <summary>The frequencies (Hz) on which the curves are computed.</summary>
-        public double[] Frequencies { get; } = EQMath.LogGrid(201);
+        private readonly double[] Frequencies = EQMath.LogGrid(201);
         public double[] QTable { get; set; }
 
         public FFTDrawer()
