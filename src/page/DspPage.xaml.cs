@@ -1077,8 +1077,8 @@ namespace LanleVio.page
         private void Eqcombox_SelectionChanging(object sender, SelectionChangingEventArgs e)
         {
             // The control's own selection change is cancelled. The model and the device are
-            // updated from cb.SelectedIndex instead, so what the combo shows afterwards depends on
-            // later refreshes such as FreshAllEQBotForCh.
+            // updated from cb.SelectedIndex instead; with a device the combo shows the type when its
+            // echo refreshes the row (FreshAllEQBotForCh), offline it is set here.
             e.Cancel = true;
             TComboBox cb = sender as TComboBox;
             int eqPos = cb.iTg;//返回itag索引
@@ -1112,6 +1112,7 @@ namespace LanleVio.page
                 else
                 {
                     myfft.drawOneEQ(device, chPos, eqPos, true);
+                    cb.setSelectindex(selectFilterPos);
                 }
             }
             else if (Conn.mode == 1)
@@ -1121,6 +1122,7 @@ namespace LanleVio.page
             else
             {
                 myfft.drawOneEQ(device, chPos, eqPos, true);
+                cb.setSelectindex(selectFilterPos);
             }
         }
 
