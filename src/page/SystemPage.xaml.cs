@@ -150,10 +150,8 @@ namespace LanleVio.page
         //自定义的代码
         public void initEvent()
         {
-            // These handlers are attached after initWidget has set the initial selections, so
-            // those setSelectindex(0) calls do not send commands. The input level and priority
-            // combos are wired in XAML instead, so they are already subscribed during
-            // initialization.
+            // setSelectindex reaches no SelectionChanged handler, so neither these nor the input
+            // level and priority handlers wired in XAML send anything for initWidget's selections.
             tbGPI1.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(GpiCtrlSelectionEvent);
             tbGPI2.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(GpiCtrlSelectionEvent);
 

@@ -14,7 +14,8 @@ namespace Lib.Controls
     /// <summary>
     /// A ComboBox whose selection changes first raise SelectionChanging (SelectedIndex already
     /// holds the new index); a cancelled change is undone and raises no SelectionChanged.
-    /// setSelectindex shows a value without raising SelectionChanging.
+    /// setSelectindex shows a value without raising SelectionChanging, and its SelectionChanged
+    /// reaches no handler: the pages refresh their combos from the model with it.
     /// </summary>
     public class TComboBox : ComboBox
     {
@@ -66,6 +67,7 @@ namespace Lib.Controls
                 }
             }
             accepted = SelectedIndex;
+            e.Handled = quiet;
             base.OnSelectionChanged(e);
         }
     }
