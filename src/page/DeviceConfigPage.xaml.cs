@@ -59,6 +59,7 @@ namespace LanleVio.page
             object selected = main == shownMain ? lb_devices.SelectedItem : null;
             lb_devices.ItemsSource = DeviceInfoPage.DevicesOf(devManager, main);
             tb_lock.Text = lb_devices.ItemsSource == null ? "" : (main.lockFlag != 0 ? "Matrix: Locked" : "Matrix: Unlocked");
+            sp_unlock.Visibility = lb_devices.ItemsSource != null && main.lockFlag != 0 ? Visibility.Visible : Visibility.Collapsed;
             lb_devices.SelectedItem = selected;
             freshing = false;
             if (main != shownMain)
@@ -92,6 +93,43 @@ namespace LanleVio.page
             frame_page.Content = page;
             // The sub pages listen under their class name; SubPage has no receiver.
             CommonUtil.sendMsgWithoutData(page.GetType().Name, Common.MY_WM_COPY, 102, 0);
+        }
+
+        /// <summary>
+        /// Unlocks the Matrix front panel that SystemPage locked: the panel's password (or the super
+        /// password), then CMD_Lock with flag 0, sent as SystemPage sends the lock; in Dante mode
+        /// under the resend id that the lock echo clears (A8F_DeviceConfigPage_SetLockId, which then
+        /// hides the overlay). The echo (REC_LOCK / A8F_GET_LOCK) shows the new state here.
+        /// </summary>
+        private void Unlock_Click(object sender, RoutedEventArgs e)
+        {
+            Device device = devManager.GetMainDev(devManager.curDevPos);
+            if (!PwdRule.IsUnlockPwd(pwd_unlock.Password, device.password, devManager.superPwd))
+            {
+                MessageBox.Show("Password Error , Please check");
+                return;
+            }
+            pwd_unlock.Clear();
+            Command command = Command.getInstance();
+            command.FreshDevice(device);
+            byte[] pwds = CommonUtil.ConverStr2ByteArray(device.password);
+            if (Conn.mode == Conn.SINGLE_MODE)
+            {
+                if (Connect.getInstance().conn)
+                    Connect.getInstance().NotifySendThread(command.CMD_Lock(0, pwds));
+            }
+            else if (Conn.mode == Conn.DANTE_MODE)
+            {
+                ChannelManager.getInstance().loadMsg = "Unlocking...";
+                CommonUtil.sendMsgWithoutData(Common.NAME_MAIN_WINDOW, Common.MY_WM_COPY, Common.MAIN_BTN_CHANGE, 1);
+                DanteConn.getInstance().NotifySendThread(command.CMD_Lock(0, pwds));
+                DanteConn.getInstance().CheckResend(BaseConn.A8F_DeviceConfigPage_SetLockId, command.CMD_Lock(0, pwds), 3000);
+            }
+            else
+            {
+                device.lockFlag = 0;
+                FreshList();
+            }
         }
 
         private void Func_Click(object sender, RoutedEventArgs e)
