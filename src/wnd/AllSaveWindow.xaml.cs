@@ -193,7 +193,7 @@ namespace LanleVio
             {
                 foreach (Device d in list)
                 {
-                    command.FreshDevice(d);
+                    // Addressed to d itself, so Command's current device is left as it is.
                     byte[] cmd = command.CMD_RECALL(d);
                     if (Conn.mode == Conn.SINGLE_MODE)
                     {
@@ -206,9 +206,6 @@ namespace LanleVio
                     }
                     Thread.Sleep(SEND_DELAY);
                 }
-                Device cur = devManager.GetMainDev(devManager.curDevPos);
-                if (cur != null)
-                    command.FreshDevice(cur);
                 Thread.Sleep(SEND_DELAY);
                 this.Dispatcher.BeginInvoke(new Action(() => FinishSave()));
             });
