@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using System.Windows;
 using LanleVio.AVSCLASS;
 using LanleVio.bean;
@@ -46,7 +45,7 @@ namespace LanleVio.DRAMEVANPage
             }
             if (isChangeMode)
             {
-                if (!Regex.IsMatch(newPwd.Password, "^[a-zA-Z\\d]{4}$"))
+                if (!PwdRule.IsInCharterOrNum(newPwd.Password))
                 {
                     lbHint.Text = "The password must be 4 letters or digits";
                     return;

@@ -61,7 +61,7 @@ namespace LanleVio.Util
 
         public static void FreshTextBoxColor(Control tb, int flag, int index)
         {
-            tb.Background = flag == 1 ? GetBrush(index) : GetBrush(BrushIndex_Normal);
+            FreshBtnColor(tb, flag, index);
         }
     }
 }

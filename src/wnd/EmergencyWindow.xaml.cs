@@ -159,7 +159,8 @@ namespace LanleVio.wnd
             if (e.Message != 500u)
                 return;
             COPYDATASTRUCT cds = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, typeof(COPYDATASTRUCT));
-            if (cds.preWph == Common.EMG_CLOSE || cds.preWph == BaseConn.A8F_EMGNCY_OUT)
+            // EMG_CLOSE is the function code A8F_EMGNCY_OUT (172), which both links report.
+            if (cds.preWph == Common.EMG_CLOSE)
             {
                 if (cds.preWpl == SAVE)
                 {

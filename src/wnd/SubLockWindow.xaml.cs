@@ -9,8 +9,8 @@ namespace LanleVio
 {
     /// <summary>
     /// Unlocks the locked sub-device devManager.curSubDevice: its password or the sub-device super
-    /// password (PwdRule.IsUnlockPwd), then its page is told to unlock, chosen by AppId as
-    /// SubPasswordWindow does: RcPage and RctPage 500/104, M800RMPage its unlock message.
+    /// password (PwdRule.IsUnlockPwd), then its page (CommonUtil.GetSubMsgPageAckStatus) is told
+    /// to unlock with 500/104.
     /// </summary>
     public partial class SubLockWindow : MahApps.Metro.Controls.MetroWindow
     {
@@ -60,12 +60,8 @@ namespace LanleVio
             }
             // The pages resend their settings frame with tempLockFlag as the lock byte.
             device.tempLockFlag = 0;
-            if (device.AppId == DeviceManager.RVA_200_ID || device.AppId == DeviceManager.RVC1000_ID)
-                CommonUtil.sendMsgWithoutData("RcPage", 500, 104, 0);
-            else if (device.AppId == DeviceManager.RVC100D_ID)
-                CommonUtil.sendMsgWithoutData("RctPage", 500, 104, 0);
-            else if (device.AppId == DeviceManager.RPM200_ID)
-                CommonUtil.sendMsgWithoutData("M800RMPage", 500, ConstString.CMD_WND_BTN_UNLOCK_M800PRE, 0);
+            // RcPage, RctPage and M800RMPage all take 104 (CMD_WND_BTN_UNLOCK_M800PRE) as unlock.
+            CommonUtil.sendMsgWithoutData(CommonUtil.GetSubMsgPageAckStatus(device), 500, ConstString.CMD_WND_BTN_UNLOCK_M800PRE, 0);
             this.Close();
         }
     }
