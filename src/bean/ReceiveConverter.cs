@@ -1364,7 +1364,7 @@ namespace LanleVio.bean
             Device device = devManager.GetDevFromAppID(appId, devId);
             CommonUtil.Echo(obj, new Action(() =>
             {
-                device.DeviceName = devManager.tempName;
+                device.DeviceName = device.TempDevName;
             }));
         }
 
