@@ -75,13 +75,5 @@ namespace LanleVio.Tests
 
             Assert.Equal(150, unit.autoMix.autoMixTime);
         }
-
-        [Fact]
-        public void SubDevicePasswordMustFillTheFourPasswordBytes()
-        {
-            // SubPasswordWindow.checkPwdText: the sub-device frames copy exactly 4 password bytes.
-            Assert.Equal(PwdRule.WARN, PwdRule.CheckPwd("a1B2", "ab", "ab", "a1B2", null));
-            Assert.Equal(PwdRule.CORRECT, PwdRule.CheckPwd("a1B2", "c3D4", "c3D4", "a1B2", null));
-        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text;
 using LanleVio.bean;
 using LanleVio.Util;
 using Xunit;
@@ -43,24 +42,9 @@ namespace LanleVio.Tests
             return dev;
         }
 
-        /// <summary>
-        /// Length, the sub-device's address and the command code; the tail.
-        /// </summary>
-        private static void Frame(byte[] frame, int appId, int length, int code)
+        private static byte[] Address(int appId)
         {
-            Assert.Equal(length, frame.Length);
-            Assert.Equal(new byte[] { 1, 0x20, 3, (byte)(length / 256), (byte)(length % 256), 0, (byte)appId, 0x12, 0x34, (byte)(code / 256), (byte)(code % 256) }, frame.Take(11));
-            Assert.Equal(new byte[] { 10, 244, 170, 64 }, frame.Skip(length - 4));
-        }
-
-        private static int Xor(byte[] frame)
-        {
-            return frame.Aggregate(0, (x, b) => x ^ b);
-        }
-
-        private static string Ascii(byte[] frame, int start, int count)
-        {
-            return Encoding.ASCII.GetString(frame, start, count);
+            return new byte[] { 0, (byte)appId, 0x12, 0x34 };
         }
 
         // RcPage.SendCmdToDevice (Save, Default, Lock, unlock 104, password 103, PC file).
@@ -74,13 +58,12 @@ namespace LanleVio.Tests
 
             byte[] frame = command.CMD_LOAD_RcPage(rc);
 
-            Frame(frame, DeviceManager.RVA_200_ID, 559, 93);
-            Assert.Equal(0, Xor(frame));
+            Frames.Check(frame, 559, Address(DeviceManager.RVA_200_ID), 93);
             Assert.Equal(Enumerable.Repeat((byte)1, 36).Select((b, i) => i == 30 ? (byte)0 : b), frame.Skip(11).Take(36));
-            Assert.Equal("Lobby" + new string('\0', 15), Ascii(frame, 47, 20));
+            Assert.Equal("Lobby" + new string('\0', 15), Frames.Ascii(frame, 47, 20));
             Assert.Equal(new byte[] { 1, 1 }, new[] { frame[68], frame[69] });
-            Assert.Equal("ab12", Ascii(frame, 70, 4));
-            Assert.Equal("Stage", Ascii(frame, 74 + 23 * 20, 5));
+            Assert.Equal("ab12", Frames.Ascii(frame, 70, 4));
+            Assert.Equal("Stage", Frames.Ascii(frame, 74 + 23 * 20, 5));
             // In Dante RcPage sends cut packets 0 and 1 of this frame.
             Assert.Equal(2, command.GetCutDataSum(frame));
         }
@@ -100,14 +83,14 @@ namespace LanleVio.Tests
             byte[] frame = command.CMD_LOAD_RCTPage(rct);
 
             // No checksum pass: the slot stays as built (X86 sends it so; the Dante packets carry their own).
-            Frame(frame, DeviceManager.RVC100D_ID, 571, 155);
+            Frames.Check(frame, 571, Address(DeviceManager.RVC100D_ID), 155, false);
             Assert.Equal(new byte[] { 0xFF, 1, 1 }, frame.Skip(11).Take(3));
-            Assert.Equal("ab12", Ascii(frame, 14, 4));
+            Assert.Equal("ab12", Frames.Ascii(frame, 14, 4));
             Assert.Equal(new byte[] { 1, 0, 1 }, frame.Skip(18).Take(3));
-            Assert.Equal("Lobby", Ascii(frame, 21, 5));
+            Assert.Equal("Lobby", Frames.Ascii(frame, 21, 5));
             Assert.Equal(new byte[] { 0x11, 0x11, 0x10, 0x01, 0x11 }, frame.Skip(41).Take(5));
             Assert.Equal(new byte[] { 1, 0 }, new[] { frame[73], frame[74] });
-            Assert.Equal("Podium", Ascii(frame, 81, 6));
+            Assert.Equal("Podium", Frames.Ascii(frame, 81, 6));
             Assert.Equal(1, frame[562]);
             Assert.Equal(2, command.GetCutDataSum(frame));
         }
@@ -127,19 +110,17 @@ namespace LanleVio.Tests
             byte[] zone1 = command.CMD_RM_ZONE(rpm, ConstString.CMD_WND_BTN_SAVE_M800PRE);
             byte[] zone2 = command.CMD_RM_ZONE(rpm, ConstString.CMD_WND_SELECT_GET_M800PRE);
 
-            Frame(basic, DeviceManager.RPM200_ID, 1329, ConstString.CMD_WND_BTN_BASIC_M800PRE);
-            Assert.Equal(0, Xor(basic));
-            Assert.Equal("Lobby", Ascii(basic, 11, 5));
-            Assert.Equal("Exit", Ascii(basic, 31 + 63 * 20, 4));
+            Frames.Check(basic, 1329, Address(DeviceManager.RPM200_ID), ConstString.CMD_WND_BTN_BASIC_M800PRE);
+            Assert.Equal("Lobby", Frames.Ascii(basic, 11, 5));
+            Assert.Equal("Exit", Frames.Ascii(basic, 31 + 63 * 20, 4));
             // Priority and chime time go out one up; the parse takes the one off again.
             Assert.Equal(new byte[] { 10, 11, 12, 4, 41, 20, 0, 1 }, basic.Skip(1311).Take(8));
-            Assert.Equal("ab12", Ascii(basic, 1319, 4));
+            Assert.Equal("ab12", Frames.Ascii(basic, 1319, 4));
             Assert.Equal(1, basic[1323]);
 
             // Zones 1-32, then 33-64; per zone 16 matrices, outputs 9-12 in the high byte first.
-            Frame(zone1, DeviceManager.RPM200_ID, 1041, 151);
-            Frame(zone2, DeviceManager.RPM200_ID, 1041, 152);
-            Assert.Equal(0, Xor(zone1) | Xor(zone2));
+            Frames.Check(zone1, 1041, Address(DeviceManager.RPM200_ID), 151);
+            Frames.Check(zone2, 1041, Address(DeviceManager.RPM200_ID), 152);
             Assert.Equal(new byte[] { 32, 0x02, 0x01 }, zone1.Skip(11).Take(3));
             Assert.Equal(64, zone2[11]);
             Assert.Equal(new byte[] { 0x08, 0 }, zone2.Skip(12 + 8 * 32 + 2 * 2).Take(2));
@@ -156,11 +137,10 @@ namespace LanleVio.Tests
             Shown(DeviceManager.RIO_200_ID);
             byte[] rename = command.CMD_CHANGE_DEV_NAME(CommonUtil.ConverStr2ByteArray("Box-2"));
 
-            Frame(recall, DeviceManager.RPM200_ID, 19, 96);
+            Frames.Check(recall, 19, Address(DeviceManager.RPM200_ID), 96);
             Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF }, recall.Skip(11).Take(3));
-            Frame(rename, DeviceManager.RIO_200_ID, 39, 88);
-            Assert.Equal("Box-2" + new string(' ', 11), Ascii(rename, 11, 16));
-            Assert.Equal(0, Xor(recall) | Xor(rename));
+            Frames.Check(rename, 39, Address(DeviceManager.RIO_200_ID), 88);
+            Assert.Equal("Box-2" + new string(' ', 11), Frames.Ascii(rename, 11, 16));
         }
 
         // M800RMPage switches on ConstString; these are the ids its senders post.

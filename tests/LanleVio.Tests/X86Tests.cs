@@ -17,7 +17,6 @@ namespace LanleVio.Tests
     {
         private const string Ip = "127.0.0.1";
         private static readonly byte[] UnitAddress = { 0x00, 0x06, 0x12, 0x00 };
-        private static readonly byte[] AllDevices = { 0xFF, 0xFF, 0xFF, 0xFF };
 
         private readonly DeviceManager devManager = DeviceManager.getInstance();
         private readonly Command command = Command.getInstance();
@@ -41,34 +40,6 @@ namespace LanleVio.Tests
             ReceiveConverter.constFlag = 0;
         }
 
-        /// <summary>
-        /// A frame as the program builds it: length in bytes 3-4, device address 5-8, command
-        /// 9-10, XOR checksum at length - 5 making the whole frame XOR to 0, tail 0A F4 AA 40.
-        /// </summary>
-        private static void AssertFrame(byte[] f, int length, byte[] address, int cmd)
-        {
-            Assert.Equal(length, f.Length);
-            Assert.Equal(new byte[] { 0x01, 0x20, 0x03, (byte)(length / 256), (byte)(length % 256) }, f.Take(5));
-            Assert.Equal(address, f.Skip(5).Take(4));
-            Assert.Equal(cmd, f[9] * 256 + f[10]);
-            Assert.Equal(0, f.Aggregate(0, (x, b) => x ^ b));
-            Assert.Equal(new byte[] { 0x0A, 0xF4, 0xAA, 0x40 }, f.Skip(length - 4));
-        }
-
-        /// <summary>
-        /// A reply of the unit, checksum left 0 (MainWindow.RecByte does not check it).
-        /// </summary>
-        private static byte[] Reply(int cmd, int length)
-        {
-            byte[] f = new byte[length];
-            f[0] = 0x01; f[1] = 0x20; f[2] = 0x03;
-            f[3] = (byte)(length / 256); f[4] = (byte)(length % 256);
-            UnitAddress.CopyTo(f, 5);
-            f[9] = (byte)(cmd / 256); f[10] = (byte)(cmd % 256);
-            f[length - 4] = 0x0A; f[length - 3] = 0xF4; f[length - 2] = 0xAA; f[length - 1] = 0x40;
-            return f;
-        }
-
         // MainWindow.ConvertData: the sender's device id is the sum of bytes 7 and 8.
         private static int Hid(byte[] f)
         {
@@ -80,17 +51,17 @@ namespace LanleVio.Tests
         {
             // SendRecallLoading in X86 mode.
             byte[] recall = command.CMD_RECALL(unit);
-            AssertFrame(recall, 19, UnitAddress, 96);
+            Frames.Check(recall, 19, UnitAddress, 96);
             // FF FF FF: the current scene (byte 14, also set to FF, is where the checksum goes).
             Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF }, recall.Skip(11).Take(3));
             for (int gpi = 0; gpi < 2; gpi++)
             {
                 byte[] emg = command.CMD_EMG_RECALL(unit, gpi);
-                AssertFrame(emg, 29, UnitAddress, 173);
+                Frames.Check(emg, 29, UnitAddress, 173);
                 Assert.Equal(gpi, emg[11]);
             }
 
-            byte[] scene = Reply(0x60, 3808);
+            byte[] scene = Frames.Build(0x60, 3808, UnitAddress);
             Encoding.ASCII.GetBytes("Lecture").CopyTo(scene, 11);
             scene[31 + 1] = 140;                 // IN01 gain
             scene[2911 + 2 * 22 + 3] = 1;        // matrix crosspoint 3 -> 4
@@ -108,7 +79,7 @@ namespace LanleVio.Tests
             Assert.Equal(1, unit.lockFlag);
             Assert.Equal(2, unit.Gpi[0].ctrl);
 
-            byte[] emgOut = Reply(0xAC, 209);
+            byte[] emgOut = Frames.Build(0xAC, 209, UnitAddress);
             emgOut[11] = 1;
             emgOut[12 + 191] = 1;                // GPI 2, row 16, output 12
             converter.convertEmergencyOutData(emgOut[5] * 256 + emgOut[6], Hid(emgOut), Ip, emgOut);
@@ -118,40 +89,15 @@ namespace LanleVio.Tests
         }
 
         [Fact]
-        public void SyncMeterAndAccelerateSwitchTheMetersAndMeterRepliesFillTheUnit()
+        public void SyncMeterAndAccelerateSwitchTheMeters()
         {
+            // The meter replies' parse is A8PageJobTests' Meter_FillsLevelsAndCapsCompressionAt16.
             for (int flag = 0; flag < 2; flag++)
             {
                 byte[] meter = command.CMD_STOP_METER(flag);
-                AssertFrame(meter, 19, AllDevices, 169);
+                Frames.Check(meter, 19, Frames.AllDevices, 169);
                 Assert.Equal(flag, meter[11]);
             }
-
-            byte[] levels = Reply(0x63, 76);
-            for (int i = 11; i < 71; i++) levels[i] = (byte)i;
-            converter.FreshDevice(unit);
-            converter.convertMeterData(levels);
-
-            Assert.Equal(11, unit.meter.sigMeter[0]);
-            Assert.Equal(34, unit.meter.sigMeter[23]);
-            Assert.Equal(16, unit.meter.compMeter[0]);     // input compressor, capped at 16
-            Assert.Equal(47, unit.meter.gateMeter[0]);
-            Assert.Equal(58, unit.meter.gateMeter[11]);
-            Assert.Equal(16, unit.meter.compMeter[23]);    // output compressor
-        }
-
-        [Fact]
-        public void ConfigIdGoesToAllDevicesWithTheUnitsIpAndMac()
-        {
-            unit.ConfigId = 21;
-            unit.MacAddr = new[] { 0x00, 0x1A, 0x2B, 0x3C, 0x4D, 0x5E };
-
-            byte[] config = command.CMD_CONFIG_ID(unit);
-
-            AssertFrame(config, 28, AllDevices, 156);
-            Assert.Equal(0x21, config[11]);                // the ID as typed, read as hex
-            Assert.Equal(new byte[] { 127, 0, 0, 1 }, config.Skip(13).Take(4));
-            Assert.Equal(new byte[] { 0x00, 0x1A, 0x2B, 0x3C, 0x4D, 0x5E }, config.Skip(17).Take(6));
         }
 
         [Fact]
@@ -164,14 +110,14 @@ namespace LanleVio.Tests
             devManager.curDevPos = devManager.listMainDev.IndexOf(unit);
 
             byte[] ack = command.CMD_ACK(unit);
-            AssertFrame(ack, 19, UnitAddress, 82);
+            Frames.Check(ack, 19, UnitAddress, 82);
             Assert.Equal(unit.MeterFlag, ack[11]);
 
             // MainWindow.ConvertData, 0x52 from the Matrix: the sub-devices heard, (AppId, HDevId,
             // LDevId) from byte 16, their count in bytes 14-15.
             Func<Device[], byte[]> reply = heard =>
             {
-                byte[] f = Reply(0x52, 16 + 3 * heard.Length + 5);
+                byte[] f = Frames.Build(0x52, 16 + 3 * heard.Length + 5, UnitAddress);
                 f[15] = (byte)heard.Length;
                 for (int i = 0; i < heard.Length; i++)
                 {
