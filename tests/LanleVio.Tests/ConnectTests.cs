@@ -5,9 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.InteropServices;
 using System.Threading;
-using CommLibrary;
 using LanleVio.bean;
 using LanleVio.Util;
 using Xunit;
@@ -21,22 +19,10 @@ namespace LanleVio.Tests
     /// </summary>
     public class ConnectTests
     {
-        // What the program posts to "MainWindow" (wph, wpl).
-        private static readonly BlockingCollection<int[]> mainMsgs = new BlockingCollection<int[]>();
-        private static readonly MessageReceiver mainWindow = Register();
+        // What the program posts to "MainWindow" (wph, wpl) during this test.
+        private readonly BlockingCollection<int[]> mainMsgs = Posts.Listen("MainWindow");
 
-        private static MessageReceiver Register()
-        {
-            MessageReceiver r = new MessageReceiver("MainWindow");
-            r.WndProc += (s, e) =>
-            {
-                COPYDATASTRUCT cds = Marshal.PtrToStructure<COPYDATASTRUCT>(e.lParam);
-                mainMsgs.Add(new[] { cds.preWph, cds.preWpl });
-            };
-            return r;
-        }
-
-        private static bool WaitMsg(int wph, int wpl, int ms)
+        private bool WaitMsg(int wph, int wpl, int ms)
         {
             DateTime end = DateTime.Now.AddMilliseconds(ms);
             while (mainMsgs.TryTake(out int[] m, Math.Max(0, (int)(end - DateTime.Now).TotalMilliseconds)))
@@ -56,6 +42,7 @@ namespace LanleVio.Tests
             public readonly BlockingCollection<byte[]> frames = new BlockingCollection<byte[]>();
             private TcpClient client;
             private readonly ManualResetEventSlim accepted = new ManualResetEventSlim();
+            private readonly int port = FastTcpUtil.TCP_PORT;
 
             public Unit()
             {
@@ -120,17 +107,15 @@ namespace LanleVio.Tests
             {
                 if (client != null) client.Close();
                 listener.Stop();
+                FastTcpUtil.TCP_PORT = port;
             }
         }
 
+        // A frame with a payload of its own, so that lost or reordered bytes show.
         private static byte[] Frame(int cmd, int length)
         {
-            byte[] f = new byte[length];
-            f[0] = 0x01; f[1] = 0x20; f[2] = 0x03;
-            f[3] = (byte)(length / 256); f[4] = (byte)(length % 256);
-            f[9] = (byte)(cmd / 256); f[10] = (byte)(cmd % 256);
+            byte[] f = Frames.Build(cmd, length);
             for (int i = 11; i < length - 5; i++) f[i] = (byte)i;
-            f[length - 4] = 0x0A; f[length - 3] = 0xF4; f[length - 2] = 0xAA; f[length - 1] = 0x40;
             return f;
         }
 
@@ -210,12 +195,10 @@ namespace LanleVio.Tests
                     Assert.NotNull(ack);
                     Assert.Equal(82, ack[9] * 256 + ack[10]);
                     Assert.Equal(1, ack[11]);
+                    // 106 is posted 1.5 s after the ACK, from the ACK thread, which then sleeps
+                    // 2 s before it looks at the lock again: locked now, no ACK goes out.
                     Assert.True(WaitMsg(106, 0, 3000));
-
                     connect.FreshAckLock(true);
-                    // An ACK already past the lock check may still go out; after that none.
-                    Thread.Sleep(4000);
-                    while (unit.Next(0) != null) { }
                     Assert.Null(unit.Next(4500));
 
                     connect.FreshAckLock(false);
@@ -318,6 +301,8 @@ namespace LanleVio.Tests
         [Fact]
         public void ScanFindsUnitAndAsksItForItsInfo()
         {
+            IPAddress broadcast = ScannerUtil.broadcastAddress;
+            string localIp = DeviceManager.getInstance().localIp;
             ScannerUtil.broadcastAddress = IPAddress.Loopback;
             DeviceManager.getInstance().localIp = "127.0.0.1";
             using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 8000)))
@@ -369,7 +354,8 @@ namespace LanleVio.Tests
                 {
                     scanner.onUDPScanEvent -= onFound;
                     DeviceManager.getInstance().ipLists.Clear();
-                    DeviceManager.getInstance().localIp = "127.0.0.1";
+                    DeviceManager.getInstance().localIp = localIp;
+                    ScannerUtil.broadcastAddress = broadcast;
                 }
             }
         }

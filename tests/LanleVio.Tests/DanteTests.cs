@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
-using System.Runtime.InteropServices;
-using CommLibrary;
 using LanleVio.bean;
 using LanleVio.Util;
 using Xunit;
@@ -55,12 +53,7 @@ namespace LanleVio.Tests
         [Fact]
         public void TimerPlaysTheFirstPacketAndReports591WhenTheUnitNeverAsksForTheNext()
         {
-            BlockingCollection<int[]> msgs = new BlockingCollection<int[]>();
-            new MessageReceiver("MainWindow").WndProc += (s, e) =>
-            {
-                COPYDATASTRUCT cds = Marshal.PtrToStructure<COPYDATASTRUCT>(e.lParam);
-                msgs.Add(new[] { cds.preWph, cds.preWpl });
-            };
+            BlockingCollection<int[]> msgs = Posts.Listen("MainWindow");
             byte[] preset = command.CMD_PC_PRESET_LOAD(unit);
             for (int i = 0; i < 9; i++)
             {
