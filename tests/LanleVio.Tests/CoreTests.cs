@@ -71,7 +71,9 @@ namespace LanleVio.Tests
                 COPYDATASTRUCT cds = Marshal.PtrToStructure<COPYDATASTRUCT>(e.lParam);
                 got.Add(((MessageReceiver)s).ClassName + ":" + e.Message + "/" + cds.preWph + "/" + cds.preWpl);
             };
-            List<MessageReceiver> receivers = pages.Values.Distinct().Select(n => new MessageReceiver(n, null)).ToList();
+            // A page shown again registers anew: only the newest receiver of a name gets the message.
+            MessageReceiver replaced = new MessageReceiver("RcPage", null);
+            List<MessageReceiver> receivers = pages.Values.Distinct().Select(n => new MessageReceiver(n, null)).Append(replaced).ToList();
             receivers.ForEach(r => r.WndProc += listen);
             try
             {
