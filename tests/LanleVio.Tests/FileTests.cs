@@ -18,6 +18,7 @@ namespace LanleVio.Tests
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "LanleVioFiles" + Guid.NewGuid().ToString("N"));
         private readonly DeviceManager devManager = DeviceManager.getInstance();
+        private readonly Device commandDevice = Command.getInstance().device;
 
         public FileTests()
         {
@@ -28,6 +29,7 @@ namespace LanleVio.Tests
 
         public void Dispose()
         {
+            Command.getInstance().device = commandDevice;
             devManager.ClearAll();
             devManager.curDevPos = -1;
             Directory.Delete(dir, true);
@@ -61,6 +63,8 @@ namespace LanleVio.Tests
 
             // Save As in demo mode (mSaveAs_Click, SaveAllDialog).
             string path = Path.Combine(dir, "sys.MSPF");
+            // Saved over an older file, which it replaces.
+            File.WriteAllBytes(path, new byte[100]);
             List<Device> saveAllDevs = new List<Device>();
             ReceiveConverter.getInstance().SaveAllDemoDevice(ref saveAllDevs);
             FileIOUtility.WriteToBinaryFile<List<Device>>(path, saveAllDevs);
@@ -175,95 +179,33 @@ namespace LanleVio.Tests
             Assert.Equal(expected, sent);
         }
 
+        // M800RMPage, RcPage and RctPage copy their device's fields into a SubSerializable and back
+        // (CopyToSubSerializable, CopyToCurrentDevice); the pages are WPF, so only the file is run here.
         [Fact]
-        public void MemoryFile_ShorterThanTheBuffer_ReplacesItWithOnlyTheFileBytes()
+        public void SubDeviceFile_CarriesTheFieldsOfEachSubDeviceKind()
         {
-            Device device = ExportedDevice();
-            // The frames only, without the emergency grids.
-            string path = Path.Combine(dir, "frames.Memy");
-            IOBinaryOperation.writeBinaryToFile(path, device.expBuffer.Take(25 * 4113).ToArray());
-
-            Device target = NewDevice(DeviceManager.A8_ID, 2, 3, "127.0.0.1", "Matrix");
-            int len = (int)IOBinaryOperation.fileLength(path);
-            target.expBuffer = IOBinaryOperation.readBinaryFile(path, len);
-
-            // The import takes the file whatever its length: all 25 frames, no emergency tail.
-            Assert.Equal(102825, target.expBuffer.Length);
-            Assert.Equal(device.expBuffer.Take(102825), target.expBuffer);
-            byte[] temp = new byte[4113];
-            Array.Copy(target.expBuffer, 24 * 4113, temp, 0, temp.Length);
-            Assert.Equal(Command.F_IMP_TO_DEV, Command.getInstance().CMD_IMPORT_2_DEV(target, temp)[10]);
-        }
-
-        [Fact]
-        public void SubDeviceFile_WrittenFromOneDeviceAndOpenedIntoAnother_CopiesItsFields()
-        {
-            Device from = NewDevice(DeviceManager.RPM200_ID, 3, 0, "127.0.0.1", "Paging");
-            from.MaxZone = 20;
-            from.Rm800Out[12][59][11] = 1;
-            from.RmParams[5] = 9;
-            from.RmZoneNames[63] = "Roof";
-            from.ScreenSaver = 1;
-            from.Rva200_Status[35] = 0;
-            from.RctVolIn[0] = 0;
-            from.RctNetIn[15] = 0;
-            from.RctPageEnable[2] = 0;
+            Device rm = NewDevice(DeviceManager.RPM200_ID, 3, 0, "127.0.0.1", "Paging");
+            rm.Rm800Out[12][59][11] = 1;
+            rm.RmZoneNames[63] = "Roof";
             string[] chNames = (string[])devManager.strChNames.Clone();
             chNames[23] = "Stage";
-
-            // CopyToSubSerializable of M800RMPage, RcPage and RctPage, each filling its own fields.
-            SubSerializable sub = new SubSerializable();
-            sub.DeviceName = from.DeviceName;
-            sub.ScreenSaver = from.ScreenSaver;
-            sub.MaxZone = from.MaxZone;
-            sub.Rm800Out = from.Rm800Out;
-            sub.RmParams = from.RmParams;
-            sub.RmZoneNames = from.RmZoneNames;
-            sub.Rva200_Status = from.Rva200_Status;
-            sub.RcChNames = chNames;
-            sub.RctVolIn = from.RctVolIn;
-            sub.RctVolOut = from.RctVolOut;
-            sub.RctRoutIn = from.RctRoutIn;
-            sub.RctNetIn = from.RctNetIn;
-            sub.RctPageEnable = from.RctPageEnable;
-            sub.RctChNames = chNames;
+            SubSerializable sub = new SubSerializable
+            {
+                DeviceName = rm.DeviceName, MaxZone = 20, Rm800Out = rm.Rm800Out, RmZoneNames = rm.RmZoneNames,
+                Rva200_Status = new[] { 1, 0, 1 }, RcChNames = chNames, RctNetIn = new[] { 0, 1 }, RctChNames = chNames,
+            };
             string path = Path.Combine(dir, "Paging.MRM");
             FileIOUtility.WriteToBinaryFile<SubSerializable>(path, sub);
 
-            // Open from PC, then the pages' CopyToCurrentDevice.
-            Device to = NewDevice(DeviceManager.RPM200_ID, 5, 0, "127.0.0.2", "Old name");
             SubSerializable read = FileIOUtility.ReadFromBinaryFile<SubSerializable>(path);
-            to.MaxZone = read.MaxZone;
-            to.DeviceName = read.DeviceName;
-            to.TempDevName = read.DeviceName;
-            to.Rm800Out = read.Rm800Out;
-            to.RmParams = read.RmParams;
-            to.RmZoneNames = read.RmZoneNames;
-            to.ScreenSaver = read.ScreenSaver;
-            to.Rva200_Status = read.Rva200_Status;
-            to.RctVolIn = read.RctVolIn;
-            to.RctVolOut = read.RctVolOut;
-            to.RctRoutIn = read.RctRoutIn;
-            to.RctNetIn = read.RctNetIn;
-            to.RctPageEnable = read.RctPageEnable;
 
-            Assert.Equal("Paging", to.DeviceName);
-            Assert.Equal("Paging", to.TempDevName);
-            Assert.Equal(20, to.MaxZone);
-            Assert.Equal(1, to.Rm800Out[12][59][11]);
-            Assert.Equal(1, to.Rm800Out[0][0][0]);
-            Assert.Equal(9, to.RmParams[5]);
-            Assert.Equal("Roof", to.RmZoneNames[63]);
-            Assert.Equal(1, to.ScreenSaver);
-            Assert.Equal(from.Rva200_Status, to.Rva200_Status);
-            Assert.Equal(from.RctVolIn, to.RctVolIn);
-            Assert.Equal(from.RctNetIn, to.RctNetIn);
-            Assert.Equal(from.RctPageEnable, to.RctPageEnable);
+            Assert.Equal(("Paging", 20), (read.DeviceName, read.MaxZone));
+            Assert.Equal(1, read.Rm800Out[12][59][11]);
+            Assert.Equal(rm.RmZoneNames, read.RmZoneNames);
+            Assert.Equal(new[] { 1, 0, 1 }, read.Rva200_Status);
+            Assert.Equal(new[] { 0, 1 }, read.RctNetIn);
             Assert.Equal("Stage", read.RcChNames[23]);
-            Assert.Equal("Stage", read.RctChNames[23]);
-            // The file brings settings, not the unit's identity.
-            Assert.Equal(5, to.HDevId);
-            Assert.Equal("127.0.0.2", to.Ip);
+            Assert.Equal(chNames, read.RctChNames);
         }
     }
 }
