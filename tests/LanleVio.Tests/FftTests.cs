@@ -5,15 +5,14 @@ namespace LanleVio.Tests
 {
     public class FftTests
     {
-        private static EQParam Band(int freqIndex, int gainIndex, double q, int typeFilter, byte bypass = 0)
+        private static EQParam Band(int freqIndex, int gainIndex, double q, int typeFilter)
         {
             return new EQParam
             {
                 Freq = FFTConstaint.FreqTable[freqIndex],
                 Gain = FFTConstaint.EqGain[gainIndex],
                 QValue = q,
-                TypeFilter = typeFilter,
-                ByPass = bypass
+                TypeFilter = typeFilter
             };
         }
 
@@ -23,18 +22,14 @@ namespace LanleVio.Tests
         }
 
         [Fact]
-        public void PeakingBandGivesItsGainAtCentreAndNothingFarAway()
+        public void PeakingBandGivesItsGainAtCentreNothingFarAwayAndNothingBypassed()
         {
             EQParam p = Band(200, 60, 2, FFTConstaint.TYPE_PEAK); // 2 kHz, +12 dB
             Assert.Equal(12, At(p, 0, p.Freq), 3);
             Assert.InRange(At(p, 0, 20), -0.1, 0.1);
             Assert.InRange(At(p, 0, 20000), -0.2, 0.2);
-        }
-
-        [Fact]
-        public void BypassedBandIsFlat()
-        {
-            EQParam p = Band(100, 0, 2, FFTConstaint.TYPE_PEAK, 1);
+            // Bypassed, the band is flat.
+            p.ByPass = 1;
             foreach (double db in EQMath.BandResponse(p, 0, EQMath.LogGrid(50)))
                 Assert.Equal(0, db);
         }
