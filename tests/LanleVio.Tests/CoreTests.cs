@@ -72,6 +72,10 @@ namespace LanleVio.Tests
                 COPYDATASTRUCT cds = Marshal.PtrToStructure<COPYDATASTRUCT>(e.lParam);
                 got.Add(names[(MessageReceiver)s] + ":" + e.Message + "/" + cds.preWph + "/" + cds.preWpl);
             };
+            // A page shown again registers anew: only the newest receiver of a name gets the message.
+            MessageReceiver stale = names.First(n => n.Value == "RcPage").Key;
+            names[stale] = "stale RcPage";
+            names.Add(new MessageReceiver("RcPage", null), "RcPage");
             List<MessageReceiver> receivers = names.Keys.ToList();
             receivers.ForEach(r => r.WndProc += listen);
             try
