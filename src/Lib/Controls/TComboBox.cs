@@ -35,6 +35,7 @@ namespace Lib.Controls
             try
             {
                 SelectedIndex = index;
+                accepted = SelectedIndex;
             }
             finally
             {
