@@ -54,15 +54,15 @@ namespace LanleVio.page
         }
 
         /// <summary>
-        /// Analog tiles from index 6 up are shown only on an A12 device. The second grid row is
-        /// shrunk to 0 on other devices, so tiles 8..11 take no space.
+        /// Analog tiles from index 6 up are shown only on the A8 and A12 Matrix (12 inputs). The
+        /// second grid row is shrunk to 0 on other devices, so tiles 8..11 take no space.
         /// </summary>
         private void A12_A6_Visibility_Change()
         {
             device = devManager.GetMainDev(devManager.curDevPos);
             for (int i = 6; i < INLP1.Count; i++)
             {
-                if (device.AppId == DeviceManager.A12_ID)
+                if (device.AppId == DeviceManager.A12_ID || device.AppId == DeviceManager.A8_ID)
                 {
                     INLP1[i].Visibility = Visibility.Visible;
                     A12_ROW.Height = new GridLength(105);
@@ -149,6 +149,11 @@ namespace LanleVio.page
                 Base_Grid.Children.Add(EE);
                 DINLP1.Add(EE);
             }
+            // One item per value of the time byte CMD_AutoMixer_Other sends: index = value.
+            for (int i = 0; i < 256; i++)
+            {
+                Active_Time_Select.Items.Add(i.ToString());
+            }
             Active_Time_Select.setSelectindex(0);
             // The message can arrive off the UI thread, so the update is marshalled through the
             // Dispatcher. Only the 12 analog names are renamed, so strChNames needs at least 12
@@ -159,7 +164,7 @@ namespace LanleVio.page
                 {
                     for (int i = 0; i < INLP1.Count; i++)
                     {
-                        INLP1[i].Channel_Name.Text = devManager.strChNames[i];
+                        INLP1[i].Channel_Name.Text = device.strChNames[i];
                     }
                 }));
             });
@@ -202,15 +207,14 @@ namespace LanleVio.page
         public void Channel_State_Change(object Sender)
         {
             AutoMixerPageI_P1 Btn = Sender as AutoMixerPageI_P1;
-            // Map the tile's on/off state to 1/0 at its Tag index, then send the whole auto-mixer
-            // block.
+            // Map the tile's on/off state to 1/0 at its Tag index, then send the channel states.
             device.autoMix.autoMix[(int)Btn.Tag] = Btn.State ? 1 : 0;
-            Send_Data();
+            Send_Data(command.CMD_AutoMixer());
         }
         private void AutoMix_On_Click(object sender, MouseButtonEventArgs e)
         {
             device.autoMix.autoMixPower = device.autoMix.autoMixPower == 0 ? 1 : 0;
-            Send_Data();
+            Send_Data(command.CMD_AutoMixer_Other());
             // In modes 0 and 1 this handler leaves the label unchanged, so it keeps its old text
             // until Refersh_Page runs.
             if (Conn.mode == 0 || Conn.mode == 1)
@@ -241,13 +245,13 @@ namespace LanleVio.page
             {
                 item.State = false;
             }
-            // Every entry is cleared, not just the 20 shown tiles, and a single send covers them
-            // all.
+            // Every entry is cleared, not just the 20 shown tiles; one send carries the channel
+            // states.
             for (int i = 0; i < device.autoMix.autoMix.Length; i++)
             {
                 device.autoMix.autoMix[i] = 0;
             }
-            Send_Data();
+            Send_Data(command.CMD_AutoMixer());
         }
         private void Select_All_Click(object sender, RoutedEventArgs e)
         {
@@ -263,9 +267,9 @@ namespace LanleVio.page
             {
                 device.autoMix.autoMix[i] = 1;
             }
-            Send_Data();
+            Send_Data(command.CMD_AutoMixer());
         }
-        private void Send_Data()
+        private void Send_Data(byte[] cmd)
         {
             // Mode 0 sends only while connect.conn is true, and mode 1 sends through danteConn.
             // Any other mode sends nothing, so the change stays local.
@@ -273,12 +277,12 @@ namespace LanleVio.page
             {
                 if (connect.conn)
                 {
-                    connect.NotifySendThread(command.CMD_AutoMixer_Other());
+                    connect.NotifySendThread(cmd);
                 }
             }
             else if (Conn.mode == 1)
             {
-                danteConn.NotifySendMulThread(command.CMD_AutoMixer_Other());
+                danteConn.NotifySendMulThread(cmd);
             }
         }
 
@@ -292,7 +296,7 @@ namespace LanleVio.page
             // setSelectindex, so the item order must match the device's values.
             device.autoMix.autoMixTime = CB.SelectedIndex;
             command.CMD_AutoMixer_Other();
-            Send_Data();
+            Send_Data(command.CMD_AutoMixer_Other());
         }
 
         /// <summary>
@@ -304,7 +308,7 @@ namespace LanleVio.page
             for (int i = 0; i < INLP1.Count; i++)
             {
                 INLP1[i].State = device.autoMix.autoMix[i] == 1;
-                INLP1[i].Channel_Name.Text = devManager.strChNames[i];
+                INLP1[i].Channel_Name.Text = device.strChNames[i];
             }
             for (int i = 0, uu = 12; i < DINLP1.Count; i++, uu++)
             {
@@ -325,6 +329,7 @@ namespace LanleVio.page
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
+            A12_A6_Visibility_Change();
             Refersh_Page();
         }
     }

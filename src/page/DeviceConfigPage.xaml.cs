@@ -88,6 +88,10 @@ namespace LanleVio.page
                 return;
             }
             sp_func.Visibility = Visibility.Collapsed;
+            if (device.VerLock)
+            {
+                MessageBox.Show(StringUtil.VersionSupport(device.AppId) + "\n" + StringUtil.VersionHint(device.AppId, device.StrVersion));
+            }
             devManager.curSubDevice = device;
             Page page = pageManager.changePage(GetSubPageId(device.AppId));
             frame_page.Content = page;

@@ -105,6 +105,13 @@ namespace LanleVio.page
             {
                 return;
             }
+            // A Matrix whose firmware is too old is not controlled; its replies are skipped.
+            devManager.mainVerLock = device.VerLock;
+            if (device.VerLock)
+            {
+                MessageBox.Show(StringUtil.VersionSupport(device.AppId) + "\n" + StringUtil.VersionHint(device.AppId, device.StrVersion));
+                return;
+            }
             devManager.curDevPos = lb_system.SelectedIndex;
             devManager.curDevice = device;
             devManager.curSubDevice = null;

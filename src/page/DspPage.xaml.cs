@@ -61,6 +61,8 @@ namespace LanleVio.page
             // init loads data, then binds widgets, then events. initWidget needs the device and
             // the empty lists created in initData.
             init();
+            // GainPage's channel pick (501) finds no receiver before this page is built.
+            initDefault();
         }
 
         private void PrekeyDowEventClick(object sender, MouseButtonEventArgs e)
@@ -286,6 +288,8 @@ namespace LanleVio.page
 
         public void initDefault()
         {
+            ResetShowEQFlag(device.chPos);
+            ShowOtherVisual(device.chPos);
             ShowEqVisual(device.chPos);
             freshAllData(device.chPos);
         }
@@ -1076,9 +1080,9 @@ namespace LanleVio.page
         /// <param name="e"></param>
         private void Eqcombox_SelectionChanging(object sender, SelectionChangingEventArgs e)
         {
-            // The control's own selection change is cancelled. The model and the device are
-            // updated from cb.SelectedIndex instead; with a device the combo shows the type when its
-            // echo refreshes the row (FreshAllEQBotForCh), offline it is set here.
+            // The cancelled change stays shown in the combo but reaches no SelectionChanged
+            // handler. The model and the device are updated from cb.SelectedIndex; the unit's echo
+            // (503) redraws the curve and spinners.
             e.Cancel = true;
             TComboBox cb = sender as TComboBox;
             int eqPos = cb.iTg;//返回itag索引
@@ -1112,7 +1116,6 @@ namespace LanleVio.page
                 else
                 {
                     myfft.drawOneEQ(device, chPos, eqPos, true);
-                    cb.setSelectindex(selectFilterPos);
                 }
             }
             else if (Conn.mode == 1)
@@ -1122,7 +1125,6 @@ namespace LanleVio.page
             else
             {
                 myfft.drawOneEQ(device, chPos, eqPos, true);
-                cb.setSelectindex(selectFilterPos);
             }
         }
 

@@ -162,7 +162,7 @@ namespace LanleVio.page
         {
             for (int i = 0; i < MAX; i++)
             {
-                selBtns[i].Content = devManager.strChNames[i];
+                selBtns[i].Content = device.strChNames[i];
                 selBtns[i].IsChecked = device.fbc.selections[i] != 0;
             }
         }

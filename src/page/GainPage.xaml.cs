@@ -106,8 +106,8 @@ namespace LanleVio.page
         {
             for (Int32 i = 0; i < MAX_CHANNEL; i++)
             {
-                btnLists[i].Content = devManager.strChNames[i];
-                btnLists[i].ToolTip = devManager.strChNames[i];
+                btnLists[i].Content = device.strChNames[i];
+                btnLists[i].ToolTip = device.strChNames[i];
             }
         }
 
@@ -196,8 +196,8 @@ namespace LanleVio.page
             // pos must be 0-23. Only a null list is guarded against.
             if (btnLists!=null)
             {
-                btnLists[pos].Content = devManager.strChNames[pos];
-                btnLists[pos].ToolTip = devManager.strChNames[pos];
+                btnLists[pos].Content = device.strChNames[pos];
+                btnLists[pos].ToolTip = device.strChNames[pos];
             }
         }
 
@@ -254,7 +254,7 @@ namespace LanleVio.page
 
         public void UpdateLbChannel(Int32 pos)
         {
-            // This uses the fixed Tables.CH_NAMES, not devManager.strChNames, so renamed channels
+            // This uses the fixed Tables.CH_NAMES, not the device's strChNames, so renamed channels
             // still show their table name here.
             lb_ch.Content = Tables.CH_NAMES[pos];
         }

@@ -317,32 +317,31 @@ namespace LanleVio.page
         {
             if (pos < 12)
             {
-                listTBIns[pos].Content = devManager.strChNames[pos];
+                listTBIns[pos].Content = device.strChNames[pos];
             }
             else
             {
-                listTBOuts[pos -12].Content = devManager.strChNames[pos];
+                listTBOuts[pos -12].Content = device.strChNames[pos];
             }
         
         }
 
         /// <summary>
-        /// Nothing is drawn until a device exists, though the names themselves come from
-        /// devManager.
+        /// Nothing is drawn until a device exists; the names are the Matrix's own.
         /// </summary>
         public void UpdateAllChNames()
         {
             if(device != null)
             {
-                for (int i = 0; i < devManager.strChNames.Length; i++)
+                for (int i = 0; i < device.strChNames.Length; i++)
                 {
                     if (i < 12)
                     {
-                        listTBIns[i].Content = devManager.strChNames[i];
+                        listTBIns[i].Content = device.strChNames[i];
                     }
                     else
                     {
-                        listTBOuts[i - 12].Content = devManager.strChNames[i];
+                        listTBOuts[i - 12].Content = device.strChNames[i];
                     }
                 }
             }         

@@ -24,7 +24,7 @@ namespace LanleVio
         public int type;
 
         /// <summary>
-        /// The devManager.strChNames index: 0-11 inputs, 12-23 outputs. Starts at the device's
+        /// The channel-name index: 0-11 inputs, 12-23 outputs. Starts at the device's
         /// current channel; ResetPos sets another.
         /// </summary>
         public int chPos;
@@ -71,7 +71,7 @@ namespace LanleVio
             {
                 base.Title = "Change Channel Name Window";
                 tb_cur_title.Text = "Current Channel is : ";
-                tb_cur_value.Text = devManager.strChNames[chPos];
+                tb_cur_value.Text = device != null ? device.strChNames[chPos] : "";
             }
         }
 
