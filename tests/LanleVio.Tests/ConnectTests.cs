@@ -182,6 +182,38 @@ namespace LanleVio.Tests
         }
 
         [Fact]
+        public void AutoMixerChannelStatesReachTheUnitAndComeBackIntoTheModel()
+        {
+            Command command = Command.getInstance();
+            Device before = command.device;
+            Device pc = new Device { AppId = DeviceManager.A8_ID, HDevId = 0x12, LDevId = 0x34 };
+            Device echo = new Device { AppId = DeviceManager.A8_ID };
+            pc.autoMix.autoMix[0] = pc.autoMix.autoMix[3] = pc.autoMix.autoMix[11] = 1;
+            using (Unit unit = new Unit())
+            {
+                Connect connect = Open(unit, new ObservableCollection<Device>());
+                try
+                {
+                    // What AutoMixerPageI sends for a tile, Clear All or Select All.
+                    command.FreshDevice(pc);
+                    connect.NotifySendThread(command.CMD_AutoMixer());
+                    byte[] frame = unit.Next(3000);
+                    Frames.Check(frame, 31, new byte[] { 0, 6, 0x12, 0x34 }, 134);
+                    Assert.Equal(new byte[] { 0x01, 0x10, 0, 0, 0, 0x10 }, frame.Skip(11).Take(6));
+                    ReceiveConverter converter = new ReceiveConverter();
+                    converter.FreshDevice(echo);
+                    converter.convertAutoMixerData(frame);
+                    Assert.Equal(pc.autoMix.autoMix.Take(12), echo.autoMix.autoMix.Take(12));
+                }
+                finally
+                {
+                    command.device = before;
+                    connect.closeSocket();
+                }
+            }
+        }
+
+        [Fact]
         public void AckGoesOutOnItsOwnAndStopsWhileLocked()
         {
             using (Unit unit = new Unit())
