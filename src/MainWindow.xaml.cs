@@ -264,7 +264,8 @@ namespace LanleVio
                         }
                         ChangePage(0);
                         FreshTopBtnBg(0); 
-                        pagePos = 0; 
+                        pagePos = pageManager.pagePos = 0; 
+                        FreshMenuItem(0);
                         break;
                     case Common.DANTE_RELEASE:
                             ReleaseDante();
