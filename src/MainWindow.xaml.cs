@@ -969,6 +969,8 @@ namespace LanleVio
                         List<Device> devices = FileIOUtility.ReadFromBinaryFile<List<Device>>(strp);
                         sysFilePath = strp;
                         if(Conn.mode == Conn.DEMO_MODE || sender == loadOffLine){
+                            connect.closeSocket();
+                            if(danteConn.conn)danteConn.closeSocket();
                             ResetLoadAllDemo();
                             recConverter.LoadAllDemoDevice(devices);    
                         }else
