@@ -773,8 +773,8 @@ namespace LanleVio.Util
         }
 
         /// <summary>
-        /// Needs curDevice to be set and its ip to be in devMap, or it throws. Every entry with
-        /// this appId is replaced, not just the first.
+        /// Needs curDevice to be set and its ip to be in devMap, or it throws. Only the entry of
+        /// this device (appId and DeviceId) is replaced.
         /// </summary>
         public void SaveDev2DevMap(int appId, Device device)
         {
@@ -782,7 +782,7 @@ namespace LanleVio.Util
             ObservableCollection<Device> devList = devMap[ip];
             for (int i = 0; i < devList.Count; i++)
             {
-                if (appId == devList[i].AppId)
+                if (appId == devList[i].AppId && device.DeviceId == devList[i].DeviceId)
                 {
                     devList[i] = device;
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
 using LanleVio.bean;
 using LanleVio.Util;
@@ -141,6 +142,33 @@ namespace LanleVio.Tests
             Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF }, recall.Skip(11).Take(3));
             Frames.Check(rename, 39, Address(DeviceManager.RIO_200_ID), 88);
             Assert.Equal("Box-2" + new string(' ', 11), Frames.Ascii(rename, 11, 16));
+        }
+
+        // ReceiveConverter.convertSubDevNameData / convertRdDevNameData, past their Echo: the answering
+        // RIO-200 is found by its id, renamed and saved back into the linked system's list.
+        [Fact]
+        public void TwoRioBoxesAnswer_EachKeepsItsOwnName()
+        {
+            Device main = new Device { AppId = DeviceManager.A8_ID, DeviceId = 1, Ip = "127.0.0.1" };
+            Device curDevice = devManager.curDevice;
+            devManager.devMap[main.Ip] = new ObservableCollection<Device> { main,
+                new Device { AppId = DeviceManager.RIO_200_ID, DeviceId = 2 }, new Device { AppId = DeviceManager.RIO_200_ID, DeviceId = 3 } };
+            devManager.curDevice = main;
+            try
+            {
+                foreach (int devId in new[] { 2, 3 })
+                {
+                    Device box = devManager.GetDevFromAppID(DeviceManager.RIO_200_ID, devId);
+                    box.DeviceName = "Box-" + devId;
+                    devManager.SaveDev2DevMap(DeviceManager.RIO_200_ID, box);
+                }
+                Assert.Equal(new[] { "Box-2", "Box-3" }, devManager.devMap[main.Ip].Skip(1).Select(d => d.DeviceName));
+            }
+            finally
+            {
+                devManager.devMap.Remove(main.Ip);
+                devManager.curDevice = curDevice;
+            }
         }
 
         // M800RMPage switches on ConstString; these are the ids its senders post.
