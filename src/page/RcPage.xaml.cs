@@ -165,6 +165,7 @@ namespace LanleVio.page
                         break;
                     case 96:
                         this.FreshAllDatas();
+                        this.HiddenBtnNames(device);
                         CommonUtil.sendMsgWithoutData("MainWindow", 500, 609, 1);
                         break;
                     case 102:
@@ -426,6 +427,7 @@ namespace LanleVio.page
 
             this.FreshAllBtnSelect(device);
             this.ChangeAllCheckboxSelect(device);
+            this.FreshAllBtnChNames();
 
             btnDevice.Content = device.DeviceName;
             tb_title_name.Text = str_conn;
