@@ -36,6 +36,6 @@ namespace LanleVio.Util
         /// <summary>
         /// SubNameWindow kind: 0 edits the device name, this one a zone name.
         /// </summary>
-        public const int WINDOW_NAME_ZONE = 1;
+        public const int WINDOW_NAME_ZONE = SubNameWindow.ZONE;
     }
 }
