@@ -395,7 +395,7 @@ namespace LanleVio {
 			else if (flag == 1)
 				d = "Password Setting is Not Empty";
 			else if (flag == 2)
-				d = "Password can only contains (1-9,a-z,A-Z) without space";
+				d = "Password must be 4 characters (1-9,a-z,A-Z) without space";
 			else if (flag == 4)
 				d = "New Password and Confirm Password is not the same";
 			else if (flag == 3)
