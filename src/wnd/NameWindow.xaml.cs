@@ -10,8 +10,9 @@ namespace LanleVio
     /// <summary>
     /// Renames the selected matrix (DEV) or one of its 24 channels (CH, and WINDOW_O for the AGC
     /// page's module names). The name (ASCII, at most 16 characters) goes to the device, whose
-    /// reply updates the model and the pages. Demo mode writes the model and tells the page
-    /// itself: SystemPage 108, MatrixPage and GainPage 90, the AGC page through Messenger_Comm.
+    /// reply updates the model and the pages. Demo mode, and X86 with the link down, write the
+    /// model and tell the page itself: SystemPage 108, MatrixPage and GainPage 90, the AGC page
+    /// through Messenger_Comm.
     /// </summary>
     public partial class NameWindow : MahApps.Metro.Controls.MetroWindow
     {
@@ -110,10 +111,9 @@ namespace LanleVio
             }
             byte[] names = CommonUtil.ConverStr2ByteArray(name);
             byte[] cmd = type == DEV ? command.CMD_CHANGE_DEV_NAME(names) : command.CMD_CHANGE_CH_NAME(chPos, names);
-            if (Conn.mode == Conn.SINGLE_MODE)
+            if (Conn.mode == Conn.SINGLE_MODE && connect.conn)
             {
-                if (connect.conn)
-                    connect.NotifySendThread(cmd);
+                connect.NotifySendThread(cmd);
             }
             else if (Conn.mode == Conn.DANTE_MODE)
             {
