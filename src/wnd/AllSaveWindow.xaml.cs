@@ -17,9 +17,11 @@ namespace LanleVio
     /// such a file (already read into devManager.loadListDev) into the devices it names.
     /// SAVE: with isSaveAll set, each device is asked for its current scene; the converters mark
     /// the answered ones IsRecall (through allPreLists) and send REC_CUR_SCENE and the Dante
-    /// messages here. When all have answered, or the requests are done, MainWindow.SaveAllDialog
-    /// writes the file. LOAD: FreshLoadAllDevice keeps the file's devices this system has,
-    /// MainWindow.PrepareToSendLoadAllDevice sends them with isLoadALL set; the list shows IsLoad.
+    /// messages here. When all have answered, MainWindow.SaveAllDialog writes the file; one that
+    /// has not when the requests are done fails the save. In stand-alone mode only the connected
+    /// system is saved, since the link reaches no other. LOAD: FreshLoadAllDevice keeps the
+    /// file's devices this system has, MainWindow.PrepareToSendLoadAllDevice sends them with
+    /// isLoadALL set; the list shows IsLoad.
     /// Closing the window ends either job's flags.
     /// </summary>
     public partial class AllSaveWindow : MahApps.Metro.Controls.MetroWindow
@@ -96,7 +98,7 @@ namespace LanleVio
             {
                 foreach (Device main in devManager.listMainDev)
                 {
-                    if (!devManager.devMap.ContainsKey(main.Ip))
+                    if (!devManager.devMap.ContainsKey(main.Ip) || (Conn.mode == Conn.SINGLE_MODE && main != devManager.GetMainDev(devManager.curDevPos)))
                         continue;
                     AllPresetBean bean = new AllPresetBean();
                     foreach (Device d in devManager.devMap[main.Ip])
@@ -151,15 +153,15 @@ namespace LanleVio
                 this.Close();
                 return;
             }
-            if (devs.Count == 0)
-            {
-                MessageBox.Show("No device to " + (type == SAVE ? "save" : "load") + " !");
-                return;
-            }
             // The stand-alone link reaches the connected system only (and the load restores it).
             if (Conn.mode == Conn.SINGLE_MODE && (!connect.conn || devManager.curDevPos < 0))
             {
                 MessageBox.Show("Current mode is stand alone , please connect device first !");
+                return;
+            }
+            if (devs.Count == 0)
+            {
+                MessageBox.Show("No device to " + (type == SAVE ? "save" : "load") + " !");
                 return;
             }
             foreach (Device d in devs)
@@ -183,8 +185,7 @@ namespace LanleVio
         }
 
         /// <summary>
-        /// Asks each device for its current scene, one after the other, then ends the save with
-        /// whatever has answered.
+        /// Asks each device for its current scene, one after the other, then ends the save.
         /// </summary>
         public void StartRecall()
         {
@@ -212,7 +213,7 @@ namespace LanleVio
         }
 
         /// <summary>
-        /// Writes the answered devices to the file; if some did not answer, only after asking.
+        /// Writes the devices to the file if all have answered; otherwise the save fails.
         /// </summary>
         public void FinishSave()
         {
@@ -222,15 +223,12 @@ namespace LanleVio
             devManager.isSaveAll = false;
             btnStart.IsEnabled = true;
             FreshList();
-            List<Device> saved = devs.FindAll(d => d.IsRecall);
-            if (saved.Count == 0)
+            if (!devs.TrueForAll(d => d.IsRecall))
             {
-                MessageBox.Show("Save fail , please try again !");
+                mainWindow.ShowResendErrorMsg(CutCmdType.ALL_SAVE_PRESET);
                 return;
             }
-            if (saved.Count < devs.Count && MessageBox.Show((devs.Count - saved.Count) + " device(s) did not answer. Save the others ?", "Warning", MessageBoxButton.YesNo) != MessageBoxResult.Yes)
-                return;
-            mainWindow.SaveAllDialog(saved);
+            mainWindow.SaveAllDialog(devs);
             this.Close();
         }
 
@@ -247,7 +245,10 @@ namespace LanleVio
                 devManager.isLoadALL = false;
                 btnStart.IsEnabled = true;
                 FreshList();
-                MessageBox.Show("Load all presets fail , please try again !");
+                if (type == SAVE)
+                    mainWindow.ShowResendErrorMsg(CutCmdType.ALL_SAVE_PRESET);
+                else
+                    MessageBox.Show("Load all presets fail , please try again !");
                 return;
             }
             FreshList();
