@@ -264,7 +264,8 @@ namespace LanleVio
                         }
                         ChangePage(0);
                         FreshTopBtnBg(0); 
-                        pagePos = 0; 
+                        pagePos = pageManager.pagePos = 0; 
+                        FreshMenuItem(0);
                         break;
                     case Common.DANTE_RELEASE:
                             ReleaseDante();
@@ -968,6 +969,8 @@ namespace LanleVio
                         List<Device> devices = FileIOUtility.ReadFromBinaryFile<List<Device>>(strp);
                         sysFilePath = strp;
                         if(Conn.mode == Conn.DEMO_MODE || sender == loadOffLine){
+                            connect.closeSocket();
+                            if(danteConn.conn)danteConn.closeSocket();
                             ResetLoadAllDemo();
                             recConverter.LoadAllDemoDevice(devices);    
                         }else
