@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
+using System.Linq;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
 using CommLibrary;
@@ -63,6 +64,11 @@ namespace LanleVio.Tests
         [Fact]
         public void SearchNetwork_ReportsThisMachinesIPv4AddressesWithoutLoopback()
         {
+            IEnumerable<string> expected = NetworkInterface.GetAllNetworkInterfaces()
+                .Where(ni => ni.OperationalStatus == OperationalStatus.Up && ni.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+                .SelectMany(ni => ni.GetIPProperties().UnicastAddresses
+                    .Where(a => a.Address.AddressFamily == AddressFamily.InterNetwork)
+                    .Select(a => ni.Name + " " + a.Address));
             List<InterfaceModel> found = null;
             MultiNetwork net = new MultiNetwork();
             net.OnStopNetworkInterface += list => found = list;
@@ -70,12 +76,7 @@ namespace LanleVio.Tests
             net.SearchNetwork();
 
             Assert.NotNull(found);
-            Assert.All(found, m =>
-            {
-                Assert.False(string.IsNullOrEmpty(m.Name));
-                Assert.Equal(AddressFamily.InterNetwork, IPAddress.Parse(m.Address).AddressFamily);
-                Assert.False(IPAddress.IsLoopback(IPAddress.Parse(m.Address)));
-            });
+            Assert.Equal(expected, found.Select(m => m.Name + " " + m.Address));
         }
     }
 }
