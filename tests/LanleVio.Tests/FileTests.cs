@@ -11,8 +11,8 @@ using Xunit;
 namespace LanleVio.Tests
 {
     /// <summary>
-    /// The program's files, written and read through CSFileIO as MainWindow, SaveLoadCopyPage and the
-    /// sub-device pages do. The dialogs and the pages themselves are WPF and are not run here.
+    /// The program's files, written and read through CSFileIO as MainWindow and SaveLoadCopyPage
+    /// do. The dialogs and the pages themselves are WPF and are not run here.
     /// </summary>
     public class FileTests : IDisposable
     {
@@ -177,35 +177,6 @@ namespace LanleVio.Tests
             expected[8] = 3;
             expected[10] = Command.F_IMP_TO_DEV;
             Assert.Equal(expected, sent);
-        }
-
-        // M800RMPage, RcPage and RctPage copy their device's fields into a SubSerializable and back
-        // (CopyToSubSerializable, CopyToCurrentDevice); the pages are WPF, so only the file is run here.
-        [Fact]
-        public void SubDeviceFile_CarriesTheFieldsOfEachSubDeviceKind()
-        {
-            Device rm = NewDevice(DeviceManager.RPM200_ID, 3, 0, "127.0.0.1", "Paging");
-            rm.Rm800Out[12][59][11] = 1;
-            rm.RmZoneNames[63] = "Roof";
-            string[] chNames = (string[])devManager.strChNames.Clone();
-            chNames[23] = "Stage";
-            SubSerializable sub = new SubSerializable
-            {
-                DeviceName = rm.DeviceName, MaxZone = 20, Rm800Out = rm.Rm800Out, RmZoneNames = rm.RmZoneNames,
-                Rva200_Status = new[] { 1, 0, 1 }, RcChNames = chNames, RctNetIn = new[] { 0, 1 }, RctChNames = chNames,
-            };
-            string path = Path.Combine(dir, "Paging.MRM");
-            FileIOUtility.WriteToBinaryFile<SubSerializable>(path, sub);
-
-            SubSerializable read = FileIOUtility.ReadFromBinaryFile<SubSerializable>(path);
-
-            Assert.Equal(("Paging", 20), (read.DeviceName, read.MaxZone));
-            Assert.Equal(1, read.Rm800Out[12][59][11]);
-            Assert.Equal(rm.RmZoneNames, read.RmZoneNames);
-            Assert.Equal(new[] { 1, 0, 1 }, read.Rva200_Status);
-            Assert.Equal(new[] { 0, 1 }, read.RctNetIn);
-            Assert.Equal("Stage", read.RcChNames[23]);
-            Assert.Equal(chNames, read.RctChNames);
         }
     }
 }

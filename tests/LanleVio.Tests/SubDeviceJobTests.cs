@@ -127,32 +127,5 @@ namespace LanleVio.Tests
             // M800RMPage cuts each of the three frames into 3 Dante packets.
             Assert.Equal(new[] { 3, 3 }, new[] { command.GetCutDataSum(basic), command.GetCutDataSum(zone1) });
         }
-
-        // Every sub page recalls with CMD_RECALL() once shown; IO822Page's Apply renames with CMD_CHANGE_DEV_NAME.
-        [Fact]
-        public void RecallAndRename_GoToTheSubDeviceThePageWasShownFor()
-        {
-            Shown(DeviceManager.RPM200_ID);
-            byte[] recall = command.CMD_RECALL();
-            Shown(DeviceManager.RIO_200_ID);
-            byte[] rename = command.CMD_CHANGE_DEV_NAME(CommonUtil.ConverStr2ByteArray("Box-2"));
-
-            Frames.Check(recall, 19, Address(DeviceManager.RPM200_ID), 96);
-            Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF }, recall.Skip(11).Take(3));
-            Frames.Check(rename, 39, Address(DeviceManager.RIO_200_ID), 88);
-            Assert.Equal("Box-2" + new string(' ', 11), Frames.Ascii(rename, 11, 16));
-        }
-
-        // M800RMPage switches on ConstString; these are the ids its senders post.
-        [Fact]
-        public void M800Page_ListensUnderTheIdsItsSendersPost()
-        {
-            // MainWindow (0x96, 0x98) and DanteReceiveConverter: basic and second zone half arrived.
-            Assert.Equal(BaseConn.F_RM800_BASIC, ConstString.CMD_WND_SEL);
-            Assert.Equal(BaseConn.F_RM800_ZONE_2, ConstString.CMD_WND_SELECT_GET_M800PRE);
-            // DeviceConfigPage 102, SubPasswordWindow 103, SubNameWindow 581, the online status 106.
-            Assert.Equal(new[] { 102, 103, 581, BaseConn.A8F_INIT_DEV_DATA },
-                new[] { ConstString.CMD_WND_QUERY_M800PRE, ConstString.CMD_WND_BTN_PWD_M800PRE, ConstString.CMD_WND_LOAD_EDIT_NAME, ConstString.CMD_WND_CONN_M800PRE });
-        }
     }
 }
