@@ -99,14 +99,12 @@ namespace LanleVio.Tests
             List<string> got = new List<string>();
             Messenger_Comm.Register("CoreTests_Refresh", () => got.Add("page1"));
             Messenger_Comm.Register("CoreTests_Refresh", () => got.Add("page2"));
-            Messenger_Comm.Register<int>("CoreTests_Refresh", v => got.Add("meter" + v));
             Messenger_Comm.Register("CoreTests_Other", () => got.Add("other"));
 
             Messenger_Comm.Notify("CoreTests_Refresh");
-            Messenger_Comm.Notify("CoreTests_Refresh", 7);
             Messenger_Comm.Notify("CoreTests_Nobody");
 
-            Assert.Equal(new[] { "page1", "page2", "page1", "page2", "meter7" }, got);
+            Assert.Equal(new[] { "page1", "page2" }, got);
         }
     }
 }

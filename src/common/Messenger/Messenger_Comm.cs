@@ -16,11 +16,6 @@ namespace LanleVio.common.Messenger
             Add(key, action);
         }
 
-        public static void Register<T>(string key, Action<T> action)
-        {
-            Add(key, action);
-        }
-
         public static void Notify(string key)
         {
             foreach (Delegate d in Get(key))
@@ -33,21 +28,11 @@ namespace LanleVio.common.Messenger
         }
 
         /// <summary>
-        /// Runs the key's handlers that take a T with arg, and those that take nothing.
+        /// Runs the key's handlers as Notify(key) does; none of them takes arg.
         /// </summary>
         public static void Notify<T>(string key, T arg)
         {
-            foreach (Delegate d in Get(key))
-            {
-                if (d is Action<T> at)
-                {
-                    at(arg);
-                }
-                else if (d is Action a)
-                {
-                    a();
-                }
-            }
+            Notify(key);
         }
 
         private static void Add(string key, Delegate action)
