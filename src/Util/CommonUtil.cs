@@ -167,11 +167,6 @@ namespace LanleVio.Util
             return Math.Max(0, Math.Min(low, len - 1));
         }
 
-        public static int searchOpp(int[] table, int len, double value)
-        {
-            return searchOpp(Array.ConvertAll(table, x => (double)x), len, value);
-        }
-
         /// <summary>
         /// True for a main matrix unit, false for the sub-devices.
         /// </summary>

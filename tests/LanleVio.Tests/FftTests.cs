@@ -24,7 +24,7 @@ namespace LanleVio.Tests
         [Fact]
         public void PeakingBandGivesItsGainAtCentreNothingFarAwayAndNothingBypassed()
         {
-            EQParam p = Band(200, 60, 2, FFTConstaint.TYPE_PEAK); // 2 kHz, +12 dB
+            EQParam p = Band(200, 60, 2, 1); // peak (type 1), 2 kHz, +12 dB
             Assert.Equal(12, At(p, 0, p.Freq), 3);
             Assert.InRange(At(p, 0, 20), -0.1, 0.1);
             Assert.InRange(At(p, 0, 20000), -0.2, 0.2);

@@ -56,7 +56,7 @@ namespace CommLibrary
             try
             {
                 Marshal.StructureToPtr(lParam, p, false);
-                receiver.Deliver(new MessageEventArgs((uint)msg, wParam, p));
+                receiver.Deliver(new MessageEventArgs((uint)msg, p));
             }
             finally
             {

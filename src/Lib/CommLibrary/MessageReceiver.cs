@@ -88,14 +88,11 @@ namespace CommLibrary
     {
         public uint Message { get; }
 
-        public IntPtr wParam { get; }
-
         public IntPtr lParam { get; }
 
-        public MessageEventArgs(uint message, IntPtr wParam, IntPtr lParam)
+        public MessageEventArgs(uint message, IntPtr lParam)
         {
             Message = message;
-            this.wParam = wParam;
             this.lParam = lParam;
         }
     }

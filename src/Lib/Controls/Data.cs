@@ -3,16 +3,10 @@ using System;
 namespace Lib.Controls
 {
     /// <summary>
-    /// What a spinner edits; passed with onSpinValueClickChangeEvent. Numbered from 0 in order.
+    /// What a spinner edits; passed with onSpinValueClickChangeEvent.
     /// </summary>
     public enum EQFragType
     {
-        EQ_QV,
-        EQ_Gain,
-        EQ_Freq,
-        Delay_Ms,
-        Delay_Meter,
-        Delay_Feet,
         OtherType
     }
 

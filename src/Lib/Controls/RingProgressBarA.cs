@@ -7,12 +7,11 @@ using System.Windows.Media;
 namespace Lib.Controls
 {
     /// <summary>
-    /// A ring showing Value (0..100): green up to 60, orange up to 85, red above, with the number
-    /// in the middle. The page sets only its colours and flags, so it shows 0.
+    /// A grey ring with 0 in the middle. The page sets only its colours and flags; nothing gives it
+    /// a value, so no coloured arc is drawn.
     /// </summary>
     public class RingProgressBarA : Control
     {
-        public static readonly DependencyProperty ValueProperty = Prop("Value", typeof(double), 0.0);
         public static readonly DependencyProperty ForeNumColorProperty = Prop("ForeNumColor", typeof(Brush), Brushes.Black);
         public static readonly DependencyProperty GreenColorProperty = Prop("GreenColor", typeof(Brush), Brushes.Green);
         public static readonly DependencyProperty OrangeColorProperty = Prop("OrangeColor", typeof(Brush), Brushes.Orange);
@@ -21,7 +20,6 @@ namespace Lib.Controls
         public static readonly DependencyProperty ShowPercentageSignsProperty = Prop("ShowPercentageSigns", typeof(bool), true);
         public static readonly DependencyProperty ShowBorderProperty = Prop("ShowBorder", typeof(bool), true);
 
-        public double Value { get { return (double)GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
         public Brush ForeNumColor { get { return (Brush)GetValue(ForeNumColorProperty); } set { SetValue(ForeNumColorProperty, value); } }
         public Brush GreenColor { get { return (Brush)GetValue(GreenColorProperty); } set { SetValue(GreenColorProperty, value); } }
         public Brush OrangeColor { get { return (Brush)GetValue(OrangeColorProperty); } set { SetValue(OrangeColorProperty, value); } }
@@ -49,25 +47,12 @@ namespace Lib.Controls
                 return;
             Point c = new Point(ActualWidth / 2, ActualHeight / 2);
             double thick = size / 10, r = size / 2 - thick / 2;
-            double v = Math.Min(100, Math.Max(0, Value));
-            Brush arc = v > 85 ? RedColor : (v > 60 ? OrangeColor : GreenColor);
             dc.DrawEllipse(null, new Pen(Brushes.LightGray, thick), c, r, r);
-            if (v > 0)
-            {
-                double a = 2 * Math.PI * Math.Min(v, 99.99) / 100;
-                StreamGeometry g = new StreamGeometry();
-                using (StreamGeometryContext ctx = g.Open())
-                {
-                    ctx.BeginFigure(new Point(c.X, c.Y - r), false, false);
-                    ctx.ArcTo(new Point(c.X + r * Math.Sin(a), c.Y - r * Math.Cos(a)), new Size(r, r), 0, v > 50, SweepDirection.Clockwise, true, false);
-                }
-                dc.DrawGeometry(null, new Pen(arc, thick), g);
-            }
             if (ShowBorder)
                 dc.DrawEllipse(null, new Pen(Brushes.Gray, 1), c, size / 2, size / 2);
             if (ShowNumTxt)
             {
-                string s = Math.Round(v).ToString(CultureInfo.InvariantCulture) + (ShowPercentageSigns ? "%" : "");
+                string s = "0" + (ShowPercentageSigns ? "%" : "");
                 FormattedText t = new FormattedText(s, CultureInfo.InvariantCulture, FlowDirection.LeftToRight,
                     new Typeface(FontFamily, FontStyle, FontWeight, FontStretch), size / 4, ForeNumColor, 1.0);
                 dc.DrawText(t, new Point(c.X - t.Width / 2, c.Y - t.Height / 2));

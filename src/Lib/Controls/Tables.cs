@@ -93,8 +93,6 @@ namespace Lib.Controls
     /// <summary>EQ defaults and the crossover filter names (bands 8 and 9, FFT.FFTConstaint.XoverType order).</summary>
     public static class CFinal
     {
-        public const int Inital_Gain_index = 36;
-        public const int Inital_QV_index = 35;
         /// <summary>Flat frequency index of each band: spread over the range, HPF at 20 Hz, LPF at 20 kHz.</summary>
         public static readonly int[] inital_freq_ary = { 30, 60, 90, 130, 170, 200, 230, 270, 0, 300 };
         public static readonly string[] strHL_FILTER =

@@ -11,7 +11,6 @@ namespace FFT
     {
         public const int CEQ_MAX = 10;
 
-        public const int TYPE_PEAK = 1;
         public const int TYPE_LSF = 2;
         public const int TYPE_HSF = 3;
         public const int TYPE_NOTCH = 4;
