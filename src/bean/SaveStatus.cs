@@ -3,7 +3,8 @@ using System;
 namespace LanleVio.bean
 {
 	/// <summary>
-	/// Progress state of Save All; DeviceManager holds one and nothing reads it yet.
+	/// The type of DeviceManager.saveStatus. No code uses that field beyond creating it, so the
+	/// type has no members.
 	/// </summary>
 	[Serializable()]
 	public class SaveStatus

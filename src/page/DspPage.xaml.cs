@@ -916,7 +916,14 @@ namespace LanleVio.page
                 SpinnerControl limit = this.FindName(spinfreqStr) as SpinnerControl;
                 limiterList.Add(limit);
                 // Thresholds are dB above GATE_THRES / COMP_THRES up to 20 dB; the rest index tables.
-                limit.Maximum = new[] { j < 4 ? 20 - GATE_THRES : 20 - COMP_THRES, Tables.StrAttackTable.Length - 1, Tables.StrCRatioTable.Length - 1, Tables.StrReleaseTable.Length - 1 }[j % 4];
+                if (j % 4 == 0)
+                    limit.Maximum = j < 4 ? 20 - GATE_THRES : 20 - COMP_THRES;
+                else if (j % 4 == 1)
+                    limit.Maximum = Tables.StrAttackTable.Length - 1;
+                else if (j % 4 == 2)
+                    limit.Maximum = Tables.StrCRatioTable.Length - 1;
+                else
+                    limit.Maximum = Tables.StrReleaseTable.Length - 1;
                 // Every limiter spinner reports its position through itg, which is taken from iTg
                 // in the XAML and equals its list index.
                 limiterList[j].onSpinValueClickChangeEvent += new SpinnerControl.spinValueClickChange(onLimiterSpinnerValue);

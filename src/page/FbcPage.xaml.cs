@@ -151,7 +151,7 @@ namespace LanleVio.page
                 tbFilters[i].Text = status == 0 ? "--" : p.Freq + "Hz\n" + p.Gain.ToString("0.0") + "dB";
                 FFT.EQParam band = new FFT.EQParam
                 {
-                    Freq = p.Freq, Gain = p.Gain, QValue = p.QValue, TypeFilter = (int)p.TypeFilter, ByPass = (byte)p.ByPass
+                    Freq = p.Freq, Gain = p.Gain, QValue = p.QValue, TypeFilter = p.TypeFilter, ByPass = p.ByPass
                 };
                 fftDrawer.SetBand(i, band, status != 0);
             }
