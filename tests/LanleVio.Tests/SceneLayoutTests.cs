@@ -11,7 +11,7 @@ namespace LanleVio.Tests
     /// input channel i starts at 31 + 104 * i with its 20-byte name at +84, output channel j at
     /// 1471 + 95 * j with its name at +75.
     /// </summary>
-    public class SlipTests : IDisposable
+    public class SceneLayoutTests : IDisposable
     {
         private const int In1Name = 31 + 84;
         private const int Out2Name = 1471 + 95 + 75;
@@ -20,7 +20,7 @@ namespace LanleVio.Tests
         private readonly ReceiveConverter converter = new ReceiveConverter();
         private readonly string[] shownNames;
 
-        public SlipTests()
+        public SceneLayoutTests()
         {
             shownNames = (string[])devManager.strChNames.Clone();
         }

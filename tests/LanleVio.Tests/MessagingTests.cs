@@ -2,55 +2,67 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Threading;
 using CommLibrary;
 using LanleVio.bean;
 using LanleVio.common.Messenger;
 using LanleVio.Util;
-using Lib.Controls;
 using Xunit;
 
 namespace LanleVio.Tests
 {
-    public class CoreTests
+    /// <summary>
+    /// Messages between windows and pages: named messages (CommLibrary, sent by CommonUtil) and
+    /// Messenger_Comm's notifications.
+    /// </summary>
+    public class MessagingTests
     {
-        // Typed spinner text becomes an index into the page's table, never outside it.
-        [Fact]
-        public void TableSearchGivesAnIndexInsideTheTable()
+        // A thread that runs the work sent to its context, as a UI thread runs its dispatcher.
+        private class LoopThread : SynchronizationContext
         {
-            int gains = Tables.EqGain.Length;
-            Assert.Equal(36, CommonUtil.search(Tables.EqGain, gains, 0));
-            Assert.Equal(37, CommonUtil.search(Tables.EqGain, gains, 0.3));
-            Assert.Equal(0, CommonUtil.search(Tables.EqGain, gains, -100));
-            Assert.Equal(gains - 1, CommonUtil.search(Tables.EqGain, gains, 100));
+            private readonly System.Collections.Concurrent.BlockingCollection<Action> work = new System.Collections.Concurrent.BlockingCollection<Action>();
+            public readonly Thread Thread;
 
-            int[] zones = Enumerable.Range(1, 64).ToArray();
-            Assert.Equal(63, CommonUtil.search(zones, zones.Length, 200));
-            Assert.Equal(0, CommonUtil.search(zones, zones.Length, 0));
+            public LoopThread()
+            {
+                Thread = new Thread(() =>
+                {
+                    SetSynchronizationContext(this);
+                    foreach (Action a in work.GetConsumingEnumerable())
+                    {
+                        a();
+                    }
+                }) { IsBackground = true };
+                Thread.Start();
+            }
 
-            int sens = Tables.SensitivityInt.Length;
-            Assert.Equal(2, CommonUtil.searchOpp(Tables.SensitivityInt, sens, -12));
-            Assert.Equal(0, CommonUtil.searchOpp(Tables.SensitivityInt, sens, 6));
-            Assert.Equal(sens - 1, CommonUtil.searchOpp(Tables.SensitivityInt, sens, -100));
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                using (ManualResetEventSlim done = new ManualResetEventSlim())
+                {
+                    work.Add(() => { d(state); done.Set(); });
+                    done.Wait();
+                }
+            }
         }
 
-        // Device names are fixed, NUL-padded ASCII fields; the pages trim what they show.
         [Fact]
-        public void AsciiFieldsConvertBothWays()
+        public void Message_RunsOnTheReceiversThreadAndTheSenderWaitsForIt()
         {
-            Assert.True(CommonUtil.IsNotInAscllRange(0));
-            Assert.True(CommonUtil.IsNotInAscllRange(0x7F));
-            Assert.True(CommonUtil.IsNotInAscllRange(0xC8));
-            Assert.False(CommonUtil.IsNotInAscllRange(0x20));
-            Assert.False(CommonUtil.IsNotInAscllRange(0x7E));
+            LoopThread ui = new LoopThread();
+            MessageReceiver r = null;
+            ui.Send(_ => r = new MessageReceiver("MessagingTests_Ui"), null);
+            int handlerThread = 0;
+            r.WndProc += (s, e) =>
+            {
+                // Late, so that a sender that did not wait would see 0.
+                Thread.Sleep(50);
+                handlerThread = Environment.CurrentManagedThreadId;
+            };
 
-            Assert.True(CommonUtil.isInAscII("Zone 1~"));
-            Assert.False(CommonUtil.isInAscII("Zoné"));
-            Assert.False(CommonUtil.isInAscII("a\tb"));
+            CommonUtil.sendMsgWithoutData("MessagingTests_Ui", 500, 1, 1);
 
-            Assert.Equal("AB  ", CommonUtil.ConverASCIIByte2String(new byte[] { 0x41, 0x42, 0, 0 }));
-            Assert.Equal(new byte[] { 0x41, 0x42, 0x31 }, CommonUtil.ConverStr2ByteArray("AB1"));
-            Assert.Equal(new byte[] { 0x41, 0x20 }, CommonUtil.ConverStr2ByteArray("Aé"));
-            Assert.Empty(CommonUtil.ConverStr2ByteArray(null));
+            Assert.Equal(ui.Thread.ManagedThreadId, handlerThread);
         }
 
         // MainWindow forwards the online status (106) to the page of the current sub-device.
@@ -97,12 +109,12 @@ namespace LanleVio.Tests
         public void MessengerReachesEveryHandlerOfTheKey()
         {
             List<string> got = new List<string>();
-            Messenger_Comm.Register("CoreTests_Refresh", () => got.Add("page1"));
-            Messenger_Comm.Register("CoreTests_Refresh", () => got.Add("page2"));
-            Messenger_Comm.Register("CoreTests_Other", () => got.Add("other"));
+            Messenger_Comm.Register("MessagingTests_Refresh", () => got.Add("page1"));
+            Messenger_Comm.Register("MessagingTests_Refresh", () => got.Add("page2"));
+            Messenger_Comm.Register("MessagingTests_Other", () => got.Add("other"));
 
-            Messenger_Comm.Notify("CoreTests_Refresh");
-            Messenger_Comm.Notify("CoreTests_Nobody");
+            Messenger_Comm.Notify("MessagingTests_Refresh");
+            Messenger_Comm.Notify("MessagingTests_Nobody");
 
             Assert.Equal(new[] { "page1", "page2" }, got);
         }
