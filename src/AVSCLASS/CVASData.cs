@@ -122,10 +122,10 @@ namespace LanleVio.AVSCLASS
 			{
 				Array.Copy(m_data, num, this.rVC100D_data_3606oex.m_DeviceName, 0, 16);
 				num += 16;
-				Array.Copy(m_data, num, this.rVC100D_data_3606oex.Input_channel_flag, 0, 14);
+				Array.Copy(m_data, num, this.rVC100D_data_3606oex.Input_channel_flag, 0, 20);
 				num += 20;
 				this.rVC100D_data_3606oex.Input_channel_flag = Common.Reverse01(this.rVC100D_data_3606oex.Input_channel_flag);
-				Array.Copy(m_data, num, this.rVC100D_data_3606oex.Output_channel_flag, 0, 14);
+				Array.Copy(m_data, num, this.rVC100D_data_3606oex.Output_channel_flag, 0, 16);
 				num += 16;
 				this.rVC100D_data_3606oex.Output_channel_flag = Common.Reverse01(this.rVC100D_data_3606oex.Output_channel_flag);
 				for (int k = 0; k < 16; k++)
