@@ -80,7 +80,7 @@ namespace LanleVio.AVSCLASS
             if (indexkey < 0 || indexkey >= MaxKeyNumber)
                 return;
             Array.Clear(m_keyName, indexkey * 16, 16);
-            byte[] utf8Bytes = Encoding.Default.GetBytes(strKName.Trim().PadRight(16, '\0'));
+            byte[] utf8Bytes = Encoding.UTF8.GetBytes(strKName.Trim().PadRight(16, '\0'));
             Buffer.BlockCopy(utf8Bytes, 0, m_keyName, indexkey * 16, 16);
         }
 
@@ -225,6 +225,7 @@ namespace LanleVio.AVSCLASS
                 devLanguageMode = srcRFM.devLanguageMode;
                 mPriority = srcRFM.mPriority;
                 mMicVolume = srcRFM.mMicVolume;
+                m_chimeVolume = srcRFM.m_chimeVolume;
                 mTalkFunKey = srcRFM.mTalkFunKey;
 
                 m_McuVer = srcRFM.m_McuVer;
