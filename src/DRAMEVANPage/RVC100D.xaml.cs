@@ -125,6 +125,7 @@ namespace LanleVio.DRAMEVANPage
         {
             eDevName.Text = UtilCover.bytesToString(mCVASData.rVC100D_data_3606oex.m_DeviceName, 16).Trim();
             MainGrid.Children.Clear();
+            total = 0;
             mCVASData.rVC100D_data_3606oex.CDevice_appid = mCVASData.RVC100D_cdev_appid = devManager.curDevice.AppId;
 
             RVC100D_3606oEX newpage = new RVC100D_3606oEX();
