@@ -1257,8 +1257,8 @@ namespace LanleVio
                       m_recCmd.Add(ch);
                       if(m_recCmd.Count() > 11){
                           int lengh = m_recCmd[3]*256 + m_recCmd[4];
-                          if(m_recCmd.Count() == lengh) {
-                              if(m_recCmd[lengh-1] == 0x40){
+                          if(m_recCmd.Count() >= lengh) {
+                              if(m_recCmd.Count() == lengh && m_recCmd[lengh-1] == 0x40){
                                 ConvertData(ip,m_recCmd);
                             }
                               m_recCmd.Clear();
@@ -1701,9 +1701,9 @@ namespace LanleVio
                     if (recCmd.Count() > 11)
                     {
                         int lengh = recCmd[3] * 256 + recCmd[4];
-                        if (recCmd.Count() == lengh)
+                        if (recCmd.Count() >= lengh)
                         {
-                            if (recCmd[lengh - 1] == 0x40)
+                            if (recCmd.Count() == lengh && recCmd[lengh - 1] == 0x40)
                             {
                                 ConvertFastData(ip, recCmd);
                             }
