@@ -87,7 +87,7 @@ namespace LanleVio.UICtrl
             v.Str_List.Clear();
             // Str_List is a snapshot, so later edits to the source reach it only through the
             // CollectionChanged handler.
-            v.Str_List = ((IEnumerable<string>)v.GetValue(Combobox_V1.ItemsSourceProperty)).ToList();
+            v.Str_List = ((IEnumerable<string>)v.GetValue(Combobox_V1.ItemsSourceProperty))?.ToList() ?? new List<string>();
 
             if (v.Str_List.Contains(v.Old_Str))
             {
