@@ -215,7 +215,7 @@ namespace LanleVio.UICtrl
         /// <param name="args"></param>
         private static void onRowIndexChange(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            RowZoneUnit Row = obj as RowZoneUnit;
+            RPM700RowZoneUnit Row = obj as RPM700RowZoneUnit;
 
             if (Row != null)
             {
@@ -224,7 +224,7 @@ namespace LanleVio.UICtrl
             }
         }
 
-        public static readonly DependencyProperty RowindexProperty = DependencyProperty.Register("RowindexII", typeof(int), typeof(RowZoneUnit),
+        public static readonly DependencyProperty RowindexProperty = DependencyProperty.Register("RowindexII", typeof(int), typeof(RPM700RowZoneUnit),
             new FrameworkPropertyMetadata(DefaultRindex, FrameworkPropertyMetadataOptions.None, onRowIndexChange));
 
 
