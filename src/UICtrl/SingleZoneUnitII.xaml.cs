@@ -56,6 +56,7 @@ namespace LanleVio.UICtrl
       private const string DGroupTitle = "MatrixA8";
       public List<System.Windows.Controls.StackPanel> Ctrl_List = new List<StackPanel>();
       public byte[] m_keyStatus = new byte[Max_Port];
+      private byte[] m_zoneName = new byte[LenName];
       /// <summary>
       /// Rows run in port order, so Buffer.BlockCopy and Array.Clear reach port n at flat offset n
       /// * LenName. For example, port 3 covers bytes 48 to 63.
@@ -80,6 +81,7 @@ namespace LanleVio.UICtrl
          for (int i = 0; i < Max_Port; i++)
          {
             StackPanel sp = (StackPanel)this.FindName("SP" + (i + 1).ToString());
+            Ctrl_List.Add(sp);
          }
       }
 
@@ -179,9 +181,9 @@ namespace LanleVio.UICtrl
             // The old row is cleared first so that a shorter name leaves no bytes of the previous
             // one behind.
             Array.Clear(m_keyNames, indexkey * LenName, LenName);
-            // The name is padded to 16 characters before encoding. A name whose gb2312 bytes run
-            // past 16 is cut at 16 bytes, so at most 8 double-byte characters fit whole.
-            byte[] barr = System.Text.Encoding.GetEncoding("gb2312").GetBytes(strKName.Trim().PadRight(LenName, '\0'));
+            // The name is padded to 16 characters before encoding. A name whose UTF-8 bytes run
+            // past 16 is cut at 16 bytes.
+            byte[] barr = System.Text.Encoding.UTF8.GetBytes(strKName.Trim().PadRight(LenName, '\0'));
             if (barr.Length > LenName)
                Buffer.BlockCopy(barr, 0, m_keyNames, indexkey * LenName, LenName);
             else Buffer.BlockCopy(barr, 0, m_keyNames, indexkey * LenName, barr.Length);
@@ -334,14 +336,14 @@ namespace LanleVio.UICtrl
 
       public string getZoneName()
       {
-         return UtilCover.bytesToString(m_keyStatus, LenName);
+         return UtilCover.bytesToString(m_zoneName, LenName);
       }
 
       public void setZoneName(string strName)
       {
          byte[] barr = UtilCover.stringToBytes(strName, maxEdLen);
-         Array.Clear(m_keyStatus, 0, 20);
-         Array.Copy(barr, m_keyStatus, barr.Length);
+         Array.Clear(m_zoneName, 0, LenName);
+         Array.Copy(barr, m_zoneName, barr.Length);
       }
       private void zoneBtn_MouseDoubleClick(object sender, MouseButtonEventArgs e)
       {
