@@ -13,7 +13,7 @@ namespace LanleVio.UICtrl
     {
         #region 定义依赖属性
         public static readonly DependencyProperty selZoneIndexProperty = DependencyProperty.Register("selRPM700ZoneIndex",
-            typeof(int), typeof(ZoneGroup), new PropertyMetadata(0));
+            typeof(int), typeof(ZoneGroupRPM700), new PropertyMetadata(0));
         //监视Zone的选择对象
         public int selRPM700ZoneIndex
         {
