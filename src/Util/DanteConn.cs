@@ -228,8 +228,9 @@ namespace LanleVio.Util
             {
                 while (conn)
                 {
-                    byte[] res = client.Receive(ref groupEP);
-                    string ip = groupEP.Address.ToString();
+                    IPEndPoint remoteEP = new IPEndPoint(IPAddress.Any, 0);
+                    byte[] res = client.Receive(ref remoteEP);
+                    string ip = remoteEP.Address.ToString();
                     if (ip != pcAddress)
                     {
                         if (onReceiveEvent != null)
@@ -383,7 +384,14 @@ namespace LanleVio.Util
             {
                 if (client != null)
                 {
-                    client.DropMulticastGroup(IPAddress.Parse(mulcaticastIP));
+                    try
+                    {
+                        client.DropMulticastGroup(IPAddress.Parse(mulcaticastIP));
+                    }
+                    catch (SocketException ex)
+                    {
+                        ConsoleUtil.Log("離開組播異常----" + ex.StackTrace.ToString());
+                    }
                     client.Client.Shutdown(SocketShutdown.Both);
                     client.Client.Close();
                     client.Client.Dispose();
