@@ -677,7 +677,7 @@ namespace LanleVio.Util
                 {
                     Device dev = listDev[m];
                     if (dev.AppId == device.AppId && dev.DeviceId == device.DeviceId)
-                        return device;
+                        return dev;
                 }
             }
             return null;
