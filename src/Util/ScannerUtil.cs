@@ -217,10 +217,10 @@ namespace LanleVio.Util
                 {
                     //定义接收数据大小和数据类型 
                     byte[] buffer = new byte[1024];
-                    // ReceiveFrom overwrites remotePoint_IP210 with the sender's address. After
-                    // the first reply, any later SendTo in sendIP120 goes to that sender instead
-                    // of the broadcast address.
-                    int recSize = udpSock_IP210.ReceiveFrom(buffer, ref remotePoint_IP210);
+                    // The sender goes into a local endpoint, so remotePoint_IP210 keeps the
+                    // broadcast address for the second probe.
+                    EndPoint sender = new IPEndPoint(IPAddress.Any, 0);
+                    int recSize = udpSock_IP210.ReceiveFrom(buffer, ref sender);
                     // The copy is one byte longer than the received data, so the logged dump ends
                     // with an extra 00 byte.
                     byte[] data = new byte[recSize+1];
@@ -228,7 +228,7 @@ namespace LanleVio.Util
                     printAryByte("IP210 data receive ", data);
                     if (onUDPScanEvent != null)
                     {
-                        onUDPScanEvent(remotePoint_IP210.ToString(), new EventArgs());
+                        onUDPScanEvent(sender.ToString(), new EventArgs());
                     }
                 }
             }
@@ -249,18 +249,20 @@ namespace LanleVio.Util
                     byte[] buffer = new byte[1024];
 
                     ConsoleUtil.Log("========recIP120===");
-                        // This also overwrites remotePoint_HAF11, which sendHAF11 reads on its
-                        // second send. Because this socket shares port 48899 with the broadcasts,
-                        // it can also receive its own probe.
-                        int recSize = udpSock_HAF11.ReceiveFrom(buffer, ref remotePoint_HAF11);
+                        // The sender goes into a local endpoint, so remotePoint_HAF11 keeps the
+                        // broadcast address. Because this socket shares port 48899 with the
+                        // broadcasts, it can also receive its own probe, whose address
+                        // DeviceManager.AddIpAddress drops as the PC's own.
+                        EndPoint sender = new IPEndPoint(IPAddress.Any, 0);
+                        int recSize = udpSock_HAF11.ReceiveFrom(buffer, ref sender);
                     byte[] data = new byte[recSize + 1];
                     Array.Copy(buffer, data, recSize);
                     printAryByte("haf11 data receive ", data);
                     if (onUDPScanEvent != null)
                     {
-                        onUDPScanEvent(remotePoint_HAF11.ToString(), new EventArgs());
+                        onUDPScanEvent(sender.ToString(), new EventArgs());
                     }
-                    ConsoleUtil.Log("========receive port==="+ remotePoint_HAF11.ToString());
+                    ConsoleUtil.Log("========receive port==="+ sender.ToString());
                 }
             }
             catch (Exception e)

@@ -338,6 +338,7 @@ namespace LanleVio.Tests
             ScannerUtil.broadcastAddress = IPAddress.Loopback;
             DeviceManager.getInstance().localIp = "127.0.0.1";
             using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 8000)))
+            using (UdpClient second = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             using (Unit unit = new Unit())
             {
                 BlockingCollection<string> found = new BlockingCollection<string>();
@@ -356,6 +357,10 @@ namespace LanleVio.Tests
                     byte[] probe = udp.Receive(ref from);
                     Assert.Equal(new byte[] { 0x01, 0x02, 0x00, 0x0C, 0x00, 0x00, 0x00, 0x00, 0x00, 0x01, 0xFF, 0xFF }, probe);
                     udp.Send(new byte[] { 0x01 }, 1, from);
+                    // A unit answering from another port must not draw the second probe away
+                    // from the broadcast address.
+                    second.Send(new byte[] { 0x01 }, 1, from);
+                    Assert.Equal(probe, udp.Receive(ref from));
                     string hit = null;
                     while (hit == null && found.TryTake(out string s, 3000))
                     {
