@@ -160,7 +160,7 @@ namespace VAS3000.PagesLevelII
         }
         public void setAllZoneDatas()
         {
-            for (int i = 0; i < 50; i++)
+            for (int i = 0; i < 96; i++)
             {
                 setRPMData_withZonindex(i);
             }
@@ -202,7 +202,7 @@ namespace VAS3000.PagesLevelII
         {
             if (m_zoneName == null)
                 return;
-            for (int i = 0; i < 50; i++)
+            for (int i = 0; i < 96; i++)
             {
                 Array.Clear(m_zoneName[i], 0, 16);
             }
@@ -260,8 +260,8 @@ namespace VAS3000.PagesLevelII
             m_chimeVolume = m_data[realIndex++];
             m_micVolume = m_data[realIndex++];
             m_priority = m_data[realIndex++];
-            // Zone records are always read from offset 33, whatever isRecall is.
-            realIndex = 33;
+            // Zone records start after the header: offset 33 with a recall prefix, 22 without.
+            realIndex = isRecall ? 33 : 22;
             // Each zone record is 68 bytes: 50 data, 16 name, key function, message index. A short
             // frame ends the loop early and leaves the remaining zones unchanged.
             for (index = 0; index < m_maxZoneSetting && realIndex + 68 <= m_data.Length; index++)
