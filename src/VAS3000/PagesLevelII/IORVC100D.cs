@@ -140,7 +140,7 @@ namespace VAS3000.PagesLevelII
             }
             for (int i = 0; i < MAX_CH; i++)
                 m_RoutingEnableFlag[i] = 0;
-            m_DeviceName = System.Text.Encoding.ASCII.GetBytes("");
+            m_DeviceName = System.Text.Encoding.ASCII.GetBytes(AddStringLenth("", LEN_DEVN));
         }
         public string nameofDevice()
         {
