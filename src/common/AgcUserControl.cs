@@ -206,7 +206,7 @@ namespace LanleVio.common
                 // Value units per pixel. Example: height 300 with bottom labels 20 high gives 120
                 // / 280 ≈ 0.4286.
                 hMoveStep = maxTotaly / (this.ActualHeight - maxDownTHeight);
-                wMoveStep = maxTotalx / (this.ActualWidth - maxLeftTWidth+imgSize);
+                wMoveStep = maxTotalx / (this.ActualWidth - maxLeftTWidth - imgSize);
                 for (int i = 0; i < maxImg; i++)
                 {
                     locParam[i] = new LocParam();
