@@ -551,6 +551,8 @@ namespace LanleVio.page
                 device.DeviceName = rpmName;
                 ResetZoneDataDef();
                 ResetParams(device);
+                ResetDefData();
+                UpdateAllDatas();
                 lb_zone.Items.Refresh();
             }
                           
