@@ -740,6 +740,11 @@ namespace LanleVio.page
             Preset preset = device.preset;
             int pos = preset.devPrePos;
 
+            if (prePos < 0)
+            {
+                MessageBox.Show("Please select one preset to delete first !");
+                return;
+            }
             if (MessageBox.Show("Do you want to Delete preset-->" +
            preset.devPreNames[prePos].Trim() + " ?", "Preset Delete", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
             {
