@@ -158,7 +158,7 @@ namespace LanleVio {
 				if (device.AppId == LanleVio.Util.DeviceManager.RIO_200_ID) {
 					i = "IO822Page";
 					device.TempDevName = tbName.Text;
-					LanleVio.Util.CommonUtil.sendMsgWithoutData(i, 500, 581, device.AppId);
+					LanleVio.Util.CommonUtil.sendMsgWithoutData(i, LanleVio.Common.MY_WM_COPY, 581, device.AppId);
 				}
 				else if (device.AppId == LanleVio.Util.DeviceManager.RVA_200_ID || device.AppId == LanleVio.Util.DeviceManager.RVC1000_ID) {
 					i = "RcPage";
@@ -180,7 +180,7 @@ namespace LanleVio {
 					else {
 						devManager.strChNames[devManager.tempChPos] = tbName.Text;
 					}
-					LanleVio.Util.CommonUtil.sendMsgWithoutData(i, 500, 581, type);
+					LanleVio.Util.CommonUtil.sendMsgWithoutData(i, LanleVio.Common.MY_WM_COPY, 581, type);
 				}
 				else if (device.AppId == LanleVio.Util.DeviceManager.RPM200_ID) {
 					i = "M800RMPage";
@@ -190,7 +190,7 @@ namespace LanleVio {
 					else {
 						device.RmZoneNames[device.tempZonePos] = tbName.Text;
 					}
-					LanleVio.Util.CommonUtil.sendMsgWithoutData(i, 500, 581, type);
+					LanleVio.Util.CommonUtil.sendMsgWithoutData(i, LanleVio.Common.MY_WM_COPY, 581, type);
 				}
 				this.Close();
 			}
@@ -355,12 +355,12 @@ namespace LanleVio {
 				// 500/103.
 				device.tempPassword = newPwd.Password;
 				if (device.AppId == LanleVio.Util.DeviceManager.RVA_200_ID || device.AppId == LanleVio.Util.DeviceManager.RVC1000_ID)
-					LanleVio.Util.CommonUtil.sendMsgWithoutData("RcPage", 500, 103, 0);
+					LanleVio.Util.CommonUtil.sendMsgWithoutData("RcPage", LanleVio.Common.MY_WM_COPY, 103, 0);
 				else if (device.AppId == LanleVio.Util.DeviceManager.RVC100D_ID) {
-					LanleVio.Util.CommonUtil.sendMsgWithoutData("RctPage", 500, 103, 0);
+					LanleVio.Util.CommonUtil.sendMsgWithoutData("RctPage", LanleVio.Common.MY_WM_COPY, 103, 0);
 				}
 				else if (device.AppId == LanleVio.Util.DeviceManager.RPM200_ID) {
-					LanleVio.Util.CommonUtil.sendMsgWithoutData("M800RMPage", 500, 103, 0);
+					LanleVio.Util.CommonUtil.sendMsgWithoutData("M800RMPage", LanleVio.Common.MY_WM_COPY, 103, 0);
 				}
 				else {
 					ShowMsgHint(d);
@@ -595,9 +595,9 @@ namespace LanleVio {
 			// Device state is cleared before the three pages receive message 500/583, so they are
 			// notified only after the lists have already been emptied.
 			ClearConnectData();
-			LanleVio.Util.CommonUtil.sendMsgWithoutData("MainWindow", 500, 583, 0);
-			LanleVio.Util.CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, 583, 0);
-			LanleVio.Util.CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, 583, 0);
+			LanleVio.Util.CommonUtil.sendMsgWithoutData("MainWindow", LanleVio.Common.MY_WM_COPY, 583, 0);
+			LanleVio.Util.CommonUtil.sendMsgWithoutData("DeviceInfoPage", LanleVio.Common.MY_WM_COPY, 583, 0);
+			LanleVio.Util.CommonUtil.sendMsgWithoutData("DeviceConfigPage", LanleVio.Common.MY_WM_COPY, 583, 0);
 		}
 
 		public void ClearConnectData() {

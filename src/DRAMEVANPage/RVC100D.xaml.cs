@@ -117,9 +117,9 @@ namespace LanleVio.DRAMEVANPage
                 EndRecall();
                 setRotateStatus(false);
             }));
-            CommonUtil.sendMsgWithoutData("SystemPage", 500, 0x58,0);
-            CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, 0x58, 0);
-            CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, 0x58, 0);
+            CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, 0x58,0);
+            CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 0x58, 0);
+            CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 0x58, 0);
         }
         public void UpdateUI_30600ex()
         {

@@ -133,11 +133,11 @@ namespace LanleVio.Util
                 {
                     if (isLoadAll)
                     {
-                        CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, 595, cmdType);
+                        CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, 595, cmdType);
                     }
                     else
                     {
-                        CommonUtil.sendMsgWithoutData("MainWindow", 500, 591, cmdType);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 591, cmdType);
                     }
                 }
                 else
@@ -397,7 +397,7 @@ namespace LanleVio.Util
                     client.Client.Dispose();
                     conn = false;
                     ConsoleUtil.Log("正常關閉UdpSocket");
-                    CommonUtil.sendMsgWithoutData("MainWindow", 500, 589, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 589, 0);
                 }
                 else
                 {

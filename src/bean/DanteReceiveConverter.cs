@@ -110,7 +110,7 @@ namespace LanleVio.bean
         //转换接收到的数据
         public void ConvertBytes(DispatcherObject obj,string ip, byte[] datas)
         {
-            CommonUtil.sendMsgWithoutData("MainWindow", 500, 582, 0);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 582, 0);
             int appId = 0;
             int devId = 0;
             //消息系统ID
@@ -260,12 +260,12 @@ namespace LanleVio.bean
                     byte[] tempBuffer2 = dicBuffer[devId + BaseConn.F_Dante_Rout_Rec_Recall];
                     CommonUtil.printAryByte("接收到F_Dante_Rout_Rec_Recall返回===", tempBuffer2);
                     dataConvert.converDanteRoutRecallData(tempBuffer2);
-                    CommonUtil.sendMsgWithoutData("DanteRoutPage",500, BaseConn.F_Dante_Rout_Rec_Recall, 0);
+                    CommonUtil.sendMsgWithoutData("DanteRoutPage",Common.MY_WM_COPY, BaseConn.F_Dante_Rout_Rec_Recall, 0);
                     if (danteConn.getResendFlag(BaseConn.MSG_DANTE_ROUT_RECALL))
                     {
                         danteConn.changeBool(BaseConn.MSG_DANTE_ROUT_RECALL, false);
-                        CommonUtil.sendMsgWithoutData("MainWindow", 500,BaseConn.A8F_DeviceConn_Resend_000, 0);
-                        CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.MSG_DELAY_TIME,1);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY,BaseConn.A8F_DeviceConn_Resend_000, 0);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.MSG_DELAY_TIME,1);
                     }
                 }
             }
@@ -274,10 +274,10 @@ namespace LanleVio.bean
                 CommonUtil.printAryByte("接收到Config ID返回===" + Convert.ToString(devId, 16) + "===========", datas);
                 dataConvert.convertConfigIDData(obj, ip, datas);
                 dataConvert.ResetConfigIdRouting();
-                CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.F_GET_FACTORY_RECALL, 0);
-                CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.F_GET_FACTORY_RECALL, 0);
-                CommonUtil.sendMsgWithoutData("DanteRoutPage", 500, BaseConn.F_GET_FACTORY_RECALL, 0);
-                CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.F_GET_ConfigIP, 0);
+                CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.F_GET_FACTORY_RECALL, 0);
+                CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.F_GET_FACTORY_RECALL, 0);
+                CommonUtil.sendMsgWithoutData("DanteRoutPage", Common.MY_WM_COPY, BaseConn.F_GET_FACTORY_RECALL, 0);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.F_GET_ConfigIP, 0);
             }
             
             if (cmd == BaseConn.A8F_CUS_SAVED_SCENE_REC && appId == DeviceManager.A8_ID)
@@ -291,9 +291,9 @@ namespace LanleVio.bean
 
                     if (devManager.isSaveAll || devManager.isLoadALL)
                     {
-                        CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+                        CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
                         CommonUtil.InvokeDelayTask(()=> {
-                            CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.FRESH_ALL_SAVE_DEV_LIST, 0);
+                            CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.FRESH_ALL_SAVE_DEV_LIST, 0);
                         }, 5000);
                     }
                     if (devManager.curDevPos >= 0)
@@ -306,7 +306,7 @@ namespace LanleVio.bean
                         danteConn.changeBool(BaseConn.A8F_LoadSavePage_Recall, false);
                         CommonUtil.InvokeDelayTask(() =>
                         {
-                            CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_DeviceConn_Resend_000, 0);
+                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_DeviceConn_Resend_000, 0);
                         }, 2500);
                         
                     }
@@ -315,9 +315,9 @@ namespace LanleVio.bean
                         danteConn.changeBool(BaseConn.A8F_LoadSavePage_Recall_Copy, false);
                         CommonUtil.InvokeDelayTask(()=> {
                             ConsoleUtil.Log("进入InvokeDelayTask===============PC LOAD SUCCESS");
-                            CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", 500, BaseConn.MSG_PC_OP_SUCCESS, 1);
-                            CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_LoadSavePage_Recall_Copy);
-                            CommonUtil.sendMsgWithoutData("DspPage", 500, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_LoadSavePage_Recall_Copy);
+                            CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", Common.MY_WM_COPY, BaseConn.MSG_PC_OP_SUCCESS, 1);
+                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_LoadSavePage_Recall_Copy);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_LoadSavePage_Recall_Copy);
                         }, BaseConn.INTERVAL_6000);
                         
                     }
@@ -326,21 +326,21 @@ namespace LanleVio.bean
                         ConsoleUtil.Log("BaseConn.Dev_Load..........");
                         danteConn.changeBool(BaseConn.A8F_LoadSavePage_Save_Load, false);
 
-                        CommonUtil.sendMsgWithoutData("MainWindow", 500,BaseConn.MSG_DELAY_TIME ,1);
-                        CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_LoadSavePage_Save_Load);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY,BaseConn.MSG_DELAY_TIME ,1);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_LoadSavePage_Save_Load);
                     }
                     if (danteConn.getResendFlag(BaseConn.A8F_LoadSavePage_PCCN))
                     {
                         danteConn.changeBool(BaseConn.A8F_LoadSavePage_PCCN, false);
 
-                        CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_LoadSavePage_PCCN);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_LoadSavePage_PCCN);
                     }
                     if (danteConn.getResendFlag(BaseConn.A8F_LoadSavePage_LoadII))
                     {
                         danteConn.changeBool(BaseConn.A8F_LoadSavePage_LoadII, false);
                         CommonUtil.InvokeDelayTask(()=> {
                             danteConn.FreshAckLock(false);
-                            CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_DeviceConn_Resend_000, 0);
+                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_DeviceConn_Resend_000, 0);
                         },20000);
                     }
                 }
@@ -356,20 +356,20 @@ namespace LanleVio.bean
                         dev.IsRecall = true;
                         CommonUtil.printAryByte("接收到Sub F_CURRENT_SCEN 返回===", datas);
                         dataConvert.convertRcPageRecallData(obj, appId, devId, datas);
-                        CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+                        CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
                     }
                 }
                 else
                 {
                     CommonUtil.printAryByte("接收到Sub F_CURRENT_SCEN 返回===", datas);
                     dataConvert.convertRcPageRecallData(obj, appId, devId, datas);
-                    CommonUtil.sendMsgWithoutData("RcPage", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.RESEND_ACK_COUNT, 0);
-                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.RESEND_ACK_COUNT, 0);
+                    CommonUtil.sendMsgWithoutData("RcPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.RESEND_ACK_COUNT, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.RESEND_ACK_COUNT, 0);
                     if (danteConn.getResendFlag(BaseConn.RCTPage_NormalRecall))
                     {
                         danteConn.changeBool(BaseConn.RCTPage_NormalRecall, false);
-                        execute.DelayExecute(3000, () => CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_DeviceConn_Resend_000, 0));
+                        execute.DelayExecute(3000, () => CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_DeviceConn_Resend_000, 0));
                     }
                 }
             }
@@ -380,13 +380,13 @@ namespace LanleVio.bean
                 {
                     CommonUtil.printAryByte("接收到Sub F_RM800_BASIC 返回===", dicBuffer[devId + BaseConn.F_RM800_BASIC]);
                     dataConvert.convertRMBasicData(obj, appId, devId, dicBuffer[devId + BaseConn.F_RM800_BASIC]);
-                    CommonUtil.sendMsgWithoutData("M800RMPage", 500, BaseConn.F_RM800_BASIC, devId);
-                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.F_RM800_BASIC, 0);
-                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.F_RM800_BASIC, 0);
+                    CommonUtil.sendMsgWithoutData("M800RMPage", Common.MY_WM_COPY, BaseConn.F_RM800_BASIC, devId);
+                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.F_RM800_BASIC, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.F_RM800_BASIC, 0);
                     if (danteConn.getResendFlag(BaseConn.RPMPage_NormalRecall))
                     {
                         danteConn.changeBool(BaseConn.RPMPage_NormalRecall, false);
-                        CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_DeviceConn_Resend_000, 0);   
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_DeviceConn_Resend_000, 0);   
                     }
                 }
             }
@@ -397,7 +397,7 @@ namespace LanleVio.bean
                 {
                     CommonUtil.printAryByte("接收到Sub F_RM800_ZONE_1 返回===", dicBuffer[devId + BaseConn.F_RM800_ZONE_1]);
                     dataConvert.convertRMZoneData(cmd, obj, appId, devId, dicBuffer[devId + BaseConn.F_RM800_ZONE_1]);
-                    CommonUtil.sendMsgWithoutData("M800RMPage", 500, BaseConn.F_RM800_ZONE_1, 0);
+                    CommonUtil.sendMsgWithoutData("M800RMPage", Common.MY_WM_COPY, BaseConn.F_RM800_ZONE_1, 0);
                 }
             }
             if (appId == DeviceManager.RPM200_ID && cmd == BaseConn.F_RM800_ZONE_2)
@@ -410,11 +410,11 @@ namespace LanleVio.bean
                     {
                         ConsoleUtil.Log("enter rm isSaveAll");
                         dataConvert.convertAllSavePreset(devId);
-                        CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+                        CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
                     }
                     else
                     {
-                        CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.MSG_DELAY_TIME, 1);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.MSG_DELAY_TIME, 1);
                     }
 
                     if (danteConn.getResendFlag(BaseConn.A8F_LoadSavePage_Recall_Zone2))
@@ -428,27 +428,27 @@ namespace LanleVio.bean
                             ConsoleUtil.Log("devid Rpm loading============="+devManager.loadDev.StrDevId);
                         }
                         danteConn.changeBool(BaseConn.A8F_LoadSavePage_Recall_Zone2, false);
-                        CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-                        CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.FRESH_ALL_SAVE_DEV_LIST, 0);
+                        CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+                        CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.FRESH_ALL_SAVE_DEV_LIST, 0);
 
                     }
                     else
                     {
-                        CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.MSG_DELAY_TIME, 1);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.MSG_DELAY_TIME, 1);
                         
                     }
                         
                     dataConvert.convertRMZoneData(cmd, obj, appId, devId, dicBuffer[devId + BaseConn.F_RM800_ZONE_2]);
-                    CommonUtil.sendMsgWithoutData("M800RMPage", 500, BaseConn.F_RM800_ZONE_2, 0);
+                    CommonUtil.sendMsgWithoutData("M800RMPage", Common.MY_WM_COPY, BaseConn.F_RM800_ZONE_2, 0);
                     if (danteConn.getResendFlag(BaseConn.RPMPage_NormalRecall_Zone2))
                     {
                         ConsoleUtil.Log("enter rm recall");
                         danteConn.changeBool(BaseConn.RPMPage_NormalRecall_Zone2, false);
-                        CommonUtil.sendMsgWithoutData("M800RMPage", 500, BaseConn.F_PC_CONTROLLER_ZONE_2, BaseConn.F_RM800_ZONE_2);
+                        CommonUtil.sendMsgWithoutData("M800RMPage", Common.MY_WM_COPY, BaseConn.F_PC_CONTROLLER_ZONE_2, BaseConn.F_RM800_ZONE_2);
                     }
                 }
-                CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.RESEND_ACK_COUNT, 0);
-                CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.RESEND_ACK_COUNT, 0);
+                CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.RESEND_ACK_COUNT, 0);
+                CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.RESEND_ACK_COUNT, 0);
             }
 
             if (appId == DeviceManager.RVC100D_ID && cmd == BaseConn.A8F_CUS_SAVED_SCENE_REC)
@@ -458,22 +458,22 @@ namespace LanleVio.bean
                     ConsoleUtil.Log("接收到rvc100D-----recall");
                     dataConvert.convertRctPageRecallData(obj, appId, devId, dicBuffer[RCT_SCENE]);
                     dataConvert.convertAllSavePreset(devId);
-                    CommonUtil.sendMsgWithoutData("RctPage", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, devId);
-                    CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+                    CommonUtil.sendMsgWithoutData("RctPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, devId);
+                    CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
                     if (danteConn.getResendFlag(BaseConn.A8F_LoadSavePage_Recall_Default))
                     {
                         danteConn.changeBool(BaseConn.A8F_LoadSavePage_Recall_Default, false);
-                        CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_DeviceConn_Resend_000, 0);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_DeviceConn_Resend_000, 0);
       
                     }
                     if (danteConn.getResendFlag(BaseConn.A8F_LoadSavePage_Recall_Save_Load_Switch))
                     {
                         danteConn.changeBool(BaseConn.A8F_LoadSavePage_Recall_Save_Load_Switch, false);      
-                        CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.FRESH_ALL_SAVE_DEV_LIST, 0);
+                        CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.FRESH_ALL_SAVE_DEV_LIST, 0);
                     }        
                 }
-                CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.RESEND_ACK_COUNT, 0);
-                CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.RESEND_ACK_COUNT, 0);
+                CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.RESEND_ACK_COUNT, 0);
+                CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.RESEND_ACK_COUNT, 0);
             }
             
 
@@ -494,7 +494,7 @@ namespace LanleVio.bean
                             if (subCmd == 83 || subCmd == 84)
                             {
                                 CommonUtil.printAryByte("接收到EQ Flat返回===", datas);
-                                CommonUtil.sendMsgWithoutData("DspPage", 500, 507, 0);
+                                CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 507, 0);
                             }
                             if (!devManager.mainVerLock)
                             {
@@ -504,65 +504,65 @@ namespace LanleVio.bean
                                     devManager.meterCount = 0;
                                     ConsoleUtil.Log("进入刷新...meter数据为0");
                                     dataConvert.convertMeterDefault(appId, devId, ip);
-                                    CommonUtil.sendMsgWithoutData("GainPage", 500, BaseConn.A8F_METER_REC, 0);
-                                    CommonUtil.sendMsgWithoutData("DspPage", 500, BaseConn.A8F_METER_REC, 0);
+                                    CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, BaseConn.A8F_METER_REC, 0);
+                                    CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, BaseConn.A8F_METER_REC, 0);
                                 }
                                 dataConvert.convertRecOnlineDevice(datas);
                                 dataConvert.IdentyOnlineStatus();
-                                CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.A8F_INIT_DEV_DATA, 0);
+                                CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.A8F_INIT_DEV_DATA, 0);
                                 if (devManager.curSubDevice != null)
-                                    CommonUtil.sendMsgWithoutData(CommonUtil.GetSubMsgPageAckStatus(devManager.curSubDevice), 500, BaseConn.A8F_INIT_DEV_DATA, 0);
+                                    CommonUtil.sendMsgWithoutData(CommonUtil.GetSubMsgPageAckStatus(devManager.curSubDevice), Common.MY_WM_COPY, BaseConn.A8F_INIT_DEV_DATA, 0);
                             }
                             break;
                         case BaseConn.A8F_GET_EQ:
                         case BaseConn.A8R_GET_EQ:
                             CommonUtil.printAryByte("接收到EQ返回===", datas);
                             dataConvert.convertEQData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", 500, 503, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 503, 0);
                             break;
                         case BaseConn.A8F_GET_IN_GATE:
                             CommonUtil.printAryByte("接收到IN_GATE返回===", datas);
                             dataConvert.convertGateData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", 500, BaseConn.A8F_GET_IN_GATE, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, BaseConn.A8F_GET_IN_GATE, 0);
                             break;
                         case BaseConn.A8F_GET_COMP:
                         case BaseConn.A8R_GET_COMP:
                             CommonUtil.printAryByte("接收到COMP返回===", datas);
                             dataConvert.convertCompData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", 500, 504, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 504, 0);
                             break;
                         case BaseConn.A8F_GET_48V_VAR:
                             CommonUtil.printAryByte("接收到48v返回===", datas);
                             dataConvert.convert48VData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", 500, BaseConn.A8F_GET_48V_VAR, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, BaseConn.A8F_GET_48V_VAR, 0);
                             break;
                         case BaseConn.A8F_GET_INVER_PHA:
                         case BaseConn.A8R_INVERT:
                             CommonUtil.printAryByte("接收到Invert返回===", datas);
                             dataConvert.convertInvertData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", 500, 506, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 506, 0);
                             break;
                         case BaseConn.A8FSET_SENSITIVE:
                             CommonUtil.printAryByte("接收到Sensitive返回===", datas);
                             dataConvert.convertSensitiveData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", 500, BaseConn.A8FSET_SENSITIVE, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, BaseConn.A8FSET_SENSITIVE, 0);
                             break;
                         case BaseConn.A8F_DELAY:
                         case BaseConn.A8R_DELAY:
                             CommonUtil.printAryByte("接收到Delay返回===", datas);
                             dataConvert.convertDelayData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", 500, 505, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 505, 0);
                             break;
                         case BaseConn.A8F_MUTE_GROUP:
                             CommonUtil.printAryByte("接收到Mute返回===", datas);
                             dataConvert.convertMuteData(datas);
-                            CommonUtil.sendMsgWithoutData("GainPage", 500, BaseConn.A8F_MUTE_GROUP, 0);
+                            CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, BaseConn.A8F_MUTE_GROUP, 0);
                             break;
                         case BaseConn.A8F_BASIC_GAIN:
                         case BaseConn.A8R_BASIC_GAIN:
                             CommonUtil.printAryByte("接收到GAIN返回===", datas);
                             dataConvert.convertGainData(datas);
-                            CommonUtil.sendMsgWithoutData("GainPage", 500, 508, 0);
+                            CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, 508, 0);
                             break;
                         case BaseConn.A8F_GET_DUCK_PRIORITY:
                             CommonUtil.printAryByte("接收到Ducker Priority返回===", datas);
@@ -571,17 +571,17 @@ namespace LanleVio.bean
                         case BaseConn.A8F_DUCKER:
                             CommonUtil.printAryByte("接收到Ducker返回===", datas);
                             dataConvert.convertDuckerData(datas);
-                            CommonUtil.sendMsgWithoutData("DuckerPage", 500, BaseConn.A8F_DUCKER, 0);
+                            CommonUtil.sendMsgWithoutData("DuckerPage", Common.MY_WM_COPY, BaseConn.A8F_DUCKER, 0);
                             break;
                         case BaseConn.A8F_Auto_Mixer:
                             CommonUtil.printAryByte("接收到AutoMixer返回===", datas);
                             dataConvert.convertAutoMixerData(datas);
-                            CommonUtil.sendMsgWithoutData("AutoMixerPage", 500, BaseConn.A8F_Auto_Mixer, 0);
+                            CommonUtil.sendMsgWithoutData("AutoMixerPage", Common.MY_WM_COPY, BaseConn.A8F_Auto_Mixer, 0);
                             break;
                         case BaseConn.F_Auto_Mixer_Effect:
                             CommonUtil.printAryByte("接收到AutoMixerOther返回===", datas);
                             dataConvert.convertAutoMixerOtherData(datas);
-                            CommonUtil.sendMsgWithoutData("AutoMixerPage", 500, BaseConn.F_Auto_Mixer_Effect, 0);
+                            CommonUtil.sendMsgWithoutData("AutoMixerPage", Common.MY_WM_COPY, BaseConn.F_Auto_Mixer_Effect, 0);
                             break;
                         case BaseConn.A8F_SYS_GPI:
                             CommonUtil.printAryByte("接收到System GPI返回===", datas);
@@ -589,9 +589,9 @@ namespace LanleVio.bean
                             if (danteConn.getResendFlag(BaseConn.A8F_SysPage_SetGPI))
                             {
                                 danteConn.changeBool(BaseConn.A8F_SysPage_SetGPI, false);
-                                CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_DeviceConn_Resend_000, 0);
+                                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_DeviceConn_Resend_000, 0);
                             }
-                            CommonUtil.sendMsgWithoutData("SystemPage", 500, BaseConn.A8F_SYS_GPI, 0);
+                            CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, BaseConn.A8F_SYS_GPI, 0);
                             break;
                         case BaseConn.A8F_EMGNCY_OUT:
                             CommonUtil.printAryByte("接收到Emergency out返回===", datas);
@@ -600,21 +600,21 @@ namespace LanleVio.bean
                             if (danteConn.getResendFlag(BaseConn.A8F_EmergencyPage_SentEmergencyOut))
                             {
                                 danteConn.changeBool(BaseConn.A8F_EmergencyPage_SentEmergencyOut, false);
-                                CommonUtil.sendMsgWithoutData("EmergencyWindow", 500, BaseConn.A8F_DeviceConn_Resend_000, 0);
-                                CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.MSG_DELAY_TIME, 1);
+                                CommonUtil.sendMsgWithoutData("EmergencyWindow", Common.MY_WM_COPY, BaseConn.A8F_DeviceConn_Resend_000, 0);
+                                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.MSG_DELAY_TIME, 1);
                             }
                             if (danteConn.getResendFlag(BaseConn.A8F_EmergencyPage_SentEmergencyUndo))
                             {
                                 danteConn.changeBool(BaseConn.A8F_EmergencyPage_SentEmergencyUndo, false);
-                                CommonUtil.sendMsgWithoutData("EmergencyWindow", 500, BaseConn.A8F_DeviceConn_Resend_000, 0);
-                                CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.MSG_DELAY_TIME, 1);
+                                CommonUtil.sendMsgWithoutData("EmergencyWindow", Common.MY_WM_COPY, BaseConn.A8F_DeviceConn_Resend_000, 0);
+                                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.MSG_DELAY_TIME, 1);
                             }
-                            CommonUtil.sendMsgWithoutData("EmergencyWindow", 500, BaseConn.A8F_EMGNCY_OUT, devManager.emgFlag);       
+                            CommonUtil.sendMsgWithoutData("EmergencyWindow", Common.MY_WM_COPY, BaseConn.A8F_EMGNCY_OUT, devManager.emgFlag);       
                             break;
                         case BaseConn.A8FSYS_RELAY:
                             CommonUtil.printAryByte("接收到System Relay返回===", datas);
                             dataConvert.convertSysRelayData(datas);
-                            CommonUtil.sendMsgWithoutData("SystemPage", 500, BaseConn.A8FSYS_RELAY, 0);
+                            CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, BaseConn.A8FSYS_RELAY, 0);
                             break;
                         case BaseConn.A8F_CHANNEL_NAME_REC:
                             int chSection = datas[12];
@@ -624,34 +624,34 @@ namespace LanleVio.bean
                             else
                                 editCh = datas[11] - 1 + 12;
                             dataConvert.convertChannelNameData(datas);
-                            CommonUtil.sendMsgWithoutData("GainPage", 500, BaseConn.A8F_CHANNEL_NAME_REC, editCh);
-                            CommonUtil.sendMsgWithoutData("MatrixPage", 500, BaseConn.A8F_CHANNEL_NAME_REC, editCh);
-                            CommonUtil.sendMsgWithoutData("RcPage", 500, BaseConn.A8F_CHANNEL_NAME_REC, editCh);
+                            CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, BaseConn.A8F_CHANNEL_NAME_REC, editCh);
+                            CommonUtil.sendMsgWithoutData("MatrixPage", Common.MY_WM_COPY, BaseConn.A8F_CHANNEL_NAME_REC, editCh);
+                            CommonUtil.sendMsgWithoutData("RcPage", Common.MY_WM_COPY, BaseConn.A8F_CHANNEL_NAME_REC, editCh);
                            
                             break;
                         case BaseConn.A8FRD_CHANGE_NAME:
                             CommonUtil.printAryByte("接收到Change_Device_Name返回===", datas);
                             dataConvert.convertDevNameData(datas);
-                            CommonUtil.sendMsgWithoutData("SystemPage", 500, BaseConn.A8FRD_CHANGE_NAME, 0);
-                            CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.A8FRD_CHANGE_NAME, 0);
-                            CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.A8FRD_CHANGE_NAME, 0);
-                            CommonUtil.sendMsgWithoutData("DanteRoutPage", 500, BaseConn.A8FRD_CHANGE_NAME, 0);
+                            CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, BaseConn.A8FRD_CHANGE_NAME, 0);
+                            CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.A8FRD_CHANGE_NAME, 0);
+                            CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.A8FRD_CHANGE_NAME, 0);
+                            CommonUtil.sendMsgWithoutData("DanteRoutPage", Common.MY_WM_COPY, BaseConn.A8FRD_CHANGE_NAME, 0);
                             break;
                         case BaseConn.A8F_MATRIX_ON_OFF:
                             CommonUtil.printAryByte("接收到Matrix返回===", datas);
                             dataConvert.convertMatrixData(datas);
-                            CommonUtil.sendMsgWithoutData("MatrixPage", 500, BaseConn.A8F_MATRIX_ON_OFF, 0);
-                            CommonUtil.sendMsgWithoutData("FbcPage", 500, BaseConn.A8F_MATRIX_ON_OFF, 0);
+                            CommonUtil.sendMsgWithoutData("MatrixPage", Common.MY_WM_COPY, BaseConn.A8F_MATRIX_ON_OFF, 0);
+                            CommonUtil.sendMsgWithoutData("FbcPage", Common.MY_WM_COPY, BaseConn.A8F_MATRIX_ON_OFF, 0);
                             break;
                         case BaseConn.A8F_FBCSet_FLAT:
                             CommonUtil.printAryByte("接收到F_FBC_SET返回===", datas);
                             dataConvert.convertFbcSetData(datas);
-                            CommonUtil.sendMsgWithoutData("FbcPage", 500, BaseConn.A8F_FBCSet_FLAT, 0);
+                            CommonUtil.sendMsgWithoutData("FbcPage", Common.MY_WM_COPY, BaseConn.A8F_FBCSet_FLAT, 0);
                             break;
                         case BaseConn.A8F_FBC_DYN_FLAT:
                             CommonUtil.printAryByte("接收到F_FBC_DYN返回===", datas);
                             dataConvert.convertFbcDynData(datas);
-                            CommonUtil.sendMsgWithoutData("FbcPage", 500, BaseConn.A8F_FBC_DYN_FLAT, 0);
+                            CommonUtil.sendMsgWithoutData("FbcPage", Common.MY_WM_COPY, BaseConn.A8F_FBC_DYN_FLAT, 0);
                             break;
                         case BaseConn.F_GET_DANTE_CHNAME:
                             CommonUtil.printAryByte("接收到F_GET_DANTE_CHNAME返回===", datas);
@@ -661,23 +661,23 @@ namespace LanleVio.bean
                             CommonUtil.printAryByte("接收到Meter返回===", datas);
                             devManager.meterCount = 0;
                             dataConvert.convertMeterData(datas);
-                            CommonUtil.sendMsgWithoutData("GainPage", 500, BaseConn.A8F_METER_REC, 0);
-                            CommonUtil.sendMsgWithoutData("DspPage", 500, BaseConn.A8F_METER_REC, 0);
+                            CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, BaseConn.A8F_METER_REC, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, BaseConn.A8F_METER_REC, 0);
                             break;
                         case BaseConn.F_Dante_Rout_Changed:
                             CommonUtil.printAryByte("接收到Change Rout Data返回===", datas);
                             dataConvert.convertDanteRoutSingleData(appId, devId, ip, datas);
-                            CommonUtil.sendMsgWithoutData("DanteRoutPage", 500, BaseConn.F_Dante_Rout_Changed, 0);
+                            CommonUtil.sendMsgWithoutData("DanteRoutPage", Common.MY_WM_COPY, BaseConn.F_Dante_Rout_Changed, 0);
                             break;
                         case BaseConn.F_FBC_Status:
                             CommonUtil.printAryByte("接收到FBC STATUS返回===", datas);
                             dataConvert.convertFbcStatsData(datas);
-                            CommonUtil.sendMsgWithoutData("FbcPage", 500, BaseConn.F_FBC_Status, 0);
+                            CommonUtil.sendMsgWithoutData("FbcPage", Common.MY_WM_COPY, BaseConn.F_FBC_Status, 0);
                             break;
                         case BaseConn.A8F_VOLUME_PRIORITY:
                             CommonUtil.printAryByte("接收到F_VOL_PRIORITY返回===", datas);
                             dataConvert.convertVolumePriority(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", 500, BaseConn.A8F_VOLUME_PRIORITY, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, BaseConn.A8F_VOLUME_PRIORITY, 0);
                             break;
                         case BaseConn.A8F_STOP_METER_REC:
                             CommonUtil.printAryByte("接收到F_STOP_METER返回===", datas);
@@ -686,26 +686,26 @@ namespace LanleVio.bean
                         case Command.F_RESTORE_DEF_SET:
                         case Command.F_RESET_FACTORY:
                             danteConn.changeBool(CutCmdType.RESTORE_DEFAULT_FACTORY, false);
-                            CommonUtil.sendMsgWithoutData("MainWindow", 500, 584, 1);
+                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 584, 1);
                             break;
                         case BaseConn.A8F_GET_LOCK:
                             CommonUtil.printAryByte("接收到Lock返回===", datas);
                             dataConvert.convertLockData(datas);
-                            CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.A8F_GET_LOCK, 0);
+                            CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.A8F_GET_LOCK, 0);
                             if (danteConn.getResendFlag(BaseConn.A8F_DeviceConfigPage_SetLockId))
                             {
                                 danteConn.changeBool(BaseConn.A8F_DeviceConfigPage_SetLockId, false);
-                                CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_DeviceConn_Resend_000, 0);
+                                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_DeviceConn_Resend_000, 0);
                             }
                             if (danteConn.getResendFlag(BaseConn.A8F_DeviceConfigPage_SetLockAll))
                             {
                                 danteConn.changeBool(BaseConn.A8F_DeviceConfigPage_SetLockAll, false);
-                                CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_DeviceConn_Resend_000, 0);
+                                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_DeviceConn_Resend_000, 0);
                             }
                             if (danteConn.getResendFlag(BaseConn.A8F_DeviceConfigPage_SetLockSingal))
                             {
                                 danteConn.changeBool(BaseConn.A8F_DeviceConfigPage_SetLockSingal, false);
-                                CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_DeviceConfigPage_SetLockSingal);
+                                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_DeviceConfigPage_SetLockSingal);
                             }
                             break;
                         case BaseConn.A8F_Save_Preset_Name:
@@ -716,16 +716,16 @@ namespace LanleVio.bean
                                 if (danteConn.getResendFlag(BaseConn.A8F_AllSaveWindow_GetDevName))
                                 {
                                     danteConn.changeBool(BaseConn.A8F_AllSaveWindow_GetDevName, false);
-                                    CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_AllSaveWindow_GetDevName);
+                                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_AllSaveWindow_GetDevName);
                                 }
                                 if (danteConn.getResendFlag(BaseConn.A8F_LoadSavePage_Copy))
                                 {
                                     danteConn.changeBool(BaseConn.A8F_LoadSavePage_Copy, false);
-                                    CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_LoadSavePage_Copy);
+                                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.A8F_LoadSavePage_Copy);
                                 }
                             }
                             
-                            CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", 500, BaseConn.A8F_Save_Preset_Name, 0);
+                            CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", Common.MY_WM_COPY, BaseConn.A8F_Save_Preset_Name, 0);
                             break;
                         case BaseConn.F_EXP_TO_PC:
                             if (dataStart == addrByte - 1)
@@ -734,13 +734,13 @@ namespace LanleVio.bean
                                 CommonUtil.printAryByte("接收到F_EXP_TO_PC返回===", dicBuffer[devId + BaseConn.F_EXP_TO_PC]);
                                 dataConvert.convertExport2PcData(dicBuffer[devId + BaseConn.F_EXP_TO_PC]);
 
-                                CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", 500, BaseConn.F_EXP_TO_PC, 0);
+                                CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", Common.MY_WM_COPY, BaseConn.F_EXP_TO_PC, 0);
                             }
                             break;
                         case BaseConn.F_IMP_TO_DEV:
                             CommonUtil.printAryByte("接收到F_IMP_TO_DEV_REC返回===", datas);
                             dataConvert.convertImport2DevData(datas);
-                            CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", 500, BaseConn.F_IMP_TO_DEV, 0);
+                            CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", Common.MY_WM_COPY, BaseConn.F_IMP_TO_DEV, 0);
                             break;
                         case BaseConn.A8F_ACK_PACK_CMD_REC:
                             int cutid = datas[11];
@@ -800,7 +800,7 @@ namespace LanleVio.bean
                                     
                                     ConsoleUtil.Log("接受到错误E8反馈.."+datas[17]);
                                     danteConn.ClearAll();
-                                    CommonUtil.sendMsgWithoutData("SaveLoadCopyPage",500,598,0);
+                                    CommonUtil.sendMsgWithoutData("SaveLoadCopyPage",Common.MY_WM_COPY,598,0);
                                 }
                             }
                             break;
@@ -810,7 +810,7 @@ namespace LanleVio.bean
                                 ConsoleUtil.Log("receive Fcut_Success==F_IMP_TO_DEV");
                                 devManager.resendTotal = 0;
                                 danteConn.ClearAll();
-                                CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", 500, 599, devManager.impPos);
+                                CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", Common.MY_WM_COPY, 599, devManager.impPos);
 
                             }else if(datas[11] == BaseConn.A8F_SAVE_PRE_SCEN &&datas[12] == 8){
                                 danteConn.ClearAll();
@@ -819,7 +819,7 @@ namespace LanleVio.bean
                             else if (datas[11] == 155 && datas[12] == 1)
                             {
                                 danteConn.ClearAll();
-                                CommonUtil.sendMsgWithoutData("RctPage", 500, 590, 155);
+                                CommonUtil.sendMsgWithoutData("RctPage", Common.MY_WM_COPY, 590, 155);
                             }
                             else if (datas[11] == BaseConn.F_RM800_BASIC && datas[12] == 2)
                             {
@@ -845,7 +845,7 @@ namespace LanleVio.bean
                             {
                                 ConsoleUtil.Log("接受到F_CUT_SUC...F_RM800_ZONE_2");
                                 danteConn.ClearAll();
-                                CommonUtil.sendMsgWithoutData("M800RMPage", 500, BaseConn.F_PC_CONTROLLER_ZONE_2, BaseConn.F_RM800_ZONE_2);
+                                CommonUtil.sendMsgWithoutData("M800RMPage", Common.MY_WM_COPY, BaseConn.F_PC_CONTROLLER_ZONE_2, BaseConn.F_RM800_ZONE_2);
                             }
                             break;
                     }
@@ -872,7 +872,7 @@ namespace LanleVio.bean
                                     danteConn.changeBool(BaseConn.RESEND_SAVE_NAME, false);
                                     danteConn.ClearAll();
                                     ConsoleUtil.Log("end the success ClearAll");
-                                    CommonUtil.sendMsgWithoutData("RcPage", 500, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.RESEND_SAVE_NAME);
+                                    CommonUtil.sendMsgWithoutData("RcPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.RESEND_SAVE_NAME);
                                 }
                                 if (danteConn.getResendFlag(BaseConn.RESEND_ALL_SAVE_LOAD))
                                 {
@@ -882,14 +882,14 @@ namespace LanleVio.bean
                                         devManager.ResetAllSaveLoadDevice(devManager.loadDev);
                                     }
                                     danteConn.changeBool(BaseConn.RESEND_ALL_SAVE_LOAD, false);
-                                    CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-                                    CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.FRESH_ALL_SAVE_DEV_LIST, 0);
+                                    CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+                                    CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.FRESH_ALL_SAVE_DEV_LIST, 0);
                                 }
                                 if(devManager.isLoadALL){
                                     ConsoleUtil.Log("接收到m800RC Load All Load success 返回");
                                     FreshAllLoadDevName(appId, devId);
-                                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.AllSaveWindows_CUSTOMSAVED_LOAD_SUCCESS, 0);
-                                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.AllSaveWindows_CUSTOMSAVED_LOAD_SUCCESS, 0);
+                                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.AllSaveWindows_CUSTOMSAVED_LOAD_SUCCESS, 0);
+                                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.AllSaveWindows_CUSTOMSAVED_LOAD_SUCCESS, 0);
                                 }
                             } 
                         }
@@ -903,7 +903,7 @@ namespace LanleVio.bean
                                     danteConn.changeBool(BaseConn.RESEND_SAVE_NAME, false);
                                     danteConn.ClearAll();
                                     ConsoleUtil.Log("end the success ClearAll");
-                                    CommonUtil.sendMsgWithoutData("RcPage", 500, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.RESEND_SAVE_NAME);
+                                    CommonUtil.sendMsgWithoutData("RcPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY, BaseConn.RESEND_SAVE_NAME);
                                 }
                                 if (danteConn.getResendFlag(BaseConn.RESEND_ALL_SAVE_LOAD))
                                 {
@@ -913,14 +913,14 @@ namespace LanleVio.bean
                                         devManager.ResetAllSaveLoadDevice(devManager.loadDev);
                                     }
                                     danteConn.changeBool(BaseConn.RESEND_ALL_SAVE_LOAD, false);
-                                    CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-                                    CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.FRESH_ALL_SAVE_DEV_LIST, 0);
+                                    CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+                                    CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.FRESH_ALL_SAVE_DEV_LIST, 0);
                                 }
                                 if(devManager.isLoadALL){
                                     ConsoleUtil.Log("接收到m802RC Load All Load success 返回");
                                     FreshAllLoadDevName(appId, devId);
-                                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.AllSaveWindows_CUSTOMSAVED_LOAD_SUCCESS, 0);
-                                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.AllSaveWindows_CUSTOMSAVED_LOAD_SUCCESS, 0);
+                                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.AllSaveWindows_CUSTOMSAVED_LOAD_SUCCESS, 0);
+                                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.AllSaveWindows_CUSTOMSAVED_LOAD_SUCCESS, 0);
                                 }
                             }
                         }
@@ -942,14 +942,14 @@ namespace LanleVio.bean
                                         ConsoleUtil.Log("devid RCT loading=============" + devManager.loadDev.StrDevId);
                                     }
                                     danteConn.changeBool(BaseConn.RESEND_Save_Load_All, false);
-                                    CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-                                    CommonUtil.sendMsgWithoutData("AllSaveWindow", 500, BaseConn.FRESH_ALL_SAVE_DEV_LIST, 0);
+                                    CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+                                    CommonUtil.sendMsgWithoutData("AllSaveWindow", Common.MY_WM_COPY, BaseConn.FRESH_ALL_SAVE_DEV_LIST, 0);
                                 }
                                 if(devManager.isLoadALL){
                                     ConsoleUtil.Log("接收到接收到RVC100D_ID Load All Load success 返回");
                                     FreshAllLoadDevName(appId, devId);
-                                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.AllSaveWindows_CUSTOMSAVED_LOAD_SUCCESS, 0);
-                                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.AllSaveWindows_CUSTOMSAVED_LOAD_SUCCESS, 0);
+                                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.AllSaveWindows_CUSTOMSAVED_LOAD_SUCCESS, 0);
+                                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.AllSaveWindows_CUSTOMSAVED_LOAD_SUCCESS, 0);
                                 }
                             }
                          }
@@ -973,10 +973,10 @@ namespace LanleVio.bean
                                 if (appId == DeviceManager.RIO_200_ID)
                                 {
                                     dataConvert.convertSubDevNameData(obj, appId, devId, datas);
-                                    CommonUtil.sendMsgWithoutData("IO822Page", 500, BaseConn.F_SUB_ACK, devId);
+                                    CommonUtil.sendMsgWithoutData("IO822Page", Common.MY_WM_COPY, BaseConn.F_SUB_ACK, devId);
                                 }
-                                CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.F_SUB_ACK, 0);
-                                CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.F_SUB_ACK, 0);
+                                CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.F_SUB_ACK, 0);
+                                CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.F_SUB_ACK, 0);
                             }
                         }
                         break;
@@ -991,10 +991,10 @@ namespace LanleVio.bean
                                 {
 
                                     dataConvert.convertRdDevNameData(obj, appId, devId, datas);
-                                    CommonUtil.sendMsgWithoutData("IO822Page", 500, BaseConn.F_SUB_ACK, devId);
+                                    CommonUtil.sendMsgWithoutData("IO822Page", Common.MY_WM_COPY, BaseConn.F_SUB_ACK, devId);
                                 }
-                                CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.F_SUB_ACK, 0);
-                                CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.F_SUB_ACK, 0);
+                                CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.F_SUB_ACK, 0);
+                                CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.F_SUB_ACK, 0);
                             }
                         }
                         break;
@@ -1041,16 +1041,16 @@ namespace LanleVio.bean
 
         public void SendMsg2AllPageForRecall()
         {
-            CommonUtil.sendMsgWithoutData("MainWindow", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-            CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-            CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-            CommonUtil.sendMsgWithoutData("DspPage", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-            CommonUtil.sendMsgWithoutData("MatrixPage", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-            CommonUtil.sendMsgWithoutData("GainPage", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-            CommonUtil.sendMsgWithoutData("DuckerPage", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-            CommonUtil.sendMsgWithoutData("SystemPage", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-            CommonUtil.sendMsgWithoutData("AutoMixerPage", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
-            CommonUtil.sendMsgWithoutData("FbcPage", 500, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+            CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+            CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+            CommonUtil.sendMsgWithoutData("MatrixPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+            CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+            CommonUtil.sendMsgWithoutData("DuckerPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+            CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+            CommonUtil.sendMsgWithoutData("AutoMixerPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
+            CommonUtil.sendMsgWithoutData("FbcPage", Common.MY_WM_COPY, BaseConn.A8F_CUS_SAVED_SCENE_REC, 0);
         }
 
         public void CutData(byte[] datas)

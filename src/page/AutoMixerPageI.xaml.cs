@@ -176,7 +176,7 @@ namespace LanleVio.page
             {
                 // Message 500 carries a COPYDATASTRUCT at lParam, and its preWph field selects the
                 // action.
-                case 500:
+                case Common.MY_WM_COPY:
                     COPYDATASTRUCT _Data = default(COPYDATASTRUCT);
                     Type mytype = _Data.GetType();
                     _Data = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, mytype);

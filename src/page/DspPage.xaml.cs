@@ -96,7 +96,7 @@ namespace LanleVio.page
         #region  数据广播处理
         private void WindowMsg_receiverWndProc(object sender, MessageEventArgs e)
         {
-            if (e.Message == 500)
+            if (e.Message == Common.MY_WM_COPY)
             {
                 COPYDATASTRUCT copydata = new COPYDATASTRUCT();
                 Type copyType = copydata.GetType();

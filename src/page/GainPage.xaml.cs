@@ -126,7 +126,7 @@ namespace LanleVio.page
         {
             // Both message ids carry a COPYDATASTRUCT in lParam. preWph picks the refresh, and
             // preWpl is the channel index for 90.
-            if (e.Message == 500)
+            if (e.Message == Common.MY_WM_COPY)
             {
                 COPYDATASTRUCT cd = new COPYDATASTRUCT();
                 cd = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, cd.GetType());

@@ -68,7 +68,7 @@ namespace LanleVio.page
         private void WindowMsg_receiverWndProc(object sender, MessageEventArgs e)
         {
             // 处理消息
-            if (e.Message == 500)
+            if (e.Message == Common.MY_WM_COPY)
             {
                 COPYDATASTRUCT cp = new COPYDATASTRUCT();
                 Type myType = cp.GetType();
@@ -88,8 +88,8 @@ namespace LanleVio.page
                         if (Conn.mode == ConnMode.USB)
                         {
                             device.DeviceName = device.TempDevName;
-                            CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, 3, 0);
-                            CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, 3, 0);
+                            CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 3, 0);
+                            CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 3, 0);
                         }
                         break;
                     case 102:
@@ -178,8 +178,8 @@ namespace LanleVio.page
                 {
                     device.DeviceName = device.TempDevName;
                     FreshDeviceName();
-                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, 3, 0);
-                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, 3, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 3, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 3, 0);
                 }
             }
             // Runs off the UI thread so the sleeps do not freeze the page; the main screen is
@@ -187,7 +187,7 @@ namespace LanleVio.page
             Task loadTask = new Task(() =>
             {
                 chManager.loadMsg = "Changing...";
-                CommonUtil.sendMsgWithoutData("MainWindow", 500, (int)CopyFormat.LOCK_SCREEN, 1);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, (int)CopyFormat.LOCK_SCREEN, 1);
                 if (Conn.mode == ConnMode.HID)
                 {
                     connect.NotifySendThread(command.CMD_CHANGE_DEV_NAME(names));
@@ -209,7 +209,7 @@ namespace LanleVio.page
             loadTask.Start();
             Task.WhenAll(loadTask).ContinueWith(t =>
             {
-                CommonUtil.sendMsgWithoutData("MainWindow", 500, (int)CopyFormat.LOCK_SCREEN, 0);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, (int)CopyFormat.LOCK_SCREEN, 0);
             });
         }
 

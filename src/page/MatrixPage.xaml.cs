@@ -106,7 +106,7 @@ namespace LanleVio.page
         private void WindowMsg_receiverWndProc(object sender, MessageEventArgs e)
         {
             //判断消息ID是否为500，我们定义收到某个系统消息返回500   
-            if (e.Message == 500)
+            if (e.Message == Common.MY_WM_COPY)
             {
                 COPYDATASTRUCT mystr = new COPYDATASTRUCT();
                 Type mytype = mystr.GetType();

@@ -154,7 +154,7 @@ namespace LanleVio.page
         }
         private void WindowMsg_receiverWndProc(object sender, MessageEventArgs e)
         {
-            if (e.Message == 500)
+            if (e.Message == Common.MY_WM_COPY)
             {
                 COPYDATASTRUCT mystr = new COPYDATASTRUCT();
                 Type mytype = mystr.GetType();
@@ -166,7 +166,7 @@ namespace LanleVio.page
                     case 96:
                         this.FreshAllDatas();
                         this.HiddenBtnNames(device);
-                        CommonUtil.sendMsgWithoutData("MainWindow", 500, 609, 1);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 1);
                         break;
                     case 102:
                         this.initParam();
@@ -210,8 +210,8 @@ namespace LanleVio.page
                     if (mystr.preWph == 0)
                     {
                         this.device.DeviceName = this.device.TempDevName;
-                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, 3, 0);
-                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, 3, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 3, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 3, 0);
                         btnDevice.Content = device.TempDevName;
                     }
                     else
@@ -237,7 +237,7 @@ namespace LanleVio.page
         {
             if ((bool)e.NewValue == false)
             {
-                CommonUtil.sendMsgWithoutData("MainWindow", 500, 609, 1);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 1);
             }
         }
         public void ChangeAllCheckboxSelect(Device device)
@@ -373,7 +373,7 @@ namespace LanleVio.page
                             Task t1 = new Task(() =>
                             {
                                 this.chManager.loadMsg = LOADING;
-                                CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 1);
+                                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
                                 if (connect.conn)
                                 {
                                     connect.NotifySendThread(this.command.CMD_RECALL());
@@ -383,7 +383,7 @@ namespace LanleVio.page
                             t1.Start();
                             Task.WhenAll(t1).ContinueWith(Task =>
                             {
-                                CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 0);
+                                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
                             });
 
                         }
@@ -397,7 +397,7 @@ namespace LanleVio.page
                     if (!device.VerLock)
                     {
                         this.chManager.loadMsg = LOADING;
-                        CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 1);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
                         Task.Factory.StartNew(() =>
                         {
                             try
@@ -691,8 +691,8 @@ namespace LanleVio.page
             {
                 this.device.DeviceName = this.GetDefaultSettingDevName(device.AppId, devManager.logo);
                 this.FreshAllDatas();
-                CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, 3, 0);
-                CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, 3, 0);
+                CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 3, 0);
+                CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 3, 0);
             }
         }
 
@@ -820,8 +820,8 @@ namespace LanleVio.page
                     if (Conn.mode == 2)
                     {
                         this.FreshAllDatas();
-                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, 3, 0);
-                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, 3, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 3, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 3, 0);
                     }
 
                 }
@@ -858,7 +858,7 @@ namespace LanleVio.page
                 Task t1 = new Task(() =>
                 {
                     this.chManager.loadMsg = content;
-                    CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 1);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
                     connect.NotifySendThread(this.command.CMD_LOAD_RcPage(device));
                     System.Threading.Thread.Sleep(1500);
                     connect.NotifySendThread(this.command.CMD_RECALL());
@@ -867,7 +867,7 @@ namespace LanleVio.page
                 t1.Start();
                 Task.WhenAll(t1).ContinueWith(Task =>
                 {
-                    CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
                 });
 
             }
@@ -876,14 +876,14 @@ namespace LanleVio.page
                 Task.Factory.StartNew(() =>
                 {
                     this.chManager.loadMsg = content;
-                    CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 1);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
                     danteConn.changeBool(14, true);
                     byte[] data = this.command.CMD_LOAD_RcPage(device);
                     for (int i = 0; i < 2; i++)
                     {
                         danteConn.AddCmd(this.command.GetCutSendData(device, 93, data, i));
                     }
-                    CommonUtil.sendMsgWithoutData("MainWindow", 500, 609, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 0);
                     System.Threading.Thread.Sleep(1000);
                     danteConn.executeMulTimer(93);
                 });
@@ -894,7 +894,7 @@ namespace LanleVio.page
             Task t1 = new Task(() =>
             {
                 this.chManager.loadMsg = content;
-                CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 1);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
                 if (Conn.mode == 0)
                 {
                     this.connect.NotifySendThread(this.command.CMD_RECALL());
@@ -908,7 +908,7 @@ namespace LanleVio.page
             t1.Start();
             Task.WhenAll(t1).ContinueWith(Task =>
             {
-                CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 0);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
             });
         }
         private void Btn_Pwd_Click(object sender, RoutedEventArgs e)

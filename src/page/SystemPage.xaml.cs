@@ -256,8 +256,8 @@ namespace LanleVio.page
 
                         // After a reset has been applied here, the config and info pages are told
                         // to refresh the device name (code 88).
-                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, 88, 0);
-                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, 88, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 88, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 88, 0);
                         break;
 
                     // These cases use the last stored device without checking curDevPos.
@@ -268,8 +268,8 @@ namespace LanleVio.page
                     case 108:
                         FreshDevName(device.DeviceName);
                         /*发送message通知deviceconfig和deviceinfo界面刷新界面*/
-                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, 88, 0);
-                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, 88, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 88, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 88, 0);
                         break;
                 }
             }
@@ -375,8 +375,8 @@ namespace LanleVio.page
                 device.isFreshData = true;
 
                 chManager.loadMsg = "Switching...";
-                CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 2);
-                CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 1);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 2);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
 
                 danteConn.NotifySendThread(command.CMD_GPI());
                 danteConn.CheckResend(24, command.CMD_GPI(), 500);
@@ -660,7 +660,7 @@ namespace LanleVio.page
             {
                 // The save/load page is notified (585) before the reset is sent. In mode 0 without
                 // a connection, nothing else happens.
-                CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", 500, 585, 0);
+                CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", Common.MY_WM_COPY, 585, 0);
                 if (LanleVio.bean.Conn.mode == 0)
                 {
                     if (connect.conn)
@@ -692,13 +692,13 @@ namespace LanleVio.page
 
         public void SendMsg2EachPageDefault()
         {
-            CommonUtil.sendMsgWithoutData("DspPage", 500, 588, 0);
-            CommonUtil.sendMsgWithoutData("GainPage", 500, 588, 0);
-            CommonUtil.sendMsgWithoutData("DuckerPage", 500, 588, 0);
-            CommonUtil.sendMsgWithoutData("FbcPage", 500, 588, 0);
-            CommonUtil.sendMsgWithoutData("AutoMixerPage", 500, 588, 0);
-            CommonUtil.sendMsgWithoutData("SystemPage", 500, 588, 0);
-            CommonUtil.sendMsgWithoutData("MatrixPage", 500, 588, 0);
+            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 588, 0);
+            CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, 588, 0);
+            CommonUtil.sendMsgWithoutData("DuckerPage", Common.MY_WM_COPY, 588, 0);
+            CommonUtil.sendMsgWithoutData("FbcPage", Common.MY_WM_COPY, 588, 0);
+            CommonUtil.sendMsgWithoutData("AutoMixerPage", Common.MY_WM_COPY, 588, 0);
+            CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, 588, 0);
+            CommonUtil.sendMsgWithoutData("MatrixPage", Common.MY_WM_COPY, 588, 0);
         }
 
         private void resetFatoryBtn_Click(object sender, RoutedEventArgs e)
@@ -706,7 +706,7 @@ namespace LanleVio.page
 
             if (MessageBox.Show("All the presets will reset to factory! Are you sure to reset factory setting  ?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
             {
-                CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", 500, 585, 0);
+                CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", Common.MY_WM_COPY, 585, 0);
                 if (LanleVio.bean.Conn.mode == 0)
                 {
                     if (connect.conn)
@@ -740,8 +740,8 @@ namespace LanleVio.page
 
             chManager.loadMsg = stringMsg;
 
-            CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 2);
-            CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 1);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 2);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
 
             // Sending and resending runs on a worker task with a 17000 ms resend window, so the UI
             // thread is not blocked. The ack lock is set before the first send.
@@ -811,8 +811,8 @@ namespace LanleVio.page
                 {
                     device.DeviceName = devManager.devName;
                     FreshDevName(devManager.devName);
-                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, 88, 0);
-                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", 500, 88, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 88, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 88, 0);
                 }
             }
 
@@ -846,7 +846,7 @@ namespace LanleVio.page
                     byte[] temByteArray = CommonUtil.ConverStr2ByteArray(device.password);
 
                     chManager.loadMsg = "Locking...";
-                    CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 1);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
                     danteConn.NotifySendThread(command.CMD_Lock(0x01, temByteArray));
                     // In mode 1 the lock is resent until it is acknowledged (id 8, 3000 ms). Demo
                     // mode only sets lockFlag and notifies the config page (137).
@@ -855,7 +855,7 @@ namespace LanleVio.page
                 else
                 {
                     device.lockFlag = 1;
-                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", 500, 137, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 137, 0);
 
                 }
             }

@@ -123,15 +123,15 @@ namespace LanleVio
             {
                 device.DeviceName = name;
                 device.TempDevName = name;
-                CommonUtil.sendMsgWithoutData("SystemPage", 500, 108, 0);
+                CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, 108, 0);
             }
             else
             {
                 devManager.strChNames[chPos] = device.strChNames[chPos] = name;
                 if (type == CH)
                 {
-                    CommonUtil.sendMsgWithoutData("MatrixPage", 500, 90, chPos);
-                    CommonUtil.sendMsgWithoutData("GainPage", 500, 90, chPos);
+                    CommonUtil.sendMsgWithoutData("MatrixPage", Common.MY_WM_COPY, 90, chPos);
+                    CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, 90, chPos);
                 }
                 else
                 {

@@ -53,7 +53,7 @@ namespace LanleVio
             if (device != null)
             {
                 device.preset.tempName = name;
-                CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", 500, 91, 0);
+                CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", Common.MY_WM_COPY, 91, 0);
             }
             this.Close();
         }

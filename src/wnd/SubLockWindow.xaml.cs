@@ -61,7 +61,7 @@ namespace LanleVio
             // The pages resend their settings frame with tempLockFlag as the lock byte.
             device.tempLockFlag = 0;
             // RcPage, RctPage and M800RMPage all take 104 (CMD_WND_BTN_UNLOCK_M800PRE) as unlock.
-            CommonUtil.sendMsgWithoutData(CommonUtil.GetSubMsgPageAckStatus(device), 500, ConstString.CMD_WND_BTN_UNLOCK_M800PRE, 0);
+            CommonUtil.sendMsgWithoutData(CommonUtil.GetSubMsgPageAckStatus(device), Common.MY_WM_COPY, ConstString.CMD_WND_BTN_UNLOCK_M800PRE, 0);
             this.Close();
         }
     }
