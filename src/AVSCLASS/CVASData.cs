@@ -189,17 +189,17 @@ namespace LanleVio.AVSCLASS
 
 		public byte[] sendCMD_BrocadCastOpen()
 		{
-			int num = 18;
-			LCommand lcommand = new LCommand(num, 234);
+			int totalLen = 18;
+			LCommand lcommand = new LCommand(totalLen, 234);
 			lcommand.ID_Machine = 60;
 			lcommand.Device_ID = 256;
 			byte[] data = lcommand.getPackage_withoutDataArray();
-			byte b = data[num - 5];
-			for (int i = 0; i < num; i++)
+			byte checksum = data[totalLen - 5];
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= data[i];
+				checksum ^= data[i];
 			}
-			data[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			IPProces.printAryByte("send dyn command ---", data);
 			if (Conn.mode == 0)
 			{
@@ -258,21 +258,20 @@ namespace LanleVio.AVSCLASS
 
 		public byte[] sendCMD_recall_ZonePreset(int appID, int deviceID, int index)
 		{
-			int num = 18;
-			LCommand lcommand = new LCommand(num, 164);
-			byte[] array = new byte[num];
+			int totalLen = 18;
+			LCommand lcommand = new LCommand(totalLen, 164);
 			lcommand.ID_Machine = appID;
 			lcommand.Device_ID = deviceID;
-			array = lcommand.getPackage_withoutDataArray_A6_Zone();
-			array[11] = (byte)index;
-			array[num - 5] = 0;
-			byte b = array[num - 5];
-			for (int i = 0; i < num; i++)
+			byte[] data = lcommand.getPackage_withoutDataArray_A6_Zone();
+			data[11] = (byte)index;
+			data[totalLen - 5] = 0;
+			byte checksum = data[totalLen - 5];
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= array[i];
+				checksum ^= data[i];
 			}
-			array[num - 5] = b;
-			return array;
+			data[totalLen - 5] = checksum;
+			return data;
 		}
 
 		public void Set_ZonePreset_Datas(int appID, int deviceID)
@@ -288,29 +287,28 @@ namespace LanleVio.AVSCLASS
 
 		public byte[] Send_A6_Input_Ctrl_Zones_Data(int appID, int deviceID, int index)
 		{
-			int num = 317;
-			LCommand lcommand = new LCommand(num, 163);
-			byte[] array = new byte[num];
+			int totalLen = 317;
+			LCommand lcommand = new LCommand(totalLen, 163);
 			lcommand.ID_Machine = appID;
 			lcommand.Device_ID = deviceID;
-			array = lcommand.getPackage_withoutDataArray_A6_Zone();
-			int num2 = 11;
-			array[num2++] = (byte)index;
+			byte[] data = lcommand.getPackage_withoutDataArray_A6_Zone();
+			int pos = 11;
+			data[pos++] = (byte)index;
 			for (int i = 0; i < 50; i++)
 			{
 				for (int j = 0; j < 6; j++)
 				{
-					array[num2++] = (byte)(this.m_SubZonedata[index - 1][i] >> j & 1);
+					data[pos++] = (byte)(this.m_SubZonedata[index - 1][i] >> j & 1);
 				}
 			}
-			array[num - 5] = 0;
-			byte b = array[num - 5];
-			for (int k = 0; k < num; k++)
+			data[totalLen - 5] = 0;
+			byte checksum = data[totalLen - 5];
+			for (int k = 0; k < totalLen; k++)
 			{
-				b ^= array[k];
+				checksum ^= data[k];
 			}
-			array[num - 5] = b;
-			return array;
+			data[totalLen - 5] = checksum;
+			return data;
 		}
 
 		public byte[] sendCMD_Load_ZonePreset_Get_Bytes(int appID, int deviceID, int index)
@@ -437,65 +435,63 @@ namespace LanleVio.AVSCLASS
 
 		public byte[] Set_Dev_Default(int appid, int devid)
 		{
-			int num = 18;
-			LCommand lcommand = new LCommand(num, 180);
-			byte[] array = new byte[num];
+			int totalLen = 18;
+			LCommand lcommand = new LCommand(totalLen, 180);
 			lcommand.ID_Machine = appid;
 			lcommand.Device_ID = devid;
-			array = lcommand.getPackage_withoutDataArray();
-			array[5] = 10;
-			array[6] = 244;
-			byte b = array[num - 5];
-			for (int i = 0; i < num; i++)
+			byte[] data = lcommand.getPackage_withoutDataArray();
+			data[5] = 10;
+			data[6] = 244;
+			byte checksum = data[totalLen - 5];
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= array[i];
+				checksum ^= data[i];
 			}
-			array[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
 				{
 					this.connect = Connect.getInstance();
-					this.connect.NotifySendThread(array);
+					this.connect.NotifySendThread(data);
 				}
 			}
 			else if (Conn.mode == 1)
 			{
 				this.danteConn = DanteConn.getInstance();
-				this.danteConn.NotifySendThread(array);
+				this.danteConn.NotifySendThread(data);
 			}
-			return array;
+			return data;
 		}
 
 		public byte[] sendCMD_RecallCurrentScene(int appid, int devid)
 		{
-			int num = 18;
-			LCommand lcommand = new LCommand(num, 213);
+			int totalLen = 18;
+			LCommand lcommand = new LCommand(totalLen, 213);
 			lcommand.ID_Machine = appid;
 			lcommand.Device_ID = devid;
-			byte[] array = new byte[num];
-			array = lcommand.getPackage_withoutDataArray();
-			byte b = array[num - 5];
-			array[num - 2] = 170;
-			for (int i = 0; i < num; i++)
+			byte[] data = lcommand.getPackage_withoutDataArray();
+			byte checksum = data[totalLen - 5];
+			data[totalLen - 2] = 170;
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= array[i];
+				checksum ^= data[i];
 			}
-			array[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
 				{
 					this.connect = Connect.getInstance();
-					this.connect.NotifySendThread(array);
+					this.connect.NotifySendThread(data);
 				}
 			}
 			else if (Conn.mode == 1)
 			{
 				this.danteConn = DanteConn.getInstance();
-				this.danteConn.NotifySendThread(array);
+				this.danteConn.NotifySendThread(data);
 			}
-			return array;
+			return data;
 		}
 
 		public void send_CMD_Save_RVC100DSence(int appid, int devid)
@@ -558,67 +554,65 @@ namespace LanleVio.AVSCLASS
 
 		public void sendCMD_RVC100DSence_3606oex(byte[] mData, int appid, int devid)
 		{
-			int num = (this.RVC100D_cdev_appid == DeviceManager.A8_ID) ? 357 : 389;
-			LCommand lcommand = new LCommand(num, 212);
+			int totalLen = (this.RVC100D_cdev_appid == DeviceManager.A8_ID) ? 357 : 389;
+			LCommand lcommand = new LCommand(totalLen, 212);
 			lcommand.ID_Machine = appid;
 			lcommand.Device_ID = devid;
-			byte[] array = new byte[num];
-			array = lcommand.getPackage_withDataArray(mData, false);
-			Array.Copy(mData, 0, array, 11, mData.Length);
-			array[num - 5] = 0;
-			byte b = array[num - 5];
-			array[num - 2] = 170;
-			for (int i = 0; i < num; i++)
+			byte[] data = lcommand.getPackage_withDataArray(mData, false);
+			Array.Copy(mData, 0, data, 11, mData.Length);
+			data[totalLen - 5] = 0;
+			byte checksum = data[totalLen - 5];
+			data[totalLen - 2] = 170;
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= array[i];
+				checksum ^= data[i];
 			}
-			array[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
 				{
 					this.connect = Connect.getInstance();
-					this.connect.NotifySendThread(array);
+					this.connect.NotifySendThread(data);
 				}
 			}
 			else if (Conn.mode == 1)
 			{
 				this.danteConn = DanteConn.getInstance();
-				this.danteConn.NotifySendThread(array);
+				this.danteConn.NotifySendThread(data);
 			}
 		}
 
 		public void sendCMD_RVC100DSence(byte[] mData, int appid, int devid)
 		{
-			int num = mCVASData.m_RVC100D.len_sence + 18;
-			LCommand lcommand = new LCommand(num, 212);
+			int totalLen = mCVASData.m_RVC100D.len_sence + 18;
+			LCommand lcommand = new LCommand(totalLen, 212);
 			lcommand.ID_Machine = appid;
 			lcommand.Device_ID = devid;
-			byte[] array = new byte[num];
-			array = lcommand.getPackage_withDataArray(mData, false);
-			Array.Copy(mData, 0, array, 13, mData.Length);
-			array[11] = (byte)(mCVASData.m_RVC100D.ConnectDevice / 256);
-			array[12] = (byte)(mCVASData.m_RVC100D.ConnectDevice % 256);
-			byte b = array[num - 5];
-			array[num - 2] = 170;
-			for (int i = 0; i < num; i++)
+			byte[] data = lcommand.getPackage_withDataArray(mData, false);
+			Array.Copy(mData, 0, data, 13, mData.Length);
+			data[11] = (byte)(mCVASData.m_RVC100D.ConnectDevice / 256);
+			data[12] = (byte)(mCVASData.m_RVC100D.ConnectDevice % 256);
+			byte checksum = data[totalLen - 5];
+			data[totalLen - 2] = 170;
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= array[i];
+				checksum ^= data[i];
 			}
-			array[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
 				{
 					this.connect = Connect.getInstance();
-					this.connect.NotifySendThread(array);
+					this.connect.NotifySendThread(data);
 					return;
 				}
 			}
 			else if (Conn.mode == 1)
 			{
 				this.danteConn = DanteConn.getInstance();
-				this.danteConn.NotifySendThread(array);
+				this.danteConn.NotifySendThread(data);
 			}
 		}
 
@@ -686,17 +680,17 @@ namespace LanleVio.AVSCLASS
 
 		public void sendCMD_BroadCastControl_close()
 		{
-			int num = 18;
-			LCommand lcommand = new LCommand(num, 233);
+			int totalLen = 18;
+			LCommand lcommand = new LCommand(totalLen, 233);
 			lcommand.ID_Machine = 60;
 			lcommand.Device_ID = 256;
 			byte[] data = lcommand.getPackage_withoutDataArray();
-			byte b = data[num - 5];
-			for (int i = 0; i < num; i++)
+			byte checksum = data[totalLen - 5];
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= data[i];
+				checksum ^= data[i];
 			}
-			data[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
@@ -719,15 +713,15 @@ namespace LanleVio.AVSCLASS
 				this.sendCMD_BroadCastControl_close();
 				Thread.Sleep(100);
 			}
-			int num = 18;
+			int totalLen = 18;
 			LCommand lcommand;
 			if (flag == 0)
 			{
-				lcommand = new LCommand(num, 233);
+				lcommand = new LCommand(totalLen, 233);
 			}
 			else
 			{
-				lcommand = new LCommand(num, 234);
+				lcommand = new LCommand(totalLen, 234);
 			}
 			lcommand.ID_Machine = 60;
 			lcommand.Device_ID = 256;
@@ -737,12 +731,12 @@ namespace LanleVio.AVSCLASS
 				(byte)(rpmDevid % 256)
 			};
 			byte[] data = lcommand.getPackage_withDataArray(mData, false);
-			byte b = data[num - 5];
-			for (int i = 0; i < num; i++)
+			byte checksum = data[totalLen - 5];
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= data[i];
+				checksum ^= data[i];
 			}
-			data[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
@@ -761,12 +755,11 @@ namespace LanleVio.AVSCLASS
 
 		public byte[] sendCMD_DefaultSetRPFM_series(int appID, int devID)
 		{
-			int num = 18;
-			LCommand lcommand = new LCommand(num, 204);
-			byte[] data = new byte[num];
+			int totalLen = 18;
+			LCommand lcommand = new LCommand(totalLen, 204);
 			lcommand.ID_Machine = appID;
 			lcommand.Device_ID = devID;
-			data = lcommand.getPackage_withoutDataArray();
+			byte[] data = lcommand.getPackage_withoutDataArray();
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
@@ -787,32 +780,31 @@ namespace LanleVio.AVSCLASS
 		{
 			this.sendCMD_BroadCastControl_close();
 			Thread.Sleep(100);
-			int num = 18;
-			LCommand lcommand = new LCommand(num, 201);
-			byte[] array = new byte[num];
+			int totalLen = 18;
+			LCommand lcommand = new LCommand(totalLen, 201);
 			lcommand.ID_Machine = appid;
 			lcommand.Device_ID = devid;
-			array = lcommand.getPackage_withoutDataArray(partindex);
-			byte b = array[num - 5];
-			for (int i = 0; i < num; i++)
+			byte[] data = lcommand.getPackage_withoutDataArray(partindex);
+			byte checksum = data[totalLen - 5];
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= array[i];
+				checksum ^= data[i];
 			}
-			array[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
 				{
 					this.connect = Connect.getInstance();
-					this.connect.NotifySendThread(array);
+					this.connect.NotifySendThread(data);
 				}
 			}
 			else if (Conn.mode == 1)
 			{
 				this.danteConn = DanteConn.getInstance();
-				this.danteConn.NotifySendThread(array);
+				this.danteConn.NotifySendThread(data);
 			}
-			return array;
+			return data;
 		}
 
 		public void loadKeyFunc_MsgSel_toTempSave()
@@ -955,18 +947,17 @@ namespace LanleVio.AVSCLASS
 
 		public void sendCMD_RecallRPM700_MsgData(int appid, int devid)
 		{
-			int num = 18;
-			LCommand lcommand = new LCommand(num, 231);
-			byte[] data = new byte[num];
+			int totalLen = 18;
+			LCommand lcommand = new LCommand(totalLen, 231);
 			lcommand.ID_Machine = appid;
 			lcommand.Device_ID = devid;
-			data = lcommand.getPackage_withoutDataArray();
-			byte b = data[num - 5];
-			for (int i = 0; i < num; i++)
+			byte[] data = lcommand.getPackage_withoutDataArray();
+			byte checksum = data[totalLen - 5];
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= data[i];
+				checksum ^= data[i];
 			}
-			data[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
@@ -989,12 +980,11 @@ namespace LanleVio.AVSCLASS
 				this.sendCMD_BroadCastControl_close();
 				Thread.Sleep(100);
 			}
-			int num = 18;
-			LCommand lcommand = new LCommand(num, 204);
-			byte[] data = new byte[num];
+			int totalLen = 18;
+			LCommand lcommand = new LCommand(totalLen, 204);
 			lcommand.ID_Machine = appID;
 			lcommand.Device_ID = devID;
-			data = lcommand.getPackage_withoutDataArray(index);
+			byte[] data = lcommand.getPackage_withoutDataArray(index);
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
@@ -1013,12 +1003,11 @@ namespace LanleVio.AVSCLASS
 
 		public void sendCMD_DefaultSetRPFM700_message(int appID, int devID)
 		{
-			int num = 18;
-			LCommand lcommand = new LCommand(num, 232);
-			byte[] data = new byte[num];
+			int totalLen = 18;
+			LCommand lcommand = new LCommand(totalLen, 232);
 			lcommand.ID_Machine = appID;
 			lcommand.Device_ID = devID;
-			data = lcommand.getPackage_withoutDataArray();
+			byte[] data = lcommand.getPackage_withoutDataArray();
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
@@ -1138,31 +1127,30 @@ namespace LanleVio.AVSCLASS
 
 		public void sendLoadRPMDataToDevice_normal(byte[] data, DeviceProvision devp)
 		{
-			int num = data.Length + 15 + 3;
-			LCommand lcommand = new LCommand(num, 200);
-			byte[] array = new byte[num];
+			int totalLen = data.Length + 15 + 3;
+			LCommand lcommand = new LCommand(totalLen, 200);
 			lcommand.ID_Machine = devp.pMachineID;
 			lcommand.Device_ID = devp.pDeviceID;
-			array = lcommand.getPackage_withDataArray(data, false);
-			byte b = array[num - 5];
-			for (int i = 0; i < num; i++)
+			byte[] frame = lcommand.getPackage_withDataArray(data, false);
+			byte checksum = frame[totalLen - 5];
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= array[i];
+				checksum ^= frame[i];
 			}
-			array[num - 5] = b;
+			frame[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
 				{
 					this.connect = Connect.getInstance();
-					this.connect.NotifySendThread(array);
+					this.connect.NotifySendThread(frame);
 					return;
 				}
 			}
 			else if (Conn.mode == 1)
 			{
 				this.danteConn = DanteConn.getInstance();
-				this.danteConn.NotifySendThread(array);
+				this.danteConn.NotifySendThread(frame);
 			}
 		}
 
@@ -1179,38 +1167,37 @@ namespace LanleVio.AVSCLASS
 
 		public void sendCMD_RecallRPM_Data(DeviceProvision devp)
 		{
-			int num = 18;
-			LCommand lcommand = new LCommand(num, 201);
-			byte[] array = new byte[num];
+			int totalLen = 18;
+			LCommand lcommand = new LCommand(totalLen, 201);
 			lcommand.ID_Machine = devp.pMachineID;
 			lcommand.Device_ID = devp.pDeviceID;
-			array = lcommand.getPackage_withoutDataArray();
-			byte b = array[num - 5];
-			for (int i = 0; i < num; i++)
+			byte[] data = lcommand.getPackage_withoutDataArray();
+			byte checksum = data[totalLen - 5];
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= array[i];
+				checksum ^= data[i];
 			}
-			array[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
 				{
 					string str = "";
-					for (int j = 0; j < array.Length; j++)
+					for (int j = 0; j < data.Length; j++)
 					{
-						str = str + array[j].ToString() + " ";
+						str = str + data[j].ToString() + " ";
 					}
 					Console.WriteLine("RPM讀取{0}", str);
 					this.connect = Connect.getInstance();
 					this.connect.FreshAckLock(true);
-					this.connect.NotifySendThread(array);
+					this.connect.NotifySendThread(data);
 					return;
 				}
 			}
 			else if (Conn.mode == 1)
 			{
 				this.danteConn = DanteConn.getInstance();
-				this.danteConn.NotifySendThread(array);
+				this.danteConn.NotifySendThread(data);
 			}
 		}
 
@@ -1255,12 +1242,11 @@ namespace LanleVio.AVSCLASS
 
 		public void sendCMD_DefaultSetRPM(int appID, int devID)
 		{
-			int num = 18;
-			LCommand lcommand = new LCommand(num, 204);
-			byte[] data = new byte[num];
+			int totalLen = 18;
+			LCommand lcommand = new LCommand(totalLen, 204);
 			lcommand.ID_Machine = appID;
 			lcommand.Device_ID = devID;
-			data = lcommand.getPackage_withoutDataArray();
+			byte[] data = lcommand.getPackage_withoutDataArray();
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
@@ -1329,67 +1315,65 @@ namespace LanleVio.AVSCLASS
 
 		public void SendWritePassword(int appid, int devid, byte[] mdata)
 		{
-			int num = 21;
-			LCommand lcommand = new LCommand(num, 138);
-			byte[] array = new byte[num];
+			int totalLen = 21;
+			LCommand lcommand = new LCommand(totalLen, 138);
 			lcommand.ID_Machine = appid;
 			lcommand.Device_ID = devid;
-			array = lcommand.getPackage_withDataArray(mdata, false);
-			array[5] = byte.MaxValue;
-			array[6] = 254;
-			array[num - 2] = 170;
-			byte b = array[num - 5];
-			for (int i = 0; i < num; i++)
+			byte[] data = lcommand.getPackage_withDataArray(mdata, false);
+			data[5] = byte.MaxValue;
+			data[6] = 254;
+			data[totalLen - 2] = 170;
+			byte checksum = data[totalLen - 5];
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= array[i];
+				checksum ^= data[i];
 			}
-			array[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
 				{
 					this.connect = Connect.getInstance();
-					this.connect.NotifySendThread(array);
+					this.connect.NotifySendThread(data);
 					return;
 				}
 			}
 			else if (Conn.mode == 1)
 			{
 				this.danteConn = DanteConn.getInstance();
-				this.danteConn.NotifySendMulThread(array);
+				this.danteConn.NotifySendMulThread(data);
 			}
 		}
 
 		public void readPassword(int appid, int devid)
 		{
-			int num = 17;
-			LCommand lcommand = new LCommand(num, 137);
-			byte[] array = new byte[num];
+			int totalLen = 17;
+			LCommand lcommand = new LCommand(totalLen, 137);
 			lcommand.ID_Machine = appid;
 			lcommand.Device_ID = devid;
-			array = lcommand.getPackage_withoutDataArray();
-			array[5] = byte.MaxValue;
-			array[6] = 254;
-			array[num - 2] = 170;
-			byte b = array[num - 5];
-			for (int i = 0; i < num; i++)
+			byte[] data = lcommand.getPackage_withoutDataArray();
+			data[5] = byte.MaxValue;
+			data[6] = 254;
+			data[totalLen - 2] = 170;
+			byte checksum = data[totalLen - 5];
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= array[i];
+				checksum ^= data[i];
 			}
-			array[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
 				{
 					this.connect = Connect.getInstance();
-					this.connect.NotifySendThread(array);
+					this.connect.NotifySendThread(data);
 					return;
 				}
 			}
 			else if (Conn.mode == 1)
 			{
 				this.danteConn = DanteConn.getInstance();
-				this.danteConn.NotifySendMulThread(array);
+				this.danteConn.NotifySendMulThread(data);
 			}
 		}
 
