@@ -74,8 +74,8 @@ namespace LanleVio.AVSCLASS
 		{
 			Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
 			{
-				string text = (flag == 0) ? LocalizationXamManager.GetString("Data_requestRetry") : LocalizationXamManager.GetString("Data_uploadRetry");
-				if (MessageBox.Show(text, "Warning", MessageBoxButton.OKCancel, MessageBoxImage.Hand) == MessageBoxResult.OK)
+				string message = (flag == 0) ? LocalizationXamManager.GetString("Data_requestRetry") : LocalizationXamManager.GetString("Data_uploadRetry");
+				if (MessageBox.Show(message, "Warning", MessageBoxButton.OKCancel, MessageBoxImage.Hand) == MessageBoxResult.OK)
 				{
 					kDo();
 				}
@@ -84,62 +84,62 @@ namespace LanleVio.AVSCLASS
 
 		public void read_RVC100_3060oex(byte[] m_data)
 		{
-			int num = 5;
-			this.rVC100D_data_3606oex.AppID = (int)m_data[num++] * 256 + (int)m_data[num++];
-			this.rVC100D_data_3606oex.DevID = (int)m_data[num++] * 256 + (int)m_data[num++];
-			num += 2;
-			this.rVC100D_data_3606oex.CDevice_appid = (int)m_data[num++] * 256 + (int)m_data[num++];
+			int pos = 5;
+			this.rVC100D_data_3606oex.AppID = (int)m_data[pos++] * 256 + (int)m_data[pos++];
+			this.rVC100D_data_3606oex.DevID = (int)m_data[pos++] * 256 + (int)m_data[pos++];
+			pos += 2;
+			this.rVC100D_data_3606oex.CDevice_appid = (int)m_data[pos++] * 256 + (int)m_data[pos++];
 			if (this.rVC100D_data_3606oex.CDevice_appid == DeviceManager.A8_ID)
 			{
-				Array.Copy(m_data, num, this.rVC100D_data_3606oex.m_DeviceName, 0, 16);
-				num += 16;
-				Array.Copy(m_data, num, this.rVC100D_data_3606oex.Input_channel_flag, 0, 6);
-				Array.Copy(m_data, num + 6, this.rVC100D_data_3606oex.Input_channel_flag, 12, 8);
-				num += 14;
+				Array.Copy(m_data, pos, this.rVC100D_data_3606oex.m_DeviceName, 0, 16);
+				pos += 16;
+				Array.Copy(m_data, pos, this.rVC100D_data_3606oex.Input_channel_flag, 0, 6);
+				Array.Copy(m_data, pos + 6, this.rVC100D_data_3606oex.Input_channel_flag, 12, 8);
+				pos += 14;
 				this.rVC100D_data_3606oex.Input_channel_flag = Common.Reverse01(this.rVC100D_data_3606oex.Input_channel_flag);
-				Array.Copy(m_data, num, this.rVC100D_data_3606oex.Output_channel_flag, 0, 6);
-				Array.Copy(m_data, num + 6, this.rVC100D_data_3606oex.Output_channel_flag, 8, 8);
-				num += 14;
+				Array.Copy(m_data, pos, this.rVC100D_data_3606oex.Output_channel_flag, 0, 6);
+				Array.Copy(m_data, pos + 6, this.rVC100D_data_3606oex.Output_channel_flag, 8, 8);
+				pos += 14;
 				this.rVC100D_data_3606oex.Output_channel_flag = Common.Reverse01(this.rVC100D_data_3606oex.Output_channel_flag);
 				for (int i = 0; i < 14; i++)
 				{
-					Array.Copy(m_data, num, this.rVC100D_data_3606oex.Routting_control_flag[i], 0, 6);
-					Array.Copy(m_data, num + 6, this.rVC100D_data_3606oex.Routting_control_flag[i], 12, 8);
+					Array.Copy(m_data, pos, this.rVC100D_data_3606oex.Routting_control_flag[i], 0, 6);
+					Array.Copy(m_data, pos + 6, this.rVC100D_data_3606oex.Routting_control_flag[i], 12, 8);
 					this.rVC100D_data_3606oex.Routting_control_flag[i] = Common.Reverse01(this.rVC100D_data_3606oex.Routting_control_flag[i]);
-					num += 14;
+					pos += 14;
 				}
 				for (int j = 0; j < 6; j++)
 				{
-					byte[] array = new byte[16];
-					Array.Copy(m_data, num, array, 0, 16);
-					this.rVC100D_data_3606oex.Input_channel_name[j] = UtilCover.bytesToString(array, 16).Trim();
-					num += 16;
+					byte[] nameBytes = new byte[16];
+					Array.Copy(m_data, pos, nameBytes, 0, 16);
+					this.rVC100D_data_3606oex.Input_channel_name[j] = UtilCover.bytesToString(nameBytes, 16).Trim();
+					pos += 16;
 				}
 				this.rVC100D_data_3606oex.Screensaver_ACT = (m_data[m_data.Length - 6] == 1);
 				return;
 			}
 			if (this.rVC100D_data_3606oex.CDevice_appid == DeviceManager.A12_ID)
 			{
-				Array.Copy(m_data, num, this.rVC100D_data_3606oex.m_DeviceName, 0, 16);
-				num += 16;
-				Array.Copy(m_data, num, this.rVC100D_data_3606oex.Input_channel_flag, 0, 20);
-				num += 20;
+				Array.Copy(m_data, pos, this.rVC100D_data_3606oex.m_DeviceName, 0, 16);
+				pos += 16;
+				Array.Copy(m_data, pos, this.rVC100D_data_3606oex.Input_channel_flag, 0, 20);
+				pos += 20;
 				this.rVC100D_data_3606oex.Input_channel_flag = Common.Reverse01(this.rVC100D_data_3606oex.Input_channel_flag);
-				Array.Copy(m_data, num, this.rVC100D_data_3606oex.Output_channel_flag, 0, 16);
-				num += 16;
+				Array.Copy(m_data, pos, this.rVC100D_data_3606oex.Output_channel_flag, 0, 16);
+				pos += 16;
 				this.rVC100D_data_3606oex.Output_channel_flag = Common.Reverse01(this.rVC100D_data_3606oex.Output_channel_flag);
 				for (int k = 0; k < 16; k++)
 				{
-					Array.Copy(m_data, num, this.rVC100D_data_3606oex.Routting_control_flag[k], 0, 20);
+					Array.Copy(m_data, pos, this.rVC100D_data_3606oex.Routting_control_flag[k], 0, 20);
 					this.rVC100D_data_3606oex.Routting_control_flag[k] = Common.Reverse01(this.rVC100D_data_3606oex.Routting_control_flag[k]);
-					num += 20;
+					pos += 20;
 				}
 				for (int l = 0; l < 20; l++)
 				{
-					byte[] array2 = new byte[16];
-					Array.Copy(m_data, num, array2, 0, 16);
-					this.rVC100D_data_3606oex.Input_channel_name[l] = UtilCover.bytesToString(array2, 16).Trim();
-					num += 16;
+					byte[] nameBytes = new byte[16];
+					Array.Copy(m_data, pos, nameBytes, 0, 16);
+					this.rVC100D_data_3606oex.Input_channel_name[l] = UtilCover.bytesToString(nameBytes, 16).Trim();
+					pos += 16;
 				}
 				this.rVC100D_data_3606oex.Screensaver_ACT = (m_data[m_data.Length - 6] == 1);
 			}
@@ -157,10 +157,10 @@ namespace LanleVio.AVSCLASS
 			{
 				return;
 			}
-			int num = this.rpm700ConfiRecallWatcher.gNeedProcesindex();
-			if (num >= 0 && num < this.rpm700ConfiRecallWatcher.segNum)
+			int segIndex = this.rpm700ConfiRecallWatcher.gNeedProcesindex();
+			if (segIndex >= 0 && segIndex < this.rpm700ConfiRecallWatcher.segNum)
 			{
-				if (this.rpm700ConfiRecallWatcher.isUDPCommnError(num))
+				if (this.rpm700ConfiRecallWatcher.isUDPCommnError(segIndex))
 				{
 					this.rpm700ConfiRecallWatcher.stopWatcher();
 					this.retryDoPrompt(0, delegate()
@@ -175,8 +175,8 @@ namespace LanleVio.AVSCLASS
 					});
 					return;
 				}
-				mCVASData.sendCMD_recallRPM700_Data(appid, devid, num);
-				this.rpm700ConfiRecallWatcher.doUDPStatusAck(num);
+				mCVASData.sendCMD_recallRPM700_Data(appid, devid, segIndex);
+				this.rpm700ConfiRecallWatcher.doUDPStatusAck(segIndex);
 				return;
 			}
 			this.rpm700ConfiRecallWatcher.stopWatcher();
@@ -251,9 +251,9 @@ namespace LanleVio.AVSCLASS
 
 		public string nameofSubZone(int index)
 		{
-			string text = UtilCover.bytesToString(this.SubZoneName[index], 16).Trim();
-			text = string.Format("{0}.{1}", index + 1, text);
-			return UtilCover.StringRemoveLine(text);
+			string name = UtilCover.bytesToString(this.SubZoneName[index], 16).Trim();
+			name = string.Format("{0}.{1}", index + 1, name);
+			return UtilCover.StringRemoveLine(name);
 		}
 
 		public byte[] sendCMD_recall_ZonePreset(int appID, int deviceID, int index)
@@ -276,10 +276,10 @@ namespace LanleVio.AVSCLASS
 
 		public void Set_ZonePreset_Datas(int appID, int deviceID)
 		{
-			int num = 576;
-			int num2 = num + 17;
-			int num3 = CVASData.gPKCount(num2);
-			for (int i = 0; i < num3; i++)
+			int dataLen = 576;
+			int totalLen = dataLen + 17;
+			int packageCount = CVASData.gPKCount(totalLen);
+			for (int i = 0; i < packageCount; i++)
 			{
 				this.danteConn.AddCmd(this.sendCMD_Load_ZonePreset_Get_Bytes(appID, deviceID, i));
 			}
@@ -500,49 +500,49 @@ namespace LanleVio.AVSCLASS
 			{
 				if (this.RVC100D_cdev_appid == DeviceManager.A8_ID)
 				{
-					byte[] array = new byte[341];
-					int num = 0;
-					Array.Copy(this.RVC100D_Send_data.m_DeviceName, 0, array, num, 16);
-					num += 16;
-					byte[] array2 = Common.Reverse01(this.RVC100D_Send_data.Input_channel_flag);
-					Array.Copy(array2, 0, array, num, 6);
-					Array.Copy(array2, 12, array, num + 6, 8);
-					num += 14;
-					array2 = Common.Reverse01(this.RVC100D_Send_data.Output_channel_flag);
-					Array.Copy(array2, 0, array, num, 6);
-					Array.Copy(array2, 8, array, num + 6, 8);
-					num += 14;
+					byte[] payload = new byte[341];
+					int pos = 0;
+					Array.Copy(this.RVC100D_Send_data.m_DeviceName, 0, payload, pos, 16);
+					pos += 16;
+					byte[] flags = Common.Reverse01(this.RVC100D_Send_data.Input_channel_flag);
+					Array.Copy(flags, 0, payload, pos, 6);
+					Array.Copy(flags, 12, payload, pos + 6, 8);
+					pos += 14;
+					flags = Common.Reverse01(this.RVC100D_Send_data.Output_channel_flag);
+					Array.Copy(flags, 0, payload, pos, 6);
+					Array.Copy(flags, 8, payload, pos + 6, 8);
+					pos += 14;
 					for (int i = 0; i < 14; i++)
 					{
-						array2 = Common.Reverse01(this.RVC100D_Send_data.Routting_control_flag[i]);
-						Array.Copy(array2, 0, array, num, 6);
-						Array.Copy(array2, 12, array, num + 6, 8);
-						num += 14;
+						flags = Common.Reverse01(this.RVC100D_Send_data.Routting_control_flag[i]);
+						Array.Copy(flags, 0, payload, pos, 6);
+						Array.Copy(flags, 12, payload, pos + 6, 8);
+						pos += 14;
 					}
-					array[num++] = (byte)(this.RVC100D_Send_data.Screensaver_ACT ? 1 : 0);
-					this.sendCMD_RVC100DSence_3606oex(array, appid, devid);
+					payload[pos++] = (byte)(this.RVC100D_Send_data.Screensaver_ACT ? 1 : 0);
+					this.sendCMD_RVC100DSence_3606oex(payload, appid, devid);
 					return;
 				}
 				if (this.RVC100D_cdev_appid == DeviceManager.A12_ID)
 				{
-					byte[] array3 = new byte[373];
-					int num2 = 0;
-					Array.Copy(this.RVC100D_Send_data.m_DeviceName, 0, array3, num2, 16);
-					num2 += 16;
-					byte[] array4 = Common.Reverse01(this.RVC100D_Send_data.Input_channel_flag);
-					Array.Copy(array4, 0, array3, num2, 20);
-					num2 += 20;
-					array4 = Common.Reverse01(this.RVC100D_Send_data.Output_channel_flag);
-					Array.Copy(array4, 0, array3, num2, 16);
-					num2 += 16;
+					byte[] payload = new byte[373];
+					int pos = 0;
+					Array.Copy(this.RVC100D_Send_data.m_DeviceName, 0, payload, pos, 16);
+					pos += 16;
+					byte[] flags = Common.Reverse01(this.RVC100D_Send_data.Input_channel_flag);
+					Array.Copy(flags, 0, payload, pos, 20);
+					pos += 20;
+					flags = Common.Reverse01(this.RVC100D_Send_data.Output_channel_flag);
+					Array.Copy(flags, 0, payload, pos, 16);
+					pos += 16;
 					for (int j = 0; j < 16; j++)
 					{
-						array4 = Common.Reverse01(this.RVC100D_Send_data.Routting_control_flag[j]);
-						Array.Copy(array4, 0, array3, num2, 20);
-						num2 += 20;
+						flags = Common.Reverse01(this.RVC100D_Send_data.Routting_control_flag[j]);
+						Array.Copy(flags, 0, payload, pos, 20);
+						pos += 20;
 					}
-					array3[num2++] = (byte)(this.RVC100D_Send_data.Screensaver_ACT ? 1 : 0);
-					this.sendCMD_RVC100DSence_3606oex(array3, appid, devid);
+					payload[pos++] = (byte)(this.RVC100D_Send_data.Screensaver_ACT ? 1 : 0);
+					this.sendCMD_RVC100DSence_3606oex(payload, appid, devid);
 					return;
 				}
 			}
@@ -657,24 +657,24 @@ namespace LanleVio.AVSCLASS
 
 		public void iRead_ZonePreset(byte[] data, bool isload)
 		{
-			int num = 11;
-			if (data == null || data.Length < num + 1 + 50 * 6)
+			int pos = 11;
+			if (data == null || data.Length < pos + 1 + 50 * 6)
 			{
 				return;
 			}
-			int num2 = (int)data[num++] - 1;
-			if (num2 < 0 || num2 >= this.m_SubZonedata.Length || this.m_SubZonedata[num2] == null)
+			int zoneIndex = (int)data[pos++] - 1;
+			if (zoneIndex < 0 || zoneIndex >= this.m_SubZonedata.Length || this.m_SubZonedata[zoneIndex] == null)
 			{
 				return;
 			}
 			for (int i = 0; i < 50; i++)
 			{
-				byte b = 0;
+				byte bits = 0;
 				for (int j = 0; j < 6; j++)
 				{
-					b += (byte)(data[num++] << j);
+					bits += (byte)(data[pos++] << j);
 				}
-				this.m_SubZonedata[num2][i] = b;
+				this.m_SubZonedata[zoneIndex][i] = bits;
 			}
 		}
 
