@@ -313,22 +313,21 @@ namespace LanleVio.AVSCLASS
 
 		public byte[] sendCMD_Load_ZonePreset_Get_Bytes(int appID, int deviceID, int index)
 		{
-			int num = 7;
-			int num2 = 576;
-			int num3 = num2 + 17;
-			byte[] array = new byte[num2];
-			int num4 = 0;
-			array[num4++] = 24;
+			int columnCount = 7;
+			int dataLen = 576;
+			int totalLen = dataLen + 17;
+			byte[] payload = new byte[dataLen];
+			int pos = 0;
+			payload[pos++] = 24;
 			for (int i = 0; i < 24; i++)
 			{
-				Array.Copy(this.m_SubZonedata[i], 0, array, num4, num);
-				num4 += num;
-				Array.Copy(this.SubZoneName[i], 0, array, num4, 16);
-				num4 += 16;
-				num4++;
+				Array.Copy(this.m_SubZonedata[i], 0, payload, pos, columnCount);
+				pos += columnCount;
+				Array.Copy(this.SubZoneName[i], 0, payload, pos, 16);
+				pos += 16;
+				pos++;
 			}
-			LCommand lcommand = new LCommand(num3, 163);
-			byte[] array2 = new byte[num3];
+			LCommand lcommand = new LCommand(totalLen, 163);
 			DeviceProvision deviceProvision = new DeviceProvision
 			{
 				pMachineID = (ushort)appID,
@@ -336,12 +335,12 @@ namespace LanleVio.AVSCLASS
 			};
 			lcommand.ID_Machine = deviceProvision.pMachineID;
 			lcommand.Device_ID = deviceProvision.pDeviceID;
-			array2 = lcommand.getPackage_withDataArray(array, true);
+			byte[] data = lcommand.getPackage_withDataArray(payload, true);
 			CVASData.CutInfo cutInfo = new CVASData.CutInfo
 			{
 				_DeviceProvision = deviceProvision,
-				TotalLength = num3,
-				PackageCount = CVASData.gPKCount(num3),
+				TotalLength = totalLen,
+				PackageCount = CVASData.gPKCount(totalLen),
 				CMD = 163
 			};
 			IPProces.printAryByte(string.Concat(new object[]
@@ -350,48 +349,48 @@ namespace LanleVio.AVSCLASS
 				index,
 				" total count is ",
 				cutInfo.PackageCount
-			}), array2);
-			byte[] array3;
+			}), data);
+			byte[] part;
 			if (index == 0)
 			{
-				array3 = this.SendCutData(array2, index, cutInfo);
+				part = this.SendCutData(data, index, cutInfo);
 			}
 			else
 			{
-				array3 = this.SendCutData(null, index, cutInfo);
+				part = this.SendCutData(null, index, cutInfo);
 			}
-			return array3;
+			return part;
 		}
 
 		private byte[] SendCutData(byte[] data, int index, CVASData.CutInfo cutInfo)
 		{
 			DeviceManager instance = DeviceManager.getInstance();
-			string key = "";
+			string ip = "";
 			for (int i = 0; i < instance.listMainDev.Count; i++)
 			{
 				for (int j = 0; j < instance.devMap[instance.listMainDev[i].Ip].Count; j++)
 				{
 					if (cutInfo._DeviceProvision.pDeviceID == instance.devMap[instance.listMainDev[i].Ip][j].DeviceId)
 					{
-						key = instance.listMainDev[i].Ip;
+						ip = instance.listMainDev[i].Ip;
 						break;
 					}
 				}
 			}
-			string[] array = key.Split(new char[]
+			string[] ipParts = ip.Split(new char[]
 			{
 				'.'
 			});
 			for (int k = 0; k < 4; k++)
 			{
-				cutInfo._DeviceProvision.pIP[k] = (byte)Convert.ToInt32(array[k]);
+				cutInfo._DeviceProvision.pIP[k] = (byte)Convert.ToInt32(ipParts[k]);
 			}
-			List<List<byte>> list2;
-			if (!this.CutDataPairs.TryGetValue(cutInfo.CMD, out list2))
+			List<List<byte>> existing;
+			if (!this.CutDataPairs.TryGetValue(cutInfo.CMD, out existing))
 			{
 				this.CutDataPairs.Add(cutInfo.CMD, new List<List<byte>>());
 			}
-			List<List<byte>> list3 = this.CutDataPairs[cutInfo.CMD];
+			List<List<byte>> parts = this.CutDataPairs[cutInfo.CMD];
 			if (index != 0)
 			{
 				this.isLoadNow = true;
@@ -400,37 +399,36 @@ namespace LanleVio.AVSCLASS
 			this.isLoadNow = false;
 			if (data != null)
 			{
-				int num = 0;
-				int num2 = 0;
-				int num3 = 0;
-				List<byte> list4 = new List<byte>();
-				int num4 = (data.Length - 1) / 470 + 1;
+				int pos = 0;
+				int partIndex = 0;
+				int partLength = 0;
+				List<byte> partData = new List<byte>();
+				int packageCount = (data.Length - 1) / 470 + 1;
 				if (index == 0)
 				{
-					list3.Clear();
-					while (num < data.Length)
+					parts.Clear();
+					while (pos < data.Length)
 					{
-						list4.Add(data[num++]);
-						num3++;
-						if (list4.Count == 470 || num == data.Length)
+						partData.Add(data[pos++]);
+						partLength++;
+						if (partData.Count == 470 || pos == data.Length)
 						{
-							cutInfo.curValidPackageLength = num3;
-							cutInfo.PackageCount = num4;
-							cutInfo.PartIndex = num2++;
-							cutInfo.Data = list4.ToArray();
-							byte[] array2 = CVASData.GetCutData(cutInfo);
-							list3.Add(new List<byte>(array2));
-							num3 = 0;
-							list4.Clear();
+							cutInfo.curValidPackageLength = partLength;
+							cutInfo.PackageCount = packageCount;
+							cutInfo.PartIndex = partIndex++;
+							cutInfo.Data = partData.ToArray();
+							parts.Add(new List<byte>(CVASData.GetCutData(cutInfo)));
+							partLength = 0;
+							partData.Clear();
 						}
 					}
 				}
 			}
-			if (index >= list3.Count)
+			if (index >= parts.Count)
 			{
 				return null;
 			}
-			return list3[index].ToArray();
+			return parts[index].ToArray();
 		}
 
 		public byte[] Set_Dev_Default(int appid, int devid)
@@ -618,41 +616,41 @@ namespace LanleVio.AVSCLASS
 
 		public static byte[] GetCutData(CVASData.CutInfo cutInfo)
 		{
-			byte[] array = new byte[500];
-			array[0] = 1;
-			array[1] = 32;
-			array[2] = 3;
-			array[3] = 1;
-			array[4] = 244;
-			array[5] = (byte)(cutInfo._DeviceProvision.pMachineID / 256);
-			array[6] = (byte)(cutInfo._DeviceProvision.pMachineID % 256);
-			array[7] = (byte)(cutInfo._DeviceProvision.pDeviceID / 256);
-			array[8] = (byte)(cutInfo._DeviceProvision.pDeviceID % 256);
-			array[9] = (byte)(cutInfo.CMD / 256);
-			array[10] = (byte)(cutInfo.CMD % 256);
-			array[11] = (byte)(cutInfo.TotalLength / 256);
-			array[12] = (byte)(cutInfo.TotalLength % 256);
-			array[13] = (byte)(cutInfo.curValidPackageLength / 256);
-			array[14] = (byte)(cutInfo.curValidPackageLength % 256);
-			array[15] = (byte)cutInfo.PackageCount;
-			array[16] = (byte)cutInfo.PartIndex;
-			array[17] = cutInfo._DeviceProvision.pIP[0];
-			array[18] = cutInfo._DeviceProvision.pIP[1];
-			array[19] = cutInfo._DeviceProvision.pIP[2];
-			array[20] = cutInfo._DeviceProvision.pIP[3];
-			Array.Copy(cutInfo.Data, 0, array, 25, cutInfo.Data.Length);
-			array[496] = (byte)(cutInfo._DeviceProvision.pDeviceID / 256);
-			array[497] = (byte)(cutInfo._DeviceProvision.pDeviceID % 256);
-			array[498] = 85;
-			array[499] = 64;
-			array[495] = 0;
-			byte b = 0;
+			byte[] data = new byte[500];
+			data[0] = 1;
+			data[1] = 32;
+			data[2] = 3;
+			data[3] = 1;
+			data[4] = 244;
+			data[5] = (byte)(cutInfo._DeviceProvision.pMachineID / 256);
+			data[6] = (byte)(cutInfo._DeviceProvision.pMachineID % 256);
+			data[7] = (byte)(cutInfo._DeviceProvision.pDeviceID / 256);
+			data[8] = (byte)(cutInfo._DeviceProvision.pDeviceID % 256);
+			data[9] = (byte)(cutInfo.CMD / 256);
+			data[10] = (byte)(cutInfo.CMD % 256);
+			data[11] = (byte)(cutInfo.TotalLength / 256);
+			data[12] = (byte)(cutInfo.TotalLength % 256);
+			data[13] = (byte)(cutInfo.curValidPackageLength / 256);
+			data[14] = (byte)(cutInfo.curValidPackageLength % 256);
+			data[15] = (byte)cutInfo.PackageCount;
+			data[16] = (byte)cutInfo.PartIndex;
+			data[17] = cutInfo._DeviceProvision.pIP[0];
+			data[18] = cutInfo._DeviceProvision.pIP[1];
+			data[19] = cutInfo._DeviceProvision.pIP[2];
+			data[20] = cutInfo._DeviceProvision.pIP[3];
+			Array.Copy(cutInfo.Data, 0, data, 25, cutInfo.Data.Length);
+			data[496] = (byte)(cutInfo._DeviceProvision.pDeviceID / 256);
+			data[497] = (byte)(cutInfo._DeviceProvision.pDeviceID % 256);
+			data[498] = 85;
+			data[499] = 64;
+			data[495] = 0;
+			byte checksum = 0;
 			for (int i = 0; i < 500; i++)
 			{
-				b ^= array[i];
+				checksum ^= data[i];
 			}
-			array[495] = b;
-			return array;
+			data[495] = checksum;
+			return data;
 		}
 
 		public void iRead_ZonePreset(byte[] data, bool isload)
@@ -827,24 +825,24 @@ namespace LanleVio.AVSCLASS
 				this.sendCMD_BroadCastControl_close();
 				Thread.Sleep(100);
 			}
-			int num = packacgeOfData.Length + 15 + 1;
-			byte[] array = new byte[num];
-			array[0] = 1;
-			array[1] = 32;
-			array[2] = 3;
-			array[3] = (byte)(num / 256);
-			array[4] = (byte)(num % 256);
-			array[5] = (byte)(AppID / 256);
-			array[6] = (byte)(AppID % 256);
-			array[7] = 10;
-			array[8] = 244;
-			array[9] = 0;
-			array[10] = 200;
-			Array.Copy(packacgeOfData, 0, array, 11, packacgeOfData.Length);
-			array[num - 4] = (byte)(deviceID / 256);
-			array[num - 3] = (byte)(deviceID % 256);
-			array[num - 2] = 85;
-			array[num - 1] = 64;
+			int totalLen = packacgeOfData.Length + 15 + 1;
+			byte[] data = new byte[totalLen];
+			data[0] = 1;
+			data[1] = 32;
+			data[2] = 3;
+			data[3] = (byte)(totalLen / 256);
+			data[4] = (byte)(totalLen % 256);
+			data[5] = (byte)(AppID / 256);
+			data[6] = (byte)(AppID % 256);
+			data[7] = 10;
+			data[8] = 244;
+			data[9] = 0;
+			data[10] = 200;
+			Array.Copy(packacgeOfData, 0, data, 11, packacgeOfData.Length);
+			data[totalLen - 4] = (byte)(deviceID / 256);
+			data[totalLen - 3] = (byte)(deviceID % 256);
+			data[totalLen - 2] = 85;
+			data[totalLen - 1] = 64;
 			CVASData.CutInfo cutInfo = new CVASData.CutInfo
 			{
 				_DeviceProvision = new DeviceProvision
@@ -852,13 +850,13 @@ namespace LanleVio.AVSCLASS
 					pMachineID = (ushort)AppID,
 					pDeviceID = (ushort)deviceID
 				},
-				TotalLength = num,
-				PackageCount = CDefine.gPKCount(num),
-				CMD = (int)array[10]
+				TotalLength = totalLen,
+				PackageCount = CDefine.gPKCount(totalLen),
+				CMD = (int)data[10]
 			};
 			Debug.WriteLine("will send rpm data count is {0}  index {1} of total package {2}", new object[]
 			{
-				num,
+				totalLen,
 				index,
 				cutInfo.PackageCount
 			});
@@ -876,7 +874,7 @@ namespace LanleVio.AVSCLASS
 					{
 						this.connect = Connect.getInstance();
 						this.m_rpm700LoaderWahter.setWatchSegNum(cutInfo.PackageCount);
-						this.connect.NotifySendThread(this.SendCutData(array, index, cutInfo));
+						this.connect.NotifySendThread(this.SendCutData(data, index, cutInfo));
 						return;
 					}
 				}
@@ -884,7 +882,7 @@ namespace LanleVio.AVSCLASS
 				{
 					this.danteConn = DanteConn.getInstance();
 					this.m_rpm700LoaderWahter.setWatchSegNum(cutInfo.PackageCount);
-					this.danteConn.NotifySendThread(this.SendCutData(array, index, cutInfo));
+					this.danteConn.NotifySendThread(this.SendCutData(data, index, cutInfo));
 					return;
 				}
 			}
@@ -905,43 +903,43 @@ namespace LanleVio.AVSCLASS
 		{
 			byte[] rpm700MsgData = mCVASData.m_700RPMCover.getRPM700MsgData();
 			byte indexOfPanelFlag = this.m_700RPMCover.indexOfPanelFlag;
-			int num = rpm700MsgData.Length + 15 + 1;
-			byte[] array = new byte[num];
-			array[0] = 1;
-			array[1] = 32;
-			array[2] = 3;
-			array[3] = (byte)(num / 256);
-			array[4] = (byte)(num % 256);
-			array[5] = (byte)(AppID / 256);
-			array[6] = (byte)(AppID % 256);
-			array[7] = 10;
-			array[8] = 244;
-			array[9] = 0;
-			array[10] = 230;
-			Array.Copy(rpm700MsgData, 0, array, 11, rpm700MsgData.Length);
-			array[num - 4] = (byte)(deviceID / 256);
-			array[num - 3] = (byte)(deviceID % 256);
-			array[num - 2] = 170;
-			array[num - 1] = 64;
-			byte b = array[num - 5];
-			for (int i = 0; i < num; i++)
+			int totalLen = rpm700MsgData.Length + 15 + 1;
+			byte[] data = new byte[totalLen];
+			data[0] = 1;
+			data[1] = 32;
+			data[2] = 3;
+			data[3] = (byte)(totalLen / 256);
+			data[4] = (byte)(totalLen % 256);
+			data[5] = (byte)(AppID / 256);
+			data[6] = (byte)(AppID % 256);
+			data[7] = 10;
+			data[8] = 244;
+			data[9] = 0;
+			data[10] = 230;
+			Array.Copy(rpm700MsgData, 0, data, 11, rpm700MsgData.Length);
+			data[totalLen - 4] = (byte)(deviceID / 256);
+			data[totalLen - 3] = (byte)(deviceID % 256);
+			data[totalLen - 2] = 170;
+			data[totalLen - 1] = 64;
+			byte checksum = data[totalLen - 5];
+			for (int i = 0; i < totalLen; i++)
 			{
-				b ^= array[i];
+				checksum ^= data[i];
 			}
-			array[num - 5] = b;
+			data[totalLen - 5] = checksum;
 			if (Conn.mode == 0)
 			{
 				if (this.connect.conn)
 				{
 					this.connect = Connect.getInstance();
-					this.connect.NotifySendThread(array);
+					this.connect.NotifySendThread(data);
 					return;
 				}
 			}
 			else if (Conn.mode == 1)
 			{
 				this.danteConn = DanteConn.getInstance();
-				this.danteConn.NotifySendThread(array);
+				this.danteConn.NotifySendThread(data);
 			}
 		}
 
@@ -1025,16 +1023,16 @@ namespace LanleVio.AVSCLASS
 
 		public void send_RPM_Data_toDevice(int AppID, int deviceID, int index)
 		{
-			int num = this.RPMCover.m_maxZoneSetting;
+			int maxZoneSetting = this.RPMCover.m_maxZoneSetting;
 			byte[] packacgeOfData = this.RPMCover.getPacakgeOfData();
 			Debug.WriteLine(string.Concat(new object[]
 			{
 				"will send rpm data length is ",
 				packacgeOfData.Length,
 				"  maxzone setting is ",
-				num
+				maxZoneSetting
 			}));
-			if (num < 7 || Conn.mode == 0)
+			if (maxZoneSetting < 7 || Conn.mode == 0)
 			{
 				this.sendLoadRPMDataToDevice_normal(packacgeOfData, new DeviceProvision
 				{
@@ -1043,24 +1041,24 @@ namespace LanleVio.AVSCLASS
 				});
 				return;
 			}
-			int num2 = packacgeOfData.Length + 15 + 1;
-			byte[] array = new byte[num2];
-			array[0] = 1;
-			array[1] = 32;
-			array[2] = 3;
-			array[3] = (byte)(num2 / 256);
-			array[4] = (byte)(num2 % 256);
-			array[5] = (byte)(AppID / 256);
-			array[6] = (byte)(AppID % 256);
-			array[7] = (byte)(deviceID / 256);
-			array[8] = (byte)(deviceID % 256);
-			array[9] = 0;
-			array[10] = 200;
-			Array.Copy(packacgeOfData, 0, array, 11, packacgeOfData.Length);
-			array[num2 - 4] = (byte)(deviceID / 256);
-			array[num2 - 3] = (byte)(deviceID % 256);
-			array[num2 - 2] = 85;
-			array[num2 - 1] = 64;
+			int totalLen = packacgeOfData.Length + 15 + 1;
+			byte[] data = new byte[totalLen];
+			data[0] = 1;
+			data[1] = 32;
+			data[2] = 3;
+			data[3] = (byte)(totalLen / 256);
+			data[4] = (byte)(totalLen % 256);
+			data[5] = (byte)(AppID / 256);
+			data[6] = (byte)(AppID % 256);
+			data[7] = (byte)(deviceID / 256);
+			data[8] = (byte)(deviceID % 256);
+			data[9] = 0;
+			data[10] = 200;
+			Array.Copy(packacgeOfData, 0, data, 11, packacgeOfData.Length);
+			data[totalLen - 4] = (byte)(deviceID / 256);
+			data[totalLen - 3] = (byte)(deviceID % 256);
+			data[totalLen - 2] = 85;
+			data[totalLen - 1] = 64;
 			CVASData.CutInfo cutInfo = new CVASData.CutInfo
 			{
 				_DeviceProvision = new DeviceProvision
@@ -1068,13 +1066,13 @@ namespace LanleVio.AVSCLASS
 					pMachineID = (ushort)AppID,
 					pDeviceID = (ushort)deviceID
 				},
-				TotalLength = num2,
-				PackageCount = CDefine.gPKCount(num2),
+				TotalLength = totalLen,
+				PackageCount = CDefine.gPKCount(totalLen),
 				CMD = 200
 			};
 			Debug.WriteLine("will send rpm data count is {0}  index {1} of total package {2}", new object[]
 			{
-				num2,
+				totalLen,
 				index,
 				cutInfo.PackageCount
 			});
@@ -1090,13 +1088,13 @@ namespace LanleVio.AVSCLASS
 				if (this.connect.conn)
 				{
 					this.connect = Connect.getInstance();
-					this.connect.NotifySendThread(this.SendCutData(array, index, cutInfo));
+					this.connect.NotifySendThread(this.SendCutData(data, index, cutInfo));
 					return;
 				}
 				if (Conn.mode == 1)
 				{
 					this.danteConn = DanteConn.getInstance();
-					this.danteConn.NotifySendThread(this.SendCutData(array, index, cutInfo));
+					this.danteConn.NotifySendThread(this.SendCutData(data, index, cutInfo));
 					return;
 				}
 			}
