@@ -46,9 +46,9 @@ namespace LanleVio.AVSCLASS
         /// <summary>
         /// The interval is in whole seconds.
         /// </summary>
-        private void initTimer(int mvar = 2)
+        private void initTimer(int seconds = 2)
         {
-            secInterval = mvar;
+            secInterval = seconds;
             if (m_WatcherTimer == null)
             {
                 m_WatcherTimer = new DispatcherTimer();

@@ -1221,8 +1221,8 @@ namespace LanleVio.AVSCLASS
 				Debug.WriteLine("data is null array ,so return");
 				return;
 			}
-			IntPtr intPtr = MessageHelper.FindWindow(strClass, null);
-			if (intPtr == IntPtr.Zero)
+			IntPtr hWnd = MessageHelper.FindWindow(strClass, null);
+			if (hWnd == IntPtr.Zero)
 			{
 				Debug.WriteLine("No find the window,or the handle is null");
 				return;
@@ -1231,11 +1231,11 @@ namespace LanleVio.AVSCLASS
 			copydatastruct.dLength = tdata.Length;
 			copydatastruct.preWph = hCMD;
 			copydatastruct.preWpl = lCMD;
-			IntPtr intPtr2 = Marshal.AllocHGlobal(tdata.Length);
-			copydatastruct.hData = intPtr2;
+			IntPtr buffer = Marshal.AllocHGlobal(tdata.Length);
+			copydatastruct.hData = buffer;
 			Marshal.Copy(tdata, 0, copydatastruct.hData, tdata.Length);
-			MessageHelper.SendMessage(intPtr, MSG, IntPtr.Zero, ref copydatastruct);
-			Marshal.FreeHGlobal(intPtr2);
+			MessageHelper.SendMessage(hWnd, MSG, IntPtr.Zero, ref copydatastruct);
+			Marshal.FreeHGlobal(buffer);
 		}
 
 		public void sendCMD_DefaultSetRPM(int appID, int devID)
@@ -1276,8 +1276,8 @@ namespace LanleVio.AVSCLASS
 
 		public static void sendMsgWithoutData(string strClass, int MSG, int hCMD, int lCMD)
 		{
-			IntPtr intPtr = MessageHelper.FindWindow(strClass, null);
-			if (intPtr == IntPtr.Zero)
+			IntPtr hWnd = MessageHelper.FindWindow(strClass, null);
+			if (hWnd == IntPtr.Zero)
 			{
 				Debug.WriteLine("No find the window, " + strClass + "   the handle is null");
 				return;
@@ -1286,7 +1286,7 @@ namespace LanleVio.AVSCLASS
 			copydatastruct.preWph = hCMD;
 			copydatastruct.preWpl = lCMD;
 			copydatastruct.hData = IntPtr.Zero;
-			MessageHelper.SendMessage(intPtr, MSG, IntPtr.Zero, ref copydatastruct);
+			MessageHelper.SendMessage(hWnd, MSG, IntPtr.Zero, ref copydatastruct);
 		}
 
 		public void writePassword(int appid, int devid)
@@ -1298,10 +1298,10 @@ namespace LanleVio.AVSCLASS
 					byte[] mdata = new byte[5];
 					Debug.WriteLine("begin write password now");
 					Array.Clear(mdata, 0, 5);
-					byte[] array = UtilCover.stringToBytes(this.password, 4);
-					if (array != null)
+					byte[] passwordBytes = UtilCover.stringToBytes(this.password, 4);
+					if (passwordBytes != null)
 					{
-						Array.Copy(array, mdata, array.Length);
+						Array.Copy(passwordBytes, mdata, passwordBytes.Length);
 						mdata[4] = (byte)(this.loackFlag ? 1 : 0);
 						this.SendWritePassword(appid, devid, mdata);
 						Debug.WriteLine("password is write");

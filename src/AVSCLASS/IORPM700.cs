@@ -546,10 +546,10 @@ namespace LanleVio.AVSCLASS
 
                     // Upper 6 bits go in the second byte and lower 6 bits in the first; bits above
                     // 0xFFF are dropped. For example, 0x0A5 becomes 0x25, 0x02.
-                    byte onmask = (byte)((usKeyStatus & 0xFC0) >> 6);
-                    byte msk = (byte)(usKeyStatus & 0x3F);
-                    bParas.Add(msk);
-                    bParas.Add(onmask);
+                    byte high = (byte)((usKeyStatus & 0xFC0) >> 6);
+                    byte low = (byte)(usKeyStatus & 0x3F);
+                    bParas.Add(low);
+                    bParas.Add(high);
                 }
                 for (j = 0; j < 16; j++)
                 {
@@ -593,10 +593,10 @@ namespace LanleVio.AVSCLASS
                 {
                     ushort usKeyStatus = m_keyStatus[i][j];
 
-                    byte onmask = (byte)((usKeyStatus & 0xFC0) >> 6);
-                    byte msk = (byte)(usKeyStatus & 0x3F);
-                    bParas.Add(msk);
-                    bParas.Add(onmask);
+                    byte high = (byte)((usKeyStatus & 0xFC0) >> 6);
+                    byte low = (byte)(usKeyStatus & 0x3F);
+                    bParas.Add(low);
+                    bParas.Add(high);
                 }
 
                 for (j = 0; j < 16; j++)
