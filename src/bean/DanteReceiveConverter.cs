@@ -118,7 +118,7 @@ namespace LanleVio.bean
             //字节长度
             int datalen = 0;
             int addrByte = 0;
-            int datalen2 = 0;
+            int segmentLen = 0;
             int dataStart = 0;
             int cmd = 0;
             sysId = datas[3] * 256 + datas[4];
@@ -133,7 +133,7 @@ namespace LanleVio.bean
                 appId = datas[5] * 256 + datas[6];
                 devId = datas[7] + datas[8];
                 datalen = datas[11] * 256 + datas[12];
-                datalen2 = datas[13] * 256 + datas[14];
+                segmentLen = datas[13] * 256 + datas[14];
                 addrByte = datas[15];
                 dataStart = datas[16];
                 byte[] tempBuffer = null;
@@ -148,12 +148,12 @@ namespace LanleVio.bean
                         dicBuffer[devId+FIX_SCENE + BaseConn.A8F_CUS_SAVED_SCENE_REC] = new byte[A8_SCENE_LENGTH];
                         tempBuffer = dicBuffer[devId + FIX_SCENE + BaseConn.A8F_CUS_SAVED_SCENE_REC];
                     }
-                    CopyPacketSegment(datas, tempBuffer, dataStart, datalen2);
+                    CopyPacketSegment(datas, tempBuffer, dataStart, segmentLen);
                 }
                 else if (appId == DeviceManager.A8_ID && cmd == BaseConn.A8_NAME_PRESET_REC)
                 {
                     tempBuffer = dicBuffer[DEV_PREST_NAME];
-                    CopyPacketSegment(datas, tempBuffer, dataStart, datalen2);
+                    CopyPacketSegment(datas, tempBuffer, dataStart, segmentLen);
                 }
                 else if (appId == DeviceManager.A8_ID && cmd == BaseConn.F_Dante_Rout_Rec_Recall)
                 {
@@ -164,7 +164,7 @@ namespace LanleVio.bean
                         dicBuffer[devId + BaseConn.F_Dante_Rout_Rec_Recall] = new byte[DANTE_ROUT_LENGTH];
                         tempBuffer = dicBuffer[devId + BaseConn.F_Dante_Rout_Rec_Recall];
                     }
-                    CopyPacketSegment(datas, tempBuffer, dataStart, datalen2);
+                    CopyPacketSegment(datas, tempBuffer, dataStart, segmentLen);
                 }
                 else if (appId == DeviceManager.A8_ID && cmd == BaseConn.F_EXP_TO_PC)
                 {
@@ -176,7 +176,7 @@ namespace LanleVio.bean
                         tempBuffer = dicBuffer[devId + BaseConn.F_EXP_TO_PC];
                     }
                    
-                    CopyPacketSegment(datas, tempBuffer, dataStart, datalen2);
+                    CopyPacketSegment(datas, tempBuffer, dataStart, segmentLen);
                 }
               
                 //m800rm recall
@@ -190,7 +190,7 @@ namespace LanleVio.bean
                         tempBuffer = dicBuffer[devId + BaseConn.F_RM800_BASIC];
                     }
                     
-                    CopyPacketSegment(datas, tempBuffer, dataStart, datalen2);
+                    CopyPacketSegment(datas, tempBuffer, dataStart, segmentLen);
                 }
                 else if (appId == DeviceManager.RPM200_ID && cmd == BaseConn.F_RM800_ZONE_1)
                 {
@@ -202,7 +202,7 @@ namespace LanleVio.bean
                         tempBuffer = dicBuffer[devId + BaseConn.F_RM800_ZONE_1];
                     }
                   
-                    CopyPacketSegment(datas, tempBuffer, dataStart, datalen2);
+                    CopyPacketSegment(datas, tempBuffer, dataStart, segmentLen);
 
                 }
                 else if (appId == DeviceManager.RPM200_ID && cmd == BaseConn.F_RM800_ZONE_2)
@@ -215,14 +215,14 @@ namespace LanleVio.bean
                         tempBuffer = dicBuffer[devId + BaseConn.F_RM800_ZONE_2];
                     }
                   
-                    CopyPacketSegment(datas, tempBuffer, dataStart, datalen2);
+                    CopyPacketSegment(datas, tempBuffer, dataStart, segmentLen);
 
                 }
                 //m800RC Based On Recall
                 else if (appId == DeviceManager.RVC100D_ID && cmd == BaseConn.A8F_CUS_SAVED_SCENE_REC)
                 {
                     tempBuffer = dicBuffer[RCT_SCENE];
-                    CopyPacketSegment(datas, tempBuffer, dataStart, datalen2);
+                    CopyPacketSegment(datas, tempBuffer, dataStart, segmentLen);
 
                 }
             }

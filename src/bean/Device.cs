@@ -337,7 +337,7 @@ namespace LanleVio.bean
 			int gainP = m_ChanelEdit[chnum].m_eqEdit[eqindex].GainIndex;
 			int qP = m_ChanelEdit[chnum].m_eqEdit[eqindex].QIndex;
 			int stP = m_ChanelEdit[chnum].m_eqEdit[eqindex].TypeIndex;
-			byte B = m_ChanelEdit[chnum].m_eqEdit[eqindex].ByPass;
+			byte bypass = m_ChanelEdit[chnum].m_eqEdit[eqindex].ByPass;
 
 			eqp.Freq = FFTConstaint.FreqTable[freqP];
 			eqp.Gain = FFTConstaint.EqGain[gainP];
@@ -359,7 +359,7 @@ namespace LanleVio.bean
 				eqp.TypeFilter = stP;
 			}
 
-			eqp.ByPass = B;
+			eqp.ByPass = bypass;
 
 			return eqp;
 		}
@@ -374,7 +374,7 @@ namespace LanleVio.bean
 			int gainp = 36;
 			int qp = m_ChanelEdit[chnum].m_eqEdit[eindex].QIndex;
 			int stp = m_ChanelEdit[chnum].m_eqEdit[eindex].TypeIndex;
-			byte b = m_ChanelEdit[chnum].m_eqEdit[eindex].ByPass;
+			byte bypass = m_ChanelEdit[chnum].m_eqEdit[eindex].ByPass;
 
 			eqp.Freq = FFTConstaint.FreqTable[freqp];
 			eqp.Gain = FFTConstaint.EqGain[gainp];
@@ -394,7 +394,7 @@ namespace LanleVio.bean
 				eqp.TypeFilter = stp;
 			}
 
-			eqp.ByPass = b;
+			eqp.ByPass = bypass;
 
 			return eqp;
 		}
@@ -406,14 +406,14 @@ namespace LanleVio.bean
 			double gain = fbc.m_eqEdit[eindex].Gain;
 			int qp = fbc.m_eqEdit[eindex].QIndex;
 			int stp = fbc.m_eqEdit[eindex].TypeIndex;
-			byte b = fbc.m_eqEdit[eindex].ByPass;
+			byte bypass = fbc.m_eqEdit[eindex].ByPass;
 			eqp.Freq = freq;
 			// The stored gain is scaled by -0.001, so a stored 3000 becomes -3.0.
 			eqp.Gain = gain * -0.001;
 			// Q comes from the mode, not from QIndex: mode 0 gives 48 and any other mode gives 96.
 			eqp.QValue = fbc.mode == 0 ? 48 : 96;
 			eqp.TypeFilter = stp + 1;
-			eqp.ByPass = b;
+			eqp.ByPass = bypass;
 			return eqp;
 		}
 

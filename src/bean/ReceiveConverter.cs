@@ -113,8 +113,8 @@ namespace LanleVio.bean
             int start = datas[9] * 256 + datas[10];
             for (int j = 0; j < 12; j++)
             {
-                int t = start == 120 ? j : j + 12;
-                device.m_ChanelEdit[t].chGain = datas[i++];
+                int ch = start == 120 ? j : j + 12;
+                device.m_ChanelEdit[ch].chGain = datas[i++];
             }
         }
 
@@ -305,11 +305,11 @@ namespace LanleVio.bean
         /// <param name="datas"></param>
         public void convertSwitchMeter(int appId, int devId, string ip, byte[] datas)
         {
-            int flag = datas[11];
+            int meterFlag = datas[11];
             Device dev = devManager.GetMainDevFromID(appId, devId, ip);
             if (dev != null)
             {
-                dev.MeterFlag = flag;
+                dev.MeterFlag = meterFlag;
             }
         }
 
@@ -601,10 +601,10 @@ namespace LanleVio.bean
 
                                         if (navDev.danteRoutDic.ContainsKey(outDev.DeviceId))
                                         {
-                                            int[][] temp1 = navDev.danteRoutDic[outDev.DeviceId];
+                                            int[][] routes = navDev.danteRoutDic[outDev.DeviceId];
                                             for (int j = 0; j < 8; j++)
                                             {
-                                                temp1[i][j] = mixOutIndexs[i] == j ? 1 : 0;
+                                                routes[i][j] = mixOutIndexs[i] == j ? 1 : 0;
                                             }
                                         }
                                         else
@@ -644,23 +644,23 @@ namespace LanleVio.bean
         {
 
 
-            string[] temp = devName.Split('-');
+            string[] parts = devName.Split('-');
             int id = 0;
-            if (temp.Length > 2)
+            if (parts.Length > 2)
             {
-                string i = temp[2];
-                if (i.Length >= 4)
+                string idText = parts[2];
+                if (idText.Length >= 4)
                 {
-                    i = i.Substring(0, 4);
-                    i = i.Trim();
+                    idText = idText.Substring(0, 4);
+                    idText = idText.Trim();
                 }
                 else
                 {
-                    i = i.Substring(0, 3);
+                    idText = idText.Substring(0, 3);
                 }
                 try
                 {
-                    id = Convert.ToInt32(i);
+                    id = Convert.ToInt32(idText);
                 }
                 catch (System.Exception e)
                 {
@@ -1673,9 +1673,9 @@ namespace LanleVio.bean
                 for (int e = 8; e < 10; e++)
                 {
                     FFT.EQParam eQ = chEdit.m_eqEdit[e];
-                    int x1 = datas[index++];
-                    if (x1 >= 4) x1 -= 3;
-                    eQ.TypeIndex = x1;
+                    int typeIndex = datas[index++];
+                    if (typeIndex >= 4) typeIndex -= 3;
+                    eQ.TypeIndex = typeIndex;
 
                     index += 2;
                     eQ.FreqIndex = datas[index++] * 100 + datas[index++];
@@ -1685,9 +1685,9 @@ namespace LanleVio.bean
                 for (int m = 0; m < 8; m++)
                 {
                     FFT.EQParam eq = chEdit.m_eqEdit[m];
-                    int x1 = datas[index++];
-                    if (x1 > 0) x1--;
-                    eq.TypeIndex = x1;
+                    int typeIndex = datas[index++];
+                    if (typeIndex > 0) typeIndex--;
+                    eq.TypeIndex = typeIndex;
                     eq.GainIndex = datas[index++];
                     eq.QIndex = datas[index++];
                     eq.FreqIndex = datas[index++] * 100 + datas[index++];
