@@ -503,7 +503,7 @@ namespace LanleVio.Util
         /// </summary>
         public bool IsExistDev(ObservableCollection<Device> devList, Device device)
         {
-            bool flag = false;
+            bool exists = false;
             if (devList.Count == 0)
             {
                 devList.Add(device);
@@ -514,16 +514,16 @@ namespace LanleVio.Util
                 {
                     if (devList[i].DeviceId == device.DeviceId)
                     {
-                        flag = true;
+                        exists = true;
                         break;
                     }
                     else if (i == (devList.Count - 1))
                     {
-                        flag = false;
+                        exists = false;
                     }
                 }
             }
-            return flag;
+            return exists;
         }
 
         /// <summary>
@@ -741,26 +741,26 @@ namespace LanleVio.Util
         /// </summary>
         public bool IdentyMainDevID()
         {
-            bool flag = false;
+            bool duplicate = false;
             if (listMainDev.Count == 1)
-                return flag;
+                return duplicate;
             for (int i = 0; i < listMainDev.Count; i++)
             {
                 Device device = listMainDev[i];
                 for (int j = 0; j < listMainDev.Count; j++)
                 {
-                    Device temp = listMainDev[j];
+                    Device other = listMainDev[j];
                     if (i == j)
                         continue;
 
-                    if (device.DeviceId == temp.DeviceId)
+                    if (device.DeviceId == other.DeviceId)
                     {
-                        flag = true;
+                        duplicate = true;
                         break;
                     }
                 }
             }
-            return flag;
+            return duplicate;
         }
 
         public void resetA8MeterFlag(int flag)
