@@ -470,18 +470,18 @@ namespace LanleVio.page
         {
             String sliderStr = null;
             String chStr = null;
-            Cs_Slider s1 = null;
+            Cs_Slider slider = null;
             TextBox txtBox = null;
 
             for (Int32 i = 0; i < MAX_CHANNEL; i++)
             {
                 sliderStr = String.Format("islider_{0}", i);
-                s1 = (Cs_Slider)this.FindName(sliderStr);
+                slider = (Cs_Slider)this.FindName(sliderStr);
 
-                if (s1 != null)
+                if (slider != null)
                 {
-                    sliders[i] = s1;
-                    s1.OnKaCs_SliderValueChanged += ChanelSliderValue;
+                    sliders[i] = slider;
+                    slider.OnKaCs_SliderValueChanged += ChanelSliderValue;
                 }
 
                 chStr = String.Format("ichEd_{0}", i);

@@ -472,27 +472,27 @@ namespace LanleVio.page
         }
         public void FreshAllSelectCheck(int[] datas)
         {
-            bool flag = false;
+            bool allSelected = false;
             for(int i = 0; i < datas.Length; i++)
             {
                 if (i == (datas.Length - 1))
                 {
                     if (datas[i] == 1)
-                        flag = true;
+                        allSelected = true;
                     else
-                        flag = false;
+                        allSelected = false;
                 }
                 else {
                     if (datas[i] == 1)
                         continue;
                     else
                     {
-                        flag = false;
+                        allSelected = false;
                         break;
                     }
                 }
             }
-            cb_sel_all.IsChecked = flag;
+            cb_sel_all.IsChecked = allSelected;
         }
 
         public void FreshAllBtn(int[] flags)

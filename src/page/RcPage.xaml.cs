@@ -258,28 +258,28 @@ namespace LanleVio.page
             if (device != null)
             {
                 int start = 0;
-                int pos1 = 0;
-                int pos2 = 0;
+                int end = 0;
+                int group = 0;
                 //1-0
                 //2-12
                 //end 24
                 if (pos < 12)
                 {
                     start = 0;
-                    pos2 = 0;
+                    group = 0;
                 }
                 else if (pos >= 12 && pos < 24)
                 {
                     start = 12;
-                    pos2 = 1;
+                    group = 1;
                 }
                 else
                 {
                     start = 24;
-                    pos2 = 2;
+                    group = 2;
                 }
-                pos1 = start + 12;
-                allSelectList[pos2].IsChecked = (checkArray(device, pos, start, pos1) == 0) ? false : true;
+                end = start + 12;
+                allSelectList[group].IsChecked = (checkArray(device, pos, start, end) == 0) ? false : true;
             }
         }
 

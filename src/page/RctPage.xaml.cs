@@ -736,14 +736,14 @@ namespace LanleVio.page
 
         public bool CalculateCheckCount()
         {
-            bool a = false;
-            bool b = false;
+            bool anyVolIn = false;
+            bool anyVolOut = false;
             int length = 12;
             for( int i = 0; i < length; i ++ )
             {
                 if( device.RctVolIn[i] == 1 )
                 {
-                    a = true;
+                    anyVolIn = true;
                     break;
                 }
             }
@@ -752,12 +752,12 @@ namespace LanleVio.page
             {
                 if( device.RctVolOut[i] == 1 )
                 {
-                    b = true;
+                    anyVolOut = true;
                     break;
                 }
             }
 
-            if (a && b)
+            if (anyVolIn && anyVolOut)
             {
                 return true;
             }

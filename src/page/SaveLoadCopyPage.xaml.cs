@@ -773,8 +773,8 @@ namespace LanleVio.page
             char[] ch = name.ToCharArray();
             for(int i=0;i<ch.Length;i++)
             {
-                int j = Convert.ToInt32(ch[i]);
-                if (j >=0x20&&j<=0x7E)
+                int code = Convert.ToInt32(ch[i]);
+                if (code >=0x20&&code<=0x7E)
                 {
                     return true;
                 }else
@@ -1187,20 +1187,20 @@ namespace LanleVio.page
         //判断是否有选中
         public bool IsSelectCheck()
         {
-            bool flag = false;
+            bool anySelected = false;
             for (int i = 0; i < listChecks.Count; i++)
             {
                 if (device.CpSelection[i] == 1)
                 {
-                    flag = true;
+                    anySelected = true;
                     break;
                 }
                 if (i == (listChecks.Count - 1))
                 {
-                    flag = false;
+                    anySelected = false;
                 }
             }
-            return flag;
+            return anySelected;
         }
 
         public void StartCopy()

@@ -909,8 +909,8 @@ namespace LanleVio.page
         {
             Button btn = sender as Button;
             // Tag holds the GPI index, 0 or 1, from the XAML.
-            int _pos = Convert.ToInt16(btn.Tag);
-            EmergencyWindow emwindow = new EmergencyWindow(_pos);
+            int gpiPos = Convert.ToInt16(btn.Tag);
+            EmergencyWindow emwindow = new EmergencyWindow(gpiPos);
 
             emwindow.ShowDialog();
 
