@@ -341,11 +341,11 @@ namespace LanleVio.page
 
         private bool SensiSpin_onStrToValue(out int value, string str)
         {
-            int tmpvar;
-            if (int.TryParse(str, out tmpvar))
+            int number;
+            if (int.TryParse(str, out number))
             {
                 // The whole number typed is mapped back to an index through SensitivityInt.
-                value = CommonUtil.searchOpp(Tables.SensitivityInt, Tables.SensitivityInt.Length, (double)tmpvar);
+                value = CommonUtil.searchOpp(Tables.SensitivityInt, Tables.SensitivityInt.Length, (double)number);
                 return true;
             }
             else
@@ -364,9 +364,8 @@ namespace LanleVio.page
             {
                 // 1361.2916 ms is DelayMax / 48 (1361.29166…) cut off at four decimals. It caps
                 // typed delays so the converted count stays within DelayMax.
-                double result1 = CommonUtil.checkAvalibleInput(result, 0, 1361.2916);//防止超出范围
-                int iCalVlue = Lib.Controls.CDelayControl.decodeDelayvalue(result1);
-                value = iCalVlue;
+                double clamped = CommonUtil.checkAvalibleInput(result, 0, 1361.2916);//防止超出范围
+                value = Lib.Controls.CDelayControl.decodeDelayvalue(clamped);
                 return true;
             }
             else
@@ -424,7 +423,7 @@ namespace LanleVio.page
                 string str2 = str.Substring(index + 1, str.Length - index - 1);
                 // "b:d" is parsed as two numbers and searched by their quotient. For example,
                 // "4:1" searches 4.
-                if (double.TryParse(str.Substring(0, index), out b) && double.TryParse(str.Substring(index + 1, str.Length - index - 1), out d))
+                if (double.TryParse(str1, out b) && double.TryParse(str2, out d))
                 {
                     value = CommonUtil.search(Tables.strNoiseRatioTableStrIndex, CNoiseGateAjustControl.strNoiseRatioTableStrIndex.Length, b / d);
                     return true;
@@ -524,10 +523,10 @@ namespace LanleVio.page
         {
             // The count is limited against DelayMax and 0 before dividing, so a stored value out
             // of range still shows as a text inside the device range.
-            int xdelay2 = Lib.Controls.CUlitity.limitValue(xdelay, DelayMax, 0);
+            int clampedDelay = Lib.Controls.CUlitity.limitValue(xdelay, DelayMax, 0);
             // The stored delay is a sample count at 48 per millisecond. For example, 4800 gives
             // 100.0000 ms, and the maximum 65342 gives 1361.2917 ms.
-            double delayTime = (double)(xdelay2) / 48.0;
+            double delayTime = (double)(clampedDelay) / 48.0;
             String DelayTxt = "";
             if (flag == 1)
             {
