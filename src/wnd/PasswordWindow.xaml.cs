@@ -45,9 +45,9 @@ namespace LanleVio
         {
             if (e.Key != Key.Return)
                 return;
-            int t = System.Convert.ToInt16((sender as PasswordBox).Tag);
-            if (t < pwdLists.Count - 1)
-                pwdLists[t + 1].Focus();
+            int pos = System.Convert.ToInt16((sender as PasswordBox).Tag);
+            if (pos < pwdLists.Count - 1)
+                pwdLists[pos + 1].Focus();
             else
                 IdentitySend();
         }
@@ -68,10 +68,10 @@ namespace LanleVio
                 this.Close();
                 return;
             }
-            int d = PwdRule.CheckPwd(curPwd.Password, newPwd.Password, confirmPwd.Password, device.password, devManager.superPwd);
-            if (d != PwdRule.CORRECT)
+            int result = PwdRule.CheckPwd(curPwd.Password, newPwd.Password, confirmPwd.Password, device.password, devManager.superPwd);
+            if (result != PwdRule.CORRECT)
             {
-                ShowMsgHint(d);
+                ShowMsgHint(result);
                 return;
             }
             byte[] pwds = CommonUtil.ConverStr2ByteArray(newPwd.Password);
@@ -88,25 +88,25 @@ namespace LanleVio
             else
             {
                 device.password = newPwd.Password;
-                ShowMsgHint(d);
+                ShowMsgHint(result);
             }
             this.Close();
         }
 
-        public void ShowMsgHint(int flag)
+        public void ShowMsgHint(int result)
         {
-            string d = "";
-            if (flag == PwdRule.PWD_ERR)
-                d = "Password Error , Please check";
-            else if (flag == PwdRule.EMPTY)
-                d = "Password Setting is Not Empty";
-            else if (flag == PwdRule.WARN)
-                d = "Password must be 4 characters (1-9,a-z,A-Z) without space";
-            else if (flag == PwdRule.NOT_SAME)
-                d = "New Password and Confirm Password is not the same";
-            else if (flag == PwdRule.CORRECT)
-                d = "New Password setting success !";
-            MessageBox.Show(d);
+            string msg = "";
+            if (result == PwdRule.PWD_ERR)
+                msg = "Password Error , Please check";
+            else if (result == PwdRule.EMPTY)
+                msg = "Password Setting is Not Empty";
+            else if (result == PwdRule.WARN)
+                msg = "Password must be 4 characters (1-9,a-z,A-Z) without space";
+            else if (result == PwdRule.NOT_SAME)
+                msg = "New Password and Confirm Password is not the same";
+            else if (result == PwdRule.CORRECT)
+                msg = "New Password setting success !";
+            MessageBox.Show(msg);
         }
     }
 }
