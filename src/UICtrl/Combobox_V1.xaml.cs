@@ -151,16 +151,16 @@ namespace LanleVio.UICtrl
 
         private int Str_Num_Enter(string STR)
         {
-            int num = -1;
+            int index = -1;
             for (int i = 0; i < Str_List.Count; i++)
             {
                 if (STR == Str_List[i])
                 {
-                    num = i;
+                    index = i;
                     break;
                 }
             }
-            return num;
+            return index;
         }
 
         private List<string> Str_List = new List<string>();

@@ -17,12 +17,12 @@ namespace LanleVio.UICtrl
 
         private void Init()
         {
-            int ar = 0;
-            int ch = 8;
-            // Combo entries are OUT1..OUTar followed by D-OUT1..D-OUTch. The combo index is the
-            // row in Routting_control_flag. For example, A8 with network channels gives 6+8=14
-            // entries, and index 6 is D-OUT1.
-            ar = AVSCLASS.CVASData.mCVASData.RVC100D_cdev_appid == Util.DeviceManager.A8_ID ? 6 : 8;
+            int outCount = 0;
+            int netOutCount = 8;
+            // Combo entries are OUT1..OUT<outCount> followed by D-OUT1..D-OUT<netOutCount>. The
+            // combo index is the row in Routting_control_flag. For example, A8 with network
+            // channels gives 6+8=14 entries, and index 6 is D-OUT1.
+            outCount = AVSCLASS.CVASData.mCVASData.RVC100D_cdev_appid == Util.DeviceManager.A8_ID ? 6 : 8;
             // On A8 the second input row (channels 8 to 11) collapses to zero height. Its
             // checkboxes still exist and are still read and written.
             A12_ROW_H.Height = AVSCLASS.CVASData.mCVASData.RVC100D_cdev_appid == Util.DeviceManager.A8_ID ? new System.Windows.GridLength(0) : new System.Windows.GridLength(17);
@@ -30,35 +30,35 @@ namespace LanleVio.UICtrl
             // on IsDante.
             if (LanleVio.bean.Conn.mode == 0)
             {
-                ch = 0;
+                netOutCount = 0;
                 Dante_Channel_Heigh.Height = new System.Windows.GridLength(0);
             }
             else if (LanleVio.bean.Conn.mode == 1)
             {
-                ch = 8;
+                netOutCount = 8;
                 Dante_Channel_Heigh.Height = new System.Windows.GridLength(17);
             }
             else
             {
                 if (LanleVio.bean.Conn.IsDante)
                 {
-                    ch = 8;
+                    netOutCount = 8;
                     Dante_Channel_Heigh.Height = new System.Windows.GridLength(17);
                 }
                 else
                 {
-                    ch = 0;
+                    netOutCount = 0;
                     Dante_Channel_Heigh.Height = new System.Windows.GridLength(0);
                 }
             }
             // Init runs from both the constructor and Loaded, so the list is rebuilt, not
             // appended.
             out_name_Collection.Clear();
-            for (int j = 0; j < ar; j++)
+            for (int j = 0; j < outCount; j++)
             {
                 out_name_Collection.Add(string.Format("OUT{0}", (j + 1).ToString()));
             }
-            for (int j = 0; j < ch; j++)
+            for (int j = 0; j < netOutCount; j++)
             {
                 out_name_Collection.Add(string.Format("D-OUT{0}", (j + 1).ToString()));
             }
@@ -85,18 +85,18 @@ namespace LanleVio.UICtrl
             {
                 // Counts of 20 inputs and 16 outputs must match the named XAML controls. A missing
                 // name makes the cast throw on null.
-                string ar = string.Format("input_channel_name_" + i.ToString());
-                TextBlock ctl = (TextBlock)this.FindName(ar);
+                string ctlName = "input_channel_name_" + i.ToString();
+                TextBlock ctl = (TextBlock)this.FindName(ctlName);
                 ctl.Text = AVSCLASS.CVASData.mCVASData.rVC100D_data_3606oex.Input_channel_name[i];
             }
 
-            for (int ar = 0; ar < 20; ar++)
+            for (int i = 0; i < 20; i++)
             {
-                string ch = string.Format("PAOUTput_channel_name_" + ar.ToString());
-                TextBlock ctl = (TextBlock)this.FindName(ch);
+                string ctlName = "PAOUTput_channel_name_" + i.ToString();
+                TextBlock ctl = (TextBlock)this.FindName(ctlName);
                 // The routing checkboxes pick inputs that feed the chosen output, so they carry
                 // the input names.
-                ctl.Text = AVSCLASS.CVASData.mCVASData.rVC100D_data_3606oex.Input_channel_name[ar];
+                ctl.Text = AVSCLASS.CVASData.mCVASData.rVC100D_data_3606oex.Input_channel_name[i];
             }
         }
 
@@ -105,8 +105,8 @@ namespace LanleVio.UICtrl
             // input
             for (int i = 0; i < 20; i++)
             {
-                string ar = string.Format("input_channel_check_" + i.ToString());
-                CheckBox ctl = (CheckBox)this.FindName(ar);
+                string ctlName = "input_channel_check_" + i.ToString();
+                CheckBox ctl = (CheckBox)this.FindName(ctlName);
                 ctl.IsChecked = AVSCLASS.CVASData.mCVASData.rVC100D_data_3606oex.Input_channel_flag[i] == 1 ? true: false;
             }
 
@@ -114,8 +114,8 @@ namespace LanleVio.UICtrl
 
             for (int i = 0; i < 20; i++)
             {
-                string ar = string.Format("PAOUTput_channel_check_" + i.ToString());
-                CheckBox ctl = (CheckBox)this.FindName(ar);
+                string ctlName = "PAOUTput_channel_check_" + i.ToString();
+                CheckBox ctl = (CheckBox)this.FindName(ctlName);
                 ctl.IsChecked = AVSCLASS.CVASData.mCVASData.rVC100D_data_3606oex.Routting_control_flag[current_paout_channel][i] == 1 ? true : false;
                 OUT_select.SelectedIndex = current_paout_channel;
             }
@@ -124,8 +124,8 @@ namespace LanleVio.UICtrl
             // output
             for (int i = 0; i < 16; i++)
             {
-                string ar = string.Format("output_channel_check_" + i.ToString());
-                CheckBox ctl = (CheckBox)this.FindName(ar);
+                string ctlName = "output_channel_check_" + i.ToString();
+                CheckBox ctl = (CheckBox)this.FindName(ctlName);
                 ctl.IsChecked = AVSCLASS.CVASData.mCVASData.rVC100D_data_3606oex.Output_channel_flag[i] == 1 ? true : false;
             }
         }
@@ -136,8 +136,8 @@ namespace LanleVio.UICtrl
 
             for (int i = 0; i < 20; i++)
             {
-                string ar = string.Format("PAOUTput_channel_check_" + i.ToString());
-                CheckBox ctl = (CheckBox)this.FindName(ar);
+                string ctlName = "PAOUTput_channel_check_" + i.ToString();
+                CheckBox ctl = (CheckBox)this.FindName(ctlName);
                 ctl.IsChecked = AVSCLASS.CVASData.mCVASData.rVC100D_data_3606oex.Routting_control_flag[ch][i] == 1 ? true : false;
                 OUT_select.SelectedIndex = current_paout_channel;
             }
@@ -175,8 +175,8 @@ namespace LanleVio.UICtrl
 
             for (int i = 0; i < 20; i++)
             {
-                string ar = string.Format("PAOUTput_channel_check_" + i.ToString());
-                CheckBox ctl = (CheckBox)this.FindName(ar);
+                string ctlName = "PAOUTput_channel_check_" + i.ToString();
+                CheckBox ctl = (CheckBox)this.FindName(ctlName);
                 // Writes 1 or 0, matching the == 1 test used when reading.
                 AVSCLASS.CVASData.mCVASData.rVC100D_data_3606oex.Routting_control_flag[ch][i] = (byte)(ctl.IsChecked.Value ? 1 : 0);
             }
@@ -195,8 +195,8 @@ namespace LanleVio.UICtrl
         {
             for (int i = 0; i < 20; i++)
             {
-                string ar = string.Format("input_channel_check_" + i.ToString());
-                CheckBox ctl = (CheckBox)this.FindName(ar);
+                string ctlName = "input_channel_check_" + i.ToString();
+                CheckBox ctl = (CheckBox)this.FindName(ctlName);
                 AVSCLASS.CVASData.mCVASData.rVC100D_data_3606oex.Input_channel_flag[i] = (byte)(ctl.IsChecked.Value ? 1 : 0);
             }
 
@@ -205,8 +205,8 @@ namespace LanleVio.UICtrl
         {
             for (int i = 0; i < 16; i++)
             {
-                string ar = string.Format("output_channel_check_" + i.ToString());
-                CheckBox ctl = (CheckBox)this.FindName(ar);
+                string ctlName = "output_channel_check_" + i.ToString();
+                CheckBox ctl = (CheckBox)this.FindName(ctlName);
                 AVSCLASS.CVASData.mCVASData.rVC100D_data_3606oex.Output_channel_flag[i] =  (byte)(ctl.IsChecked.Value ? 1 : 0);
             }
         }

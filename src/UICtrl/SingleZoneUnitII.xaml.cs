@@ -35,13 +35,13 @@ namespace LanleVio.UICtrl
 
       public static readonly DependencyProperty GroupDevIDProperty = DependencyProperty.Register(
       "GroupDevIDx", typeof(string), typeof(SingleZoneUnitII), new FrameworkPropertyMetadata(
-          System.Convert.ToString(DGroupDevID), FrameworkPropertyMetadataOptions.None, onGropDevidChange
+          DGroupDevID, FrameworkPropertyMetadataOptions.None, onGropDevidChange
       )
       );
 
       public static readonly DependencyProperty GroupTitleProperty = DependencyProperty.Register(
       "GroupTitlex", typeof(string), typeof(SingleZoneUnitII), new FrameworkPropertyMetadata(
-          System.Convert.ToString(DGroupTitle), FrameworkPropertyMetadataOptions.None, onGropTitleChange
+          DGroupTitle, FrameworkPropertyMetadataOptions.None, onGropTitleChange
       )
       );
 
