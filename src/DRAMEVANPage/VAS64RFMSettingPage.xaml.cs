@@ -293,10 +293,8 @@ namespace LanleVio.DRAMEVANPage
 
         private void onSpinChangeHandle(object sender, int cvalue, EQFragType_DRAMEVAN etype, int itg, EventArgs e)
         {
-            int cindex = (int)cvalue;
-
             CVASData.mCVASData.m_RPMCover.m_maxZoneSetting = (byte)cvalue;
-            MaxZoneSetSpin.valueTxt = cindex.ToString();
+            MaxZoneSetSpin.valueTxt = cvalue.ToString();
             m_zonGroup.selZoneIndex = cvalue - 1;
             checkRowZoneTurn(false);
         }

@@ -419,10 +419,8 @@ namespace LanleVio.DRAMEVANPage
         /// <param name="cvalue"></param>
         private void onSpinChangeHandle(object sender, int cvalue, EQFragType_DRAMEVAN etype, int itg, EventArgs e)
         {
-            int ivalue = cvalue;
-
             CVASData.mCVASData.m_700RPMCover.m_maxZoneSetting = cvalue;
-            MaxZoneSetSpin.valueTxt = ivalue.ToString();
+            MaxZoneSetSpin.valueTxt = cvalue.ToString();
 
             // tvalue is the last zone index the new maximum allows. If the selected zone is at or
             // beyond it, the selection moves there. With a maximum of 4 and zone index 6 selected,
