@@ -274,9 +274,9 @@ namespace VAS3000.PagesLevelII
                 {
                     m_zoneName[index][i] = m_data[realIndex++];
                 }
-                byte k=m_data[realIndex++];
+                byte keyFunc=m_data[realIndex++];
                 // Key function codes above 16 are stored as 0.
-                keyFunction[index] = (byte)((k<=16)?k:0);
+                keyFunction[index] = (byte)((keyFunc<=16)?keyFunc:0);
                 messageSelectIndex[index] = m_data[realIndex++];
             }
             Debug.WriteLine("receive all RFM/RPM data {0} finished ", realIndex);

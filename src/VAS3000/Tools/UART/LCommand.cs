@@ -96,13 +96,13 @@ namespace VAS3000.Tools.UART
         /// </summary>
         private void checkSum(byte[] data)
         {
-            byte b = 0;
+            byte sum = 0;
             data[totalLen - TailLen] = 0;
             for (int i = 0; i < totalLen; i++)
             {
-                b ^= data[i];
+                sum ^= data[i];
             }
-            data[totalLen - TailLen] = b;
+            data[totalLen - TailLen] = sum;
         }
     }
 }
