@@ -407,14 +407,14 @@ namespace LanleVio.bean
                 int routPos = datas[11] - 1;  //通道索引
                 int status = datas[12];       //是否有路由
 
-                int temp = 13;
+                int index = 13;
                 byte[] names = new byte[16];
                 byte[] devNames = new byte[32];
 
                 //获取通道名称
                 for (int i = 0; i < 16; i++)
                 {
-                    byte name = datas[temp++];
+                    byte name = datas[index++];
                     names[i] = name == 0 ? (byte)ASCII.SpaceChar : name;
                 }
                 chName = CommonUtil.ConverASCIIByte2String(names).Trim();
@@ -422,7 +422,7 @@ namespace LanleVio.bean
                 //获取设备
                 for (int i = 0; i < 32; i++)
                 {
-                    byte name = datas[temp++];
+                    byte name = datas[index++];
                     devNames[i] = name == 0 ? (byte)ASCII.SpaceChar : name;
                 }
 
@@ -459,7 +459,7 @@ namespace LanleVio.bean
         /// <param name="datas"></param>
         public void converDanteRoutRecallData(byte[] datas)
         {
-            int temp = 11;
+            int index = 11;
             byte[] npnames = new byte[32];
             string navName = "";
             int navID = 0;
@@ -469,7 +469,7 @@ namespace LanleVio.bean
             //获取NAV
             for (int i = 0; i < 32; i++)
             {
-                byte name = datas[temp++];
+                byte name = datas[index++];
                 npnames[i] = name == 0 ? (byte)ASCII.SpaceChar : name;
             }
             navName = CommonUtil.ConverASCIIByte2String(npnames).Trim();
@@ -485,7 +485,7 @@ namespace LanleVio.bean
                 navDev.ResetRout();
 
                 ConsoleUtil.Log("navDev !=null============" + navDev.StrDevId);
-                temp = 44;
+                index = 44;
 
                 //获取8组out的名称
                 for (int i = 0; i < 8; i++)
@@ -494,7 +494,7 @@ namespace LanleVio.bean
                     byte[] names = new byte[16];
                     for (int j = 0; j < 16; j++)
                     {
-                        byte name = datas[temp++];
+                        byte name = datas[index++];
                         names[j] = name == 0 ? (byte)ASCII.SpaceChar : name;
                     }
 
@@ -508,7 +508,7 @@ namespace LanleVio.bean
                     byte[] names = new byte[16];
                     for (int j = 0; j < 16; j++)
                     {
-                        byte name = datas[temp++];
+                        byte name = datas[index++];
                         names[j] = name == 0 ? (byte)ASCII.SpaceChar : name;
                     }
 
@@ -526,7 +526,7 @@ namespace LanleVio.bean
                     byte[] names = new byte[16];
                     for (int j = 0; j < 16; j++)
                     {
-                        byte name = datas[temp++];
+                        byte name = datas[index++];
                         navDev.RoutChNameData[i][j] = name;
                         names[j] = name == 0 ? (byte)ASCII.SpaceChar : name;
                     }
@@ -562,7 +562,7 @@ namespace LanleVio.bean
                     byte[] names = new byte[32];
                     for (int j = 0; j < 32; j++)
                     {
-                        byte name = datas[temp++];
+                        byte name = datas[index++];
                         navDev.RoutDevNameData[i][j] = name;
 
                         names[j] = name == 0 ? (byte)ASCII.SpaceChar : name;
@@ -1285,16 +1285,16 @@ namespace LanleVio.bean
                 }
 
                 //NET1~NET24
-                int temp = 81;
+                int index = 81;
                 for (int i = 0; i < 24; i++)
                 {
                     byte[] chnames = new byte[RIO_VERSION];
                     for (int j = 0; j < RIO_VERSION; j++)
                     {
-                        byte names = datas[temp++];
-                        if (CommonUtil.IsNotInAscllRange(names))
+                        byte name = datas[index++];
+                        if (CommonUtil.IsNotInAscllRange(name))
                             chnames[j] = (byte)ASCII.SpaceChar;
-                        else chnames[j] = names;
+                        else chnames[j] = name;
                     }
                     devManager.strChNames[i] = CommonUtil.ConverASCIIByte2String(chnames).Trim();
                     ConsoleUtil.Log("chName===" + i + "-------------" + devManager.strChNames[i]);
@@ -1749,11 +1749,11 @@ namespace LanleVio.bean
         public void convertEmergencyOutData(int appId , int devId , string ip , byte[] datas)
         {
             Device dev = devManager.GetMainDevFromID(appId,devId,ip);
-            int temp = 11;
-            int gpiPos = datas[temp++];
+            int index = 11;
+            int gpiPos = datas[index++];
             int count = gpiPos == 0 ? 102825 : 103017;
             ConsoleUtil.Log("recall gpiPos========" + gpiPos);
-            if (dev!=null && gpiPos < dev.Gpi.Length && datas.Length >= temp + 16 * 12)
+            if (dev!=null && gpiPos < dev.Gpi.Length && datas.Length >= index + 16 * 12)
             {
                 Gpi gpi = dev.Gpi[gpiPos];
 
@@ -1762,7 +1762,7 @@ namespace LanleVio.bean
                 {
                     for (int k = 0; k < 12; k++)
                     {
-                        int value = datas[temp++];
+                        int value = datas[index++];
                         gpi.emgOutSel[gpiPos][j,k] = value;
                         copyToBuffer(dev, gpiPos, ref count, value);
                     }
