@@ -284,31 +284,31 @@ namespace LanleVio.DRAMEVANPage
         void onMySpinChangeHandle(object sender, int cvalue, EQFragType_DRAMEVAN etype, int itg, EventArgs e)
         {
             SpinnerControl_DRAMEVAN sel = (SpinnerControl_DRAMEVAN)sender;
-            string ss = string.Empty;
+            string valueText = string.Empty;
             switch (sel.iTag)
             {
                 case 0:
                     {
-                        ss = cvalue.ToString();
+                        valueText = cvalue.ToString();
                         CVASData.mCVASData.m_700RPMCover.mPriority = (byte)cvalue;
                     }
                     break;
                 case 1:
                     {
-                        ss = gFunVol(cvalue);
+                        valueText = gFunVol(cvalue);
                         CVASData.mCVASData.m_700RPMCover.m_chimeVolume = (byte)cvalue;
                     }
                     break;
                 case 2:
                     {
-                        ss = gFunVol(cvalue);
+                        valueText = gFunVol(cvalue);
                         CVASData.mCVASData.m_700RPMCover.mMicVolume = (byte)cvalue;
                     }
                     break;
                 default:
                     break;
             }
-            sel.valueTxt = ss;
+            sel.valueTxt = valueText;
         }
 
         public string gFunVol(int index)

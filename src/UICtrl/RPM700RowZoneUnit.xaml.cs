@@ -268,8 +268,7 @@ namespace LanleVio.UICtrl
                 c = (SingleZoneUnitII)this.FindName(st);
                 if (c != null)
                 {
-                    int k = (i);
-                    c.iTagx = 12 * rindex + k;
+                    c.iTagx = 12 * rindex + i;
                 }
             }
         }

@@ -237,7 +237,7 @@ namespace LanleVio.UICtrl
 
         private void Language_Change()
         {
-            int temp = OUT_select.SelectedIndex;
+            int selected = OUT_select.SelectedIndex;
             string[] data = {
                     "Local Out",
                     "PA Out 1",
@@ -254,7 +254,7 @@ namespace LanleVio.UICtrl
                     "PA Out 12"
                 };
             OUT_select.ItemsSource = data;
-            OUT_select.SelectedIndex = temp;
+            OUT_select.SelectedIndex = selected;
         }
 
     }
