@@ -520,8 +520,7 @@ namespace LanleVio.DRAMEVANPage
             }
             else
             {
-                int ll = str.Length;
-                return str.Replace(str.Substring(index, ll - index), " ");
+                return str.Replace(str.Substring(index, str.Length - index), " ");
             }
         }
         /// <summary>

@@ -677,8 +677,7 @@ namespace LanleVio.DRAMEVANPage
             openDialog.Filter = filter;
             openDialog.CheckFileExists = true;
             openDialog.RestoreDirectory = true;
-            bool? bb = openDialog.ShowDialog();
-            if (bb == true)
+            if (openDialog.ShowDialog() == true)
             {
 
                 string filepath = openDialog.FileName;

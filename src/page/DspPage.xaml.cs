@@ -742,9 +742,8 @@ namespace LanleVio.page
             int baseV = pos < 4 ? GATE_THRES : COMP_THRES;
             // Reverse of the threshold conversions. A gate value of 70 shows as "-10dB", and a
             // comp value of 18 shows as "-12dB". Positions below 4 are gate, the rest are comp.
-            double t = baseV + value;
-            string str = string.Format("{0}dB", t);
-            return str;
+            double db = baseV + value;
+            return string.Format("{0}dB", db);
         }
         /// <summary>
         /// 清平坦数据
