@@ -1344,7 +1344,7 @@ namespace LanleVio.page
         {
             // Invert toggles between 0 and 1; FreshInvert shows 0 as 0° and anything else as 180°.
             device.m_ChanelEdit[chPos].invert = device.m_ChanelEdit[chPos].invert == 0 ? 1 : 0;
-            int invine = device.m_ChanelEdit[chPos].invert;
+            int invert = device.m_ChanelEdit[chPos].invert;
             if (Conn.mode == 0)
             {
                 if (connect.conn)
@@ -1370,9 +1370,9 @@ namespace LanleVio.page
         /// </summary>
         public void FreshInvert(int chPos)
         {
-            int invine = device.m_ChanelEdit[chPos].invert;
-            BrushUtil.FreshBtnColor(btnInvert, invine, 6);
-            txtInvert.Text = invine == 0 ? "0°" : "180°";
+            int invert = device.m_ChanelEdit[chPos].invert;
+            BrushUtil.FreshBtnColor(btnInvert, invert, 6);
+            txtInvert.Text = invert == 0 ? "0°" : "180°";
         }
 
         /// <summary>

@@ -364,10 +364,10 @@ namespace LanleVio.page
                         List<int> tempData = new List<int>();
                         for (int j = 0; j < count; j++)
                         {
-                            int a = j;
+                            int value = j;
                             if (i == 3)
-                                a = j + 1;
-                            tempData.Add(a);
+                                value = j + 1;
+                            tempData.Add(value);
                         }
                         tb.ItemsSource = tempData;
                     }

@@ -353,8 +353,8 @@ namespace LanleVio.page
         private void GpiCtrlSelectionEvent(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             TComboBox cobox = sender as TComboBox;
-            int _pos = cobox.iTg;
-            device.Gpi[_pos].ctrl = cobox.SelectedIndex;
+            int gpiPos = cobox.iTg;
+            device.Gpi[gpiPos].ctrl = cobox.SelectedIndex;
             if (Conn.mode == 0)
             {
                 if (connect.conn)
@@ -364,7 +364,7 @@ namespace LanleVio.page
                 }
                 else
                 {
-                    ShowGpiSelectVisual(_pos, cobox.SelectedIndex);
+                    ShowGpiSelectVisual(gpiPos, cobox.SelectedIndex);
                 }
             }
             else if (Conn.mode == 1)
@@ -384,7 +384,7 @@ namespace LanleVio.page
 
             else
             {
-                ShowGpiSelectVisual(_pos, cobox.SelectedIndex);
+                ShowGpiSelectVisual(gpiPos, cobox.SelectedIndex);
             }
         }
 
