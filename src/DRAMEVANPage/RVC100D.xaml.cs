@@ -457,8 +457,8 @@ namespace LanleVio.DRAMEVANPage
                 if (mStackPanel.Children[j].GetType() == mTextBox.GetType()) mTextBox = (TextBox)mStackPanel.Children[j];
             }
 
-            byte[] ziByte = Encoding.Default.GetBytes(mTextBox.Text.Trim().PadRight(20, '\0'));
-            mCVASData.m_RVC100D.m_ChanControlName[index] = ziByte;
+            byte[] nameBytes = Encoding.Default.GetBytes(mTextBox.Text.Trim().PadRight(20, '\0'));
+            mCVASData.m_RVC100D.m_ChanControlName[index] = nameBytes;
         }
         /// <summary>
         /// 从界面上面获取每个通道的复选框数据
@@ -478,9 +478,9 @@ namespace LanleVio.DRAMEVANPage
         private void getDeviceName()
         {
             TextBox DeviceName = (TextBox)FindName("eDevName");
-            byte[] ziByte = Encoding.Default.GetBytes(DeviceName.Text.Trim().PadRight(16, '\0'));
-            mCVASData.m_RVC100D.m_DeviceName = ziByte;
-            mCVASData.rVC100D_data_3606oex.m_DeviceName = ziByte;
+            byte[] nameBytes = Encoding.Default.GetBytes(DeviceName.Text.Trim().PadRight(16, '\0'));
+            mCVASData.m_RVC100D.m_DeviceName = nameBytes;
+            mCVASData.rVC100D_data_3606oex.m_DeviceName = nameBytes;
         }
 
 

@@ -146,12 +146,12 @@ namespace LanleVio.DRAMEVANPage
             {
                 volume_num[i] = "" + (i - 10);
             }
-            string[] messs = new string[32];
+            string[] messages = new string[32];
             for (int i = 0; i < 32; i++)
             {
-                messs[i] = LocalizationXamManager.GetString("User_Message") + " " + (i + 1);
+                messages[i] = LocalizationXamManager.GetString("User_Message") + " " + (i + 1);
             }
-            MsgSelect.ItemsSource = messs;
+            MsgSelect.ItemsSource = messages;
 
             ChimeVol.valueTxt = "0";
             MicVol.valueTxt = "0";
@@ -837,13 +837,13 @@ namespace LanleVio.DRAMEVANPage
             #endregion
             #region MsgSelect
 
-            string[] messs = new string[32];
+            string[] messages = new string[32];
             iLang = this.MsgSelect.SelectedIndex;
             for (int i = 0; i < 32; i++)
             {
-                messs[i] = LocalizationXamManager.GetString("User_Message") + " " + (i + 1);
+                messages[i] = LocalizationXamManager.GetString("User_Message") + " " + (i + 1);
             }
-            MsgSelect.ItemsSource = messs;
+            MsgSelect.ItemsSource = messages;
             MsgSelect.SelectedIndex = iLang;
             #endregion
             #region filter_selected

@@ -880,20 +880,20 @@ namespace LanleVio.DRAMEVANPage
         private void savetoFileBtn_Click(object sender, RoutedEventArgs e)
         {
 
-            string bfilter = String.Empty;
+            string filter = String.Empty;
             string defExt = "RPM7";
             // Only AppID 56 gets a file filter; otherwise the filter is empty and the default
             // extension is still RPM7.
             if (AppID == 56)
             {
-                bfilter = "RPM700 File|*.RPM7";
+                filter = "RPM700 File|*.RPM7";
                 defExt = "RPM7";
             }
 
             Microsoft.Win32.SaveFileDialog savefiledialog = new Microsoft.Win32.SaveFileDialog();
             string BaseDirStr = AppDomain.CurrentDomain.BaseDirectory;
             savefiledialog.InitialDirectory = BaseDirStr;
-            savefiledialog.Filter = bfilter;
+            savefiledialog.Filter = filter;
             savefiledialog.DefaultExt = defExt;
             savefiledialog.RestoreDirectory = true;
             if (savefiledialog.ShowDialog() == true)
@@ -946,10 +946,10 @@ namespace LanleVio.DRAMEVANPage
         private void loadfromFileBtn_Click(object sender, RoutedEventArgs e)
         {
             openDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            string bfilter = "";
+            string filter = "";
 
-            bfilter = "RPM700 File|*.RPM7";
-            openDialog.Filter = bfilter;
+            filter = "RPM700 File|*.RPM7";
+            openDialog.Filter = filter;
             openDialog.CheckFileExists = true;
             openDialog.RestoreDirectory = true;
             if (openDialog.ShowDialog() == true)

@@ -183,10 +183,10 @@ namespace LanleVio.UICtrl
             Array.Clear(m_keyNames, indexkey * LenName, LenName);
             // The name is padded to 16 characters before encoding. A name whose UTF-8 bytes run
             // past 16 is cut at 16 bytes.
-            byte[] barr = System.Text.Encoding.UTF8.GetBytes(strKName.Trim().PadRight(LenName, '\0'));
-            if (barr.Length > LenName)
-               Buffer.BlockCopy(barr, 0, m_keyNames, indexkey * LenName, LenName);
-            else Buffer.BlockCopy(barr, 0, m_keyNames, indexkey * LenName, barr.Length);
+            byte[] nameBytes = System.Text.Encoding.UTF8.GetBytes(strKName.Trim().PadRight(LenName, '\0'));
+            if (nameBytes.Length > LenName)
+               Buffer.BlockCopy(nameBytes, 0, m_keyNames, indexkey * LenName, LenName);
+            else Buffer.BlockCopy(nameBytes, 0, m_keyNames, indexkey * LenName, nameBytes.Length);
          }
       }
 
