@@ -146,12 +146,12 @@ namespace LanleVio.DRAMEVANPage
             {
                 volume_num[i] = "" + (i - 10);
             }
-            string[] messs = new string[32];
+            string[] messages = new string[32];
             for (int i = 0; i < 32; i++)
             {
-                messs[i] = LocalizationXamManager.GetString("User_Message") + " " + (i + 1);
+                messages[i] = LocalizationXamManager.GetString("User_Message") + " " + (i + 1);
             }
-            MsgSelect.ItemsSource = messs;
+            MsgSelect.ItemsSource = messages;
 
             ChimeVol.valueTxt = "0";
             MicVol.valueTxt = "0";
@@ -293,10 +293,8 @@ namespace LanleVio.DRAMEVANPage
 
         private void onSpinChangeHandle(object sender, int cvalue, EQFragType_DRAMEVAN etype, int itg, EventArgs e)
         {
-            int cindex = (int)cvalue;
-
             CVASData.mCVASData.m_RPMCover.m_maxZoneSetting = (byte)cvalue;
-            MaxZoneSetSpin.valueTxt = cindex.ToString();
+            MaxZoneSetSpin.valueTxt = cvalue.ToString();
             m_zonGroup.selZoneIndex = cvalue - 1;
             checkRowZoneTurn(false);
         }
@@ -679,8 +677,7 @@ namespace LanleVio.DRAMEVANPage
             openDialog.Filter = filter;
             openDialog.CheckFileExists = true;
             openDialog.RestoreDirectory = true;
-            bool? bb = openDialog.ShowDialog();
-            if (bb == true)
+            if (openDialog.ShowDialog() == true)
             {
 
                 string filepath = openDialog.FileName;
@@ -840,13 +837,13 @@ namespace LanleVio.DRAMEVANPage
             #endregion
             #region MsgSelect
 
-            string[] messs = new string[32];
+            string[] messages = new string[32];
             iLang = this.MsgSelect.SelectedIndex;
             for (int i = 0; i < 32; i++)
             {
-                messs[i] = LocalizationXamManager.GetString("User_Message") + " " + (i + 1);
+                messages[i] = LocalizationXamManager.GetString("User_Message") + " " + (i + 1);
             }
-            MsgSelect.ItemsSource = messs;
+            MsgSelect.ItemsSource = messages;
             MsgSelect.SelectedIndex = iLang;
             #endregion
             #region filter_selected

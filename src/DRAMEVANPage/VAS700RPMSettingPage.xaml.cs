@@ -284,31 +284,31 @@ namespace LanleVio.DRAMEVANPage
         void onMySpinChangeHandle(object sender, int cvalue, EQFragType_DRAMEVAN etype, int itg, EventArgs e)
         {
             SpinnerControl_DRAMEVAN sel = (SpinnerControl_DRAMEVAN)sender;
-            string ss = string.Empty;
+            string valueText = string.Empty;
             switch (sel.iTag)
             {
                 case 0:
                     {
-                        ss = cvalue.ToString();
+                        valueText = cvalue.ToString();
                         CVASData.mCVASData.m_700RPMCover.mPriority = (byte)cvalue;
                     }
                     break;
                 case 1:
                     {
-                        ss = gFunVol(cvalue);
+                        valueText = gFunVol(cvalue);
                         CVASData.mCVASData.m_700RPMCover.m_chimeVolume = (byte)cvalue;
                     }
                     break;
                 case 2:
                     {
-                        ss = gFunVol(cvalue);
+                        valueText = gFunVol(cvalue);
                         CVASData.mCVASData.m_700RPMCover.mMicVolume = (byte)cvalue;
                     }
                     break;
                 default:
                     break;
             }
-            sel.valueTxt = ss;
+            sel.valueTxt = valueText;
         }
 
         public string gFunVol(int index)
@@ -419,10 +419,8 @@ namespace LanleVio.DRAMEVANPage
         /// <param name="cvalue"></param>
         private void onSpinChangeHandle(object sender, int cvalue, EQFragType_DRAMEVAN etype, int itg, EventArgs e)
         {
-            int ivalue = cvalue;
-
             CVASData.mCVASData.m_700RPMCover.m_maxZoneSetting = cvalue;
-            MaxZoneSetSpin.valueTxt = ivalue.ToString();
+            MaxZoneSetSpin.valueTxt = cvalue.ToString();
 
             // tvalue is the last zone index the new maximum allows. If the selected zone is at or
             // beyond it, the selection moves there. With a maximum of 4 and zone index 6 selected,
@@ -882,20 +880,20 @@ namespace LanleVio.DRAMEVANPage
         private void savetoFileBtn_Click(object sender, RoutedEventArgs e)
         {
 
-            string bfilter = String.Empty;
+            string filter = String.Empty;
             string defExt = "RPM7";
             // Only AppID 56 gets a file filter; otherwise the filter is empty and the default
             // extension is still RPM7.
             if (AppID == 56)
             {
-                bfilter = "RPM700 File|*.RPM7";
+                filter = "RPM700 File|*.RPM7";
                 defExt = "RPM7";
             }
 
             Microsoft.Win32.SaveFileDialog savefiledialog = new Microsoft.Win32.SaveFileDialog();
             string BaseDirStr = AppDomain.CurrentDomain.BaseDirectory;
             savefiledialog.InitialDirectory = BaseDirStr;
-            savefiledialog.Filter = bfilter;
+            savefiledialog.Filter = filter;
             savefiledialog.DefaultExt = defExt;
             savefiledialog.RestoreDirectory = true;
             if (savefiledialog.ShowDialog() == true)
@@ -948,10 +946,10 @@ namespace LanleVio.DRAMEVANPage
         private void loadfromFileBtn_Click(object sender, RoutedEventArgs e)
         {
             openDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            string bfilter = "";
+            string filter = "";
 
-            bfilter = "RPM700 File|*.RPM7";
-            openDialog.Filter = bfilter;
+            filter = "RPM700 File|*.RPM7";
+            openDialog.Filter = filter;
             openDialog.CheckFileExists = true;
             openDialog.RestoreDirectory = true;
             if (openDialog.ShowDialog() == true)

@@ -113,8 +113,8 @@ namespace LanleVio.bean
             int start = datas[9] * 256 + datas[10];
             for (int j = 0; j < 12; j++)
             {
-                int t = start == 120 ? j : j + 12;
-                device.m_ChanelEdit[t].chGain = datas[i++];
+                int ch = start == 120 ? j : j + 12;
+                device.m_ChanelEdit[ch].chGain = datas[i++];
             }
         }
 
@@ -305,11 +305,11 @@ namespace LanleVio.bean
         /// <param name="datas"></param>
         public void convertSwitchMeter(int appId, int devId, string ip, byte[] datas)
         {
-            int flag = datas[11];
+            int meterFlag = datas[11];
             Device dev = devManager.GetMainDevFromID(appId, devId, ip);
             if (dev != null)
             {
-                dev.MeterFlag = flag;
+                dev.MeterFlag = meterFlag;
             }
         }
 
@@ -407,14 +407,14 @@ namespace LanleVio.bean
                 int routPos = datas[11] - 1;  //通道索引
                 int status = datas[12];       //是否有路由
 
-                int temp = 13;
+                int index = 13;
                 byte[] names = new byte[16];
                 byte[] devNames = new byte[32];
 
                 //获取通道名称
                 for (int i = 0; i < 16; i++)
                 {
-                    byte name = datas[temp++];
+                    byte name = datas[index++];
                     names[i] = name == 0 ? (byte)ASCII.SpaceChar : name;
                 }
                 chName = CommonUtil.ConverASCIIByte2String(names).Trim();
@@ -422,7 +422,7 @@ namespace LanleVio.bean
                 //获取设备
                 for (int i = 0; i < 32; i++)
                 {
-                    byte name = datas[temp++];
+                    byte name = datas[index++];
                     devNames[i] = name == 0 ? (byte)ASCII.SpaceChar : name;
                 }
 
@@ -459,7 +459,7 @@ namespace LanleVio.bean
         /// <param name="datas"></param>
         public void converDanteRoutRecallData(byte[] datas)
         {
-            int temp = 11;
+            int index = 11;
             byte[] npnames = new byte[32];
             string navName = "";
             int navID = 0;
@@ -469,7 +469,7 @@ namespace LanleVio.bean
             //获取NAV
             for (int i = 0; i < 32; i++)
             {
-                byte name = datas[temp++];
+                byte name = datas[index++];
                 npnames[i] = name == 0 ? (byte)ASCII.SpaceChar : name;
             }
             navName = CommonUtil.ConverASCIIByte2String(npnames).Trim();
@@ -485,7 +485,7 @@ namespace LanleVio.bean
                 navDev.ResetRout();
 
                 ConsoleUtil.Log("navDev !=null============" + navDev.StrDevId);
-                temp = 44;
+                index = 44;
 
                 //获取8组out的名称
                 for (int i = 0; i < 8; i++)
@@ -494,7 +494,7 @@ namespace LanleVio.bean
                     byte[] names = new byte[16];
                     for (int j = 0; j < 16; j++)
                     {
-                        byte name = datas[temp++];
+                        byte name = datas[index++];
                         names[j] = name == 0 ? (byte)ASCII.SpaceChar : name;
                     }
 
@@ -508,7 +508,7 @@ namespace LanleVio.bean
                     byte[] names = new byte[16];
                     for (int j = 0; j < 16; j++)
                     {
-                        byte name = datas[temp++];
+                        byte name = datas[index++];
                         names[j] = name == 0 ? (byte)ASCII.SpaceChar : name;
                     }
 
@@ -526,7 +526,7 @@ namespace LanleVio.bean
                     byte[] names = new byte[16];
                     for (int j = 0; j < 16; j++)
                     {
-                        byte name = datas[temp++];
+                        byte name = datas[index++];
                         navDev.RoutChNameData[i][j] = name;
                         names[j] = name == 0 ? (byte)ASCII.SpaceChar : name;
                     }
@@ -562,7 +562,7 @@ namespace LanleVio.bean
                     byte[] names = new byte[32];
                     for (int j = 0; j < 32; j++)
                     {
-                        byte name = datas[temp++];
+                        byte name = datas[index++];
                         navDev.RoutDevNameData[i][j] = name;
 
                         names[j] = name == 0 ? (byte)ASCII.SpaceChar : name;
@@ -601,10 +601,10 @@ namespace LanleVio.bean
 
                                         if (navDev.danteRoutDic.ContainsKey(outDev.DeviceId))
                                         {
-                                            int[][] temp1 = navDev.danteRoutDic[outDev.DeviceId];
+                                            int[][] routes = navDev.danteRoutDic[outDev.DeviceId];
                                             for (int j = 0; j < 8; j++)
                                             {
-                                                temp1[i][j] = mixOutIndexs[i] == j ? 1 : 0;
+                                                routes[i][j] = mixOutIndexs[i] == j ? 1 : 0;
                                             }
                                         }
                                         else
@@ -644,23 +644,23 @@ namespace LanleVio.bean
         {
 
 
-            string[] temp = devName.Split('-');
+            string[] parts = devName.Split('-');
             int id = 0;
-            if (temp.Length > 2)
+            if (parts.Length > 2)
             {
-                string i = temp[2];
-                if (i.Length >= 4)
+                string idText = parts[2];
+                if (idText.Length >= 4)
                 {
-                    i = i.Substring(0, 4);
-                    i = i.Trim();
+                    idText = idText.Substring(0, 4);
+                    idText = idText.Trim();
                 }
                 else
                 {
-                    i = i.Substring(0, 3);
+                    idText = idText.Substring(0, 3);
                 }
                 try
                 {
-                    id = Convert.ToInt32(i);
+                    id = Convert.ToInt32(idText);
                 }
                 catch (System.Exception e)
                 {
@@ -1285,16 +1285,16 @@ namespace LanleVio.bean
                 }
 
                 //NET1~NET24
-                int temp = 81;
+                int index = 81;
                 for (int i = 0; i < 24; i++)
                 {
                     byte[] chnames = new byte[RIO_VERSION];
                     for (int j = 0; j < RIO_VERSION; j++)
                     {
-                        byte names = datas[temp++];
-                        if (CommonUtil.IsNotInAscllRange(names))
+                        byte name = datas[index++];
+                        if (CommonUtil.IsNotInAscllRange(name))
                             chnames[j] = (byte)ASCII.SpaceChar;
-                        else chnames[j] = names;
+                        else chnames[j] = name;
                     }
                     devManager.strChNames[i] = CommonUtil.ConverASCIIByte2String(chnames).Trim();
                     ConsoleUtil.Log("chName===" + i + "-------------" + devManager.strChNames[i]);
@@ -1673,9 +1673,9 @@ namespace LanleVio.bean
                 for (int e = 8; e < 10; e++)
                 {
                     FFT.EQParam eQ = chEdit.m_eqEdit[e];
-                    int x1 = datas[index++];
-                    if (x1 >= 4) x1 -= 3;
-                    eQ.TypeIndex = x1;
+                    int typeIndex = datas[index++];
+                    if (typeIndex >= 4) typeIndex -= 3;
+                    eQ.TypeIndex = typeIndex;
 
                     index += 2;
                     eQ.FreqIndex = datas[index++] * 100 + datas[index++];
@@ -1685,9 +1685,9 @@ namespace LanleVio.bean
                 for (int m = 0; m < 8; m++)
                 {
                     FFT.EQParam eq = chEdit.m_eqEdit[m];
-                    int x1 = datas[index++];
-                    if (x1 > 0) x1--;
-                    eq.TypeIndex = x1;
+                    int typeIndex = datas[index++];
+                    if (typeIndex > 0) typeIndex--;
+                    eq.TypeIndex = typeIndex;
                     eq.GainIndex = datas[index++];
                     eq.QIndex = datas[index++];
                     eq.FreqIndex = datas[index++] * 100 + datas[index++];
@@ -1749,11 +1749,11 @@ namespace LanleVio.bean
         public void convertEmergencyOutData(int appId , int devId , string ip , byte[] datas)
         {
             Device dev = devManager.GetMainDevFromID(appId,devId,ip);
-            int temp = 11;
-            int gpiPos = datas[temp++];
+            int index = 11;
+            int gpiPos = datas[index++];
             int count = gpiPos == 0 ? 102825 : 103017;
             ConsoleUtil.Log("recall gpiPos========" + gpiPos);
-            if (dev!=null && gpiPos < dev.Gpi.Length && datas.Length >= temp + 16 * 12)
+            if (dev!=null && gpiPos < dev.Gpi.Length && datas.Length >= index + 16 * 12)
             {
                 Gpi gpi = dev.Gpi[gpiPos];
 
@@ -1762,7 +1762,7 @@ namespace LanleVio.bean
                 {
                     for (int k = 0; k < 12; k++)
                     {
-                        int value = datas[temp++];
+                        int value = datas[index++];
                         gpi.emgOutSel[gpiPos][j,k] = value;
                         copyToBuffer(dev, gpiPos, ref count, value);
                     }
