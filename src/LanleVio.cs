@@ -131,10 +131,10 @@ namespace LanleVio {
 		}
 
 		private void Btn_Click(object sender, System.Windows.RoutedEventArgs e) {
-			System.Windows.Controls.Button d = sender as System.Windows.Controls.Button;
+			System.Windows.Controls.Button button = sender as System.Windows.Controls.Button;
 			// Button Tag "0" is OK and any other Tag closes the window.
-			int i = System.Convert.ToInt16(d.Tag);
-			if (i == 0) {
+			int tag = System.Convert.ToInt16(button.Tag);
+			if (tag == 0) {
 				IdentitySend();
 			}
 			else {
@@ -150,10 +150,10 @@ namespace LanleVio {
 		}
 
 		public void IdentitySend() {
-			int d = CheckText(tbName.Text);
+			int result = CheckText(tbName.Text);
 			// The new name is stored before the message is sent for each device kind. If AppId
 			// matches no branch, nothing is stored or sent, but the window still closes.
-			if (d == 2) {
+			if (result == CORRECT) {
 				string i = "";
 				if (device.AppId == LanleVio.Util.DeviceManager.RIO_200_ID) {
 					i = "IO822Page";
@@ -195,7 +195,7 @@ namespace LanleVio {
 				this.Close();
 			}
 			else {
-				ShowMsgHint(d);
+				ShowMsgHint(result);
 			}
 		}
 
@@ -227,14 +227,14 @@ namespace LanleVio {
 		}
 
 		public void ShowMsgHint(int flag) {
-			string d = "";
+			string message = "";
 			if (flag == 0)
-				d = "Save name is not empty";
+				message = "Save name is not empty";
 			else if (flag == 1)
-				d = "Name can only contains ASCII (Keyboard Character)";
+				message = "Name can only contains ASCII (Keyboard Character)";
 			else if (flag == 2)
-				d = "Name change success !";
-			System.Windows.MessageBox.Show(d);
+				message = "Name change success !";
+			System.Windows.MessageBox.Show(message);
 		}
 	}
 
@@ -284,15 +284,15 @@ namespace LanleVio {
 		}
 
 		private void onKeyDown_Click(object sender, System.Windows.Input.KeyEventArgs e) {
-			System.Windows.FrameworkElement d = (System.Windows.FrameworkElement)System.Windows.Input.Keyboard.FocusedElement;
-			if (d is System.Windows.Controls.PasswordBox) {
-				System.Windows.Controls.PasswordBox o = d as System.Windows.Controls.PasswordBox;
+			System.Windows.FrameworkElement focused = (System.Windows.FrameworkElement)System.Windows.Input.Keyboard.FocusedElement;
+			if (focused is System.Windows.Controls.PasswordBox) {
+				System.Windows.Controls.PasswordBox passwordBox = focused as System.Windows.Controls.PasswordBox;
 				// Enter in boxes 0 and 1 moves focus to the next box. Enter in the last box (Tag
 				// 2, which is Count - 1) submits, so getNextFocus is never called past the end.
-				int t = System.Convert.ToInt16(o.Tag);
+				int pos = System.Convert.ToInt16(passwordBox.Tag);
 				if (e.Key == System.Windows.Input.Key.Return) {
-					if (t < pwdLists.Count - 1) {
-						getNextFocus(t);
+					if (pos < pwdLists.Count - 1) {
+						getNextFocus(pos);
 					}
 					else {
 						IdentitySend();
@@ -337,9 +337,9 @@ namespace LanleVio {
 		}
 
 		private void Btn_Click(object sender, System.Windows.RoutedEventArgs e) {
-			System.Windows.Controls.Button d = sender as System.Windows.Controls.Button;
-			int i = System.Convert.ToInt16(d.Tag);
-			if (i == 0) {
+			System.Windows.Controls.Button button = sender as System.Windows.Controls.Button;
+			int tag = System.Convert.ToInt16(button.Tag);
+			if (tag == 0) {
 				IdentitySend();
 			}
 			else {
@@ -349,8 +349,8 @@ namespace LanleVio {
 		}
 
 		public void IdentitySend() {
-			int d = checkPwdText();
-			if (d == 3) {
+			int result = checkPwdText();
+			if (result == CORRECT) {
 				// The new password is stored on the device before the page is notified with
 				// 500/103.
 				device.tempPassword = newPwd.Password;
@@ -363,12 +363,12 @@ namespace LanleVio {
 					LanleVio.Util.CommonUtil.sendMsgWithoutData("M800RMPage", LanleVio.Common.MY_WM_COPY, 103, 0);
 				}
 				else {
-					ShowMsgHint(d);
+					ShowMsgHint(result);
 				}
 				this.Close();
 			}
 			else {
-				ShowMsgHint(d);
+				ShowMsgHint(result);
 			}
 
 		}
@@ -389,18 +389,18 @@ namespace LanleVio {
 		}
 
 		public void ShowMsgHint(int flag) {
-			string d = "";
+			string message = "";
 			if (flag == 0)
-				d = "Password Error , Please check";
+				message = "Password Error , Please check";
 			else if (flag == 1)
-				d = "Password Setting is Not Empty";
+				message = "Password Setting is Not Empty";
 			else if (flag == 2)
-				d = "Password must be 4 characters (1-9,a-z,A-Z) without space";
+				message = "Password must be 4 characters (1-9,a-z,A-Z) without space";
 			else if (flag == 4)
-				d = "New Password and Confirm Password is not the same";
+				message = "New Password and Confirm Password is not the same";
 			else if (flag == 3)
-				d = "New Password setting success !";
-			System.Windows.MessageBox.Show(d);
+				message = "New Password setting success !";
+			System.Windows.MessageBox.Show(message);
 		}
 	}
 
@@ -411,13 +411,13 @@ namespace LanleVio {
 
 		protected override void OnStartup(System.Windows.StartupEventArgs e) {
 			base.OnStartup(e);
-			string d = "LanleVio";
-			bool i = false;
+			string mutexName = "LanleVio";
+			bool createdNew = false;
 			// createdNew is false when another instance already owns this mutex name, and then
 			// this instance shuts down. The mutex is kept in a field so it stays referenced while
 			// the app runs.
-			mutex = new System.Threading.Mutex(true, d, out i);
-			if (!i) {
+			mutex = new System.Threading.Mutex(true, mutexName, out createdNew);
+			if (!createdNew) {
 				System.Windows.MessageBox.Show("App is already running!");
 				Shutdown();
 			}
@@ -508,11 +508,11 @@ namespace LanleVio {
 		}
 
 		private void NETCombobox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) {
-			MultiNetworkInterfaceLib.InterfaceModel d;
-			if ((d = NETCombobox.SelectedItem as MultiNetworkInterfaceLib.InterfaceModel) != null) {
-				NetworkName.Text = d.Name;
-				NetworkAdress.Text = d.Address;
-				devManager.localIp = d.Address;
+			MultiNetworkInterfaceLib.InterfaceModel selected;
+			if ((selected = NETCombobox.SelectedItem as MultiNetworkInterfaceLib.InterfaceModel) != null) {
+				NetworkName.Text = selected.Name;
+				NetworkAdress.Text = selected.Address;
+				devManager.localIp = selected.Address;
 			}
 		}
 
@@ -587,8 +587,8 @@ namespace LanleVio {
 		}
 
 		private void Radio_Click(object sender, System.Windows.RoutedEventArgs e) {
-			System.Windows.Controls.RadioButton d = sender as System.Windows.Controls.RadioButton;
-			radioPos = System.Convert.ToInt16(d.Tag);
+			System.Windows.Controls.RadioButton radio = sender as System.Windows.Controls.RadioButton;
+			radioPos = System.Convert.ToInt16(radio.Tag);
 		}
 
 		public void SendSwichMode() {
