@@ -130,14 +130,14 @@ namespace LanleVio.Util
             {
                 string address = ((IPEndPoint)s.RemoteEndPoint).Address.ToString();
                 byte[] bytes = new byte[8192];
-                int num;
-                while ((num = s.Receive(bytes)) > 0)
+                int received;
+                while ((received = s.Receive(bytes)) > 0)
                 {
-                    byte[] temp = new byte[num];
-                    Array.Copy(bytes, 0, temp, 0, num);
+                    byte[] data = new byte[received];
+                    Array.Copy(bytes, 0, data, 0, received);
                     if (onReceiveEvent != null)
                     {
-                        onReceiveEvent(address, temp, new EventArgs());
+                        onReceiveEvent(address, data, new EventArgs());
                     }
                 }
             }

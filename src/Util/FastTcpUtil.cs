@@ -116,15 +116,15 @@ namespace LanleVio.Util
                 while (true)
                 {
                     byte[] bytes = new byte[8192];
-                    int num = socket.Receive(bytes);
+                    int received = socket.Receive(bytes);
                     String address = ((IPEndPoint)socket.RemoteEndPoint).Address.ToString();
-                    if (num > 0)
+                    if (received > 0)
                     {
-                        byte[] temp = new byte[num];
-                        Array.Copy(bytes, 0, temp, 0, num);
+                        byte[] data = new byte[received];
+                        Array.Copy(bytes, 0, data, 0, received);
                         if (onFastReceiveEvent != null)
                         {
-                            onFastReceiveEvent(address,temp, new EventArgs());
+                            onFastReceiveEvent(address,data, new EventArgs());
                         }
                     }
                 }
