@@ -737,7 +737,6 @@ namespace LanleVio.Util
                 {
                     if (i < 8)
                     {
-                        int temp = device.Rm800Out[zonePos][mainDevPos][i];
                         result += (device.Rm800Out[zonePos][mainDevPos][i] << i);
                     }
                 }
@@ -858,8 +857,7 @@ namespace LanleVio.Util
             int index = 81;
             for (int i = 0; i < 24; i++)
             {
-                string mChName = this.devManager.strChNames[i];
-                byte[] chNames = CommonUtil.ConverStr2ByteArray(mChName);
+                byte[] chNames = CommonUtil.ConverStr2ByteArray(this.devManager.strChNames[i]);
                 for (int j = 0; j < 20; j++)
                 {
                     if (j < chNames.Length)
@@ -1139,7 +1137,7 @@ namespace LanleVio.Util
 
             for (int i = 0; i < eqCount; i++)
             {
-                int status = (int)(fbc.filterStatus[i]);
+                int status = fbc.filterStatus[i];
                 ConsoleUtil.Log("status======" + status);
                 // Only state 2 is sent, and any other state becomes 0. Frequency and gain are
                 // written only for those filters, and the other slots stay zero.
@@ -1349,17 +1347,17 @@ namespace LanleVio.Util
                 for (int j = 0; j < 8; j++)
                 {
                     var eqIndex = ch.m_eqEdit[j];
-                    int eqTypeIndex = (int)(eqIndex.TypeIndex);
+                    int eqTypeIndex = eqIndex.TypeIndex;
                     datas[index++] = (byte)(eqTypeIndex + 1);
                     datas[index++] = (byte)(eqIndex.GainIndex);
                     datas[index++] = (byte)(eqIndex.QIndex);
                     datas[index++] = (byte)(eqIndex.FreqIndex / 100);
                     datas[index++] = (byte)(eqIndex.FreqIndex % 100);
-                    datas[index++] = (byte)(eqIndex.ByPass);
+                    datas[index++] = eqIndex.ByPass;
                 }
 
                 //Dyn
-                Lib.Controls.LimitEdit dynGateData = (Lib.Controls.LimitEdit)ch.dynLimitData;
+                Lib.Controls.LimitEdit dynGateData = ch.dynLimitData;
                 datas[index++] = (byte)dynGateData.limit_threshold;
                 datas[index++] = (byte)(dynGateData.limit_attack / 256);
                 datas[index++] = (byte)(dynGateData.limit_attack % 256);
