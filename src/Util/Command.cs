@@ -341,10 +341,10 @@ namespace LanleVio.Util
         public int GetCutDataSum(byte[] datas)
         {
             // Counts 470-byte chunks, rounding up. For example, 1000 bytes gives 3.
-            int num = datas.Length / 470;
+            int count = datas.Length / 470;
             if (datas.Length % 470 > 0)
-                num++;
-            return num;
+                count++;
+            return count;
         }
 
         /// <summary>
@@ -353,9 +353,9 @@ namespace LanleVio.Util
         /// </summary>
         public byte[] GetCutSendData(LanleVio.bean.Device device, int cmdType, byte[] datas, int index)
         {
-            int headNum = GetCutDataSum(datas);
+            int chunkCount = GetCutDataSum(datas);
             // Size of the last chunk. For 1000 bytes it is 1000 - 470 × 2 = 60.
-            int yu = datas.Length - 470 * (headNum - 1);
+            int lastChunkSize = datas.Length - 470 * (chunkCount - 1);
             Cmd cmd = new Cmd();
             cmd.CmdType = cmdType;
             cmd.Length = 500;
@@ -363,7 +363,7 @@ namespace LanleVio.Util
             // Total payload length, big-endian, so every chunk carries it.
             data[11] = (byte)(datas.Length / 256);
             data[12] = (byte)(datas.Length % 256);
-            if (index < headNum - 1)
+            if (index < chunkCount - 1)
             {
                 // 0x01D6 is 470, the full chunk size, for every chunk but the last.
                 data[13] = 0x01;
@@ -371,24 +371,24 @@ namespace LanleVio.Util
             }
             else
             {
-                data[13] = (byte)(yu / 256);
-                data[14] = (byte)(yu % 256);
+                data[13] = (byte)(lastChunkSize / 256);
+                data[14] = (byte)(lastChunkSize % 256);
             }
             // Chunk count and the zero-based chunk index let the receiver reassemble the chunks in
             // order. Both must stay below 256.
-            data[15] = (byte)headNum;
+            data[15] = (byte)chunkCount;
             data[16] = (byte)index;
 
             // The four IPv4 octets go into bytes 17 to 20. Missing octets are zero-filled. A
             // non-numeric part throws.
-            string[] macStr = device.Ip.Split('.');
+            string[] ipParts = device.Ip.Split('.');
             for (int i = 17, j = 0; i < FBC_INPUT; i++, j++)
             {
-                if (macStr.Length != 0)
+                if (ipParts.Length != 0)
                 {
-                    if (j < macStr.Length)
+                    if (j < ipParts.Length)
                     {
-                        data[i] = (byte)Convert.ToInt32(macStr[j]);
+                        data[i] = (byte)Convert.ToInt32(ipParts[j]);
                     }
                     else
                     {
@@ -401,10 +401,10 @@ namespace LanleVio.Util
                 }
             }
 
-            if (index != headNum - 1)
+            if (index != chunkCount - 1)
                 Array.Copy(datas, 470 * index, data, 25, 470);
             else
-                Array.Copy(datas, 470 * index, data, 25, yu);
+                Array.Copy(datas, 470 * index, data, 25, lastChunkSize);
             // For F_IMP_TO_DEV the first chunk keeps whatever checksum byte the copied data put
             // there. Every other chunk is checksummed here.
             if (cmdType == F_IMP_TO_DEV)
@@ -465,15 +465,15 @@ namespace LanleVio.Util
             {
                 // Two GPI blocks of 12 bytes each: ctrl, level, gain, eight output gains,
                 // priority. They fill bytes 11 to 34 of the 40-byte frame.
-                bean.Gpi temp = device.Gpi[i];
-                data[index++] = (byte)temp.ctrl;
-                data[index++] = (byte)temp.inLevel;
-                data[index++] = (byte)temp.inGain;
+                bean.Gpi gpi = device.Gpi[i];
+                data[index++] = (byte)gpi.ctrl;
+                data[index++] = (byte)gpi.inLevel;
+                data[index++] = (byte)gpi.inGain;
                 for (int j = 0; j < 8; j++)
                 {
-                    data[index++] = (byte)temp.outGains[j];
+                    data[index++] = (byte)gpi.outGains[j];
                 }
-                data[index++] = (byte)temp.priority;
+                data[index++] = (byte)gpi.priority;
             }
             CheckSum(ref data);
             return data;
@@ -694,24 +694,24 @@ namespace LanleVio.Util
             cmd.Length = 1041;
             cmd.CmdType = type;
             // Byte 11 carries the last zone number covered, 32 or 64.
-            int tempCount = type == F_RM800_ZONE_1 ? 32 : 64;
+            int lastZone = type == F_RM800_ZONE_1 ? 32 : 64;
             var datas = getDefData(cmd);
-            datas[11] = (byte)(tempCount);
+            datas[11] = (byte)(lastZone);
             for (int i = 0; i < 32; i++)
             {
-                var temp = 0;
-                int temp2 = type == F_RM800_ZONE_1 ? i : i + 32;
+                var devPos = 0;
+                int zonePos = type == F_RM800_ZONE_1 ? i : i + 32;
                 for (int j = 0; j < 32; j++)
                 {
                     // For each device the high byte is sent first, then the low byte.
                     if (j % 2 == 0)
                     {
-                        datas[index++] = (byte)GetEachZoneDeviceValue(device, 1, temp2, temp);
+                        datas[index++] = (byte)GetEachZoneDeviceValue(device, 1, zonePos, devPos);
                     }
                     else
                     {
-                        datas[index++] = (byte)GetEachZoneDeviceValue(device, 0, temp2, temp);
-                        temp++;
+                        datas[index++] = (byte)GetEachZoneDeviceValue(device, 0, zonePos, devPos);
+                        devPos++;
                     }
                 }
             }
@@ -755,10 +755,10 @@ namespace LanleVio.Util
             var datas = getDefData(cmd);
 
             // Rva200_Status needs at least 36 entries for bytes 11 to 46.
-            int[] allcity = device.Rva200_Status;
+            int[] statuses = device.Rva200_Status;
             for (int i = 11, j = 0; i < 47; i++, j++)
             {
-                datas[i] = (byte)(allcity[j]);
+                datas[i] = (byte)(statuses[j]);
             }
 
             byte[] devNames = CommonUtil.ConverStr2ByteArray(device.TempDevName);
@@ -880,14 +880,14 @@ namespace LanleVio.Util
             var data = getDefData(cmd);
             // Preset slots are sent 1-based.
             data[0x0B] = (byte)(pos + 1);
-            byte[] tempData = CommonUtil.ConverStr2ByteArray(name);
+            byte[] nameBytes = CommonUtil.ConverStr2ByteArray(name);
 
             // The name fills bytes 12 to 31 and is padded with spaces, not zeros.
             for (int i = 12, j = 0; i < UTRAL_H1; i++, j++)
             {
-                if (j < tempData.Length)
+                if (j < nameBytes.Length)
                 {
-                    data[i] = tempData[j];
+                    data[i] = nameBytes[j];
                 }
                 else data[i] = 32;
             }
@@ -951,14 +951,14 @@ namespace LanleVio.Util
             string hexStr = "0x" + device.ConfigId;
             int configIdInt = Convert.ToInt32(hexStr, 16);
             data[0x0B] = (byte)configIdInt;
-            string[] macStr = device.Ip.Split('.');
+            string[] ipParts = device.Ip.Split('.');
             // Ip needs at least four dot-separated numbers, because four octets are read
             // unconditionally once the split is non-empty.
-            if (macStr.Length != 0)
+            if (ipParts.Length != 0)
             {
                 for (int i = 13, j = 0; i < 17; i++, j++)
                 {
-                    data[i] = (byte)Convert.ToInt32(macStr[j]);
+                    data[i] = (byte)Convert.ToInt32(ipParts[j]);
                 }
             }
 
@@ -1346,14 +1346,14 @@ namespace LanleVio.Util
 
                 for (int j = 0; j < 8; j++)
                 {
-                    var eqIndex = ch.m_eqEdit[j];
-                    int eqTypeIndex = eqIndex.TypeIndex;
+                    var eq = ch.m_eqEdit[j];
+                    int eqTypeIndex = eq.TypeIndex;
                     datas[index++] = (byte)(eqTypeIndex + 1);
-                    datas[index++] = (byte)(eqIndex.GainIndex);
-                    datas[index++] = (byte)(eqIndex.QIndex);
-                    datas[index++] = (byte)(eqIndex.FreqIndex / 100);
-                    datas[index++] = (byte)(eqIndex.FreqIndex % 100);
-                    datas[index++] = eqIndex.ByPass;
+                    datas[index++] = (byte)(eq.GainIndex);
+                    datas[index++] = (byte)(eq.QIndex);
+                    datas[index++] = (byte)(eq.FreqIndex / 100);
+                    datas[index++] = (byte)(eq.FreqIndex % 100);
+                    datas[index++] = eq.ByPass;
                 }
 
                 //Dyn
@@ -2034,12 +2034,12 @@ namespace LanleVio.Util
         {
             int length = data.Length;
             data[length - 5] = 0;
-            byte num = 0;
+            byte checksum = 0;
             for (int i = 0; i < length; i++)
             {
-                num ^= data[i];
+                checksum ^= data[i];
             }
-            data[length - 5] = num;
+            data[length - 5] = checksum;
         }
     }
 }
