@@ -673,8 +673,7 @@ namespace LanleVio.page
             Refersh_Btn_Color_F(AGC_Btn, device.m_ChanelEdit[chPos].AGC_bypass);
 
             // AGC_bypass 0 means AGC is on, so the curve and spinners are enabled.
-            int isOpenState = ((device.m_ChanelEdit[chPos].AGC_bypass == 0) ? 1 : 0);
-            Set_AGC_Enable(isOpenState != 0);
+            Set_AGC_Enable(device.m_ChanelEdit[chPos].AGC_bypass == 0);
             //控件重绘
             agcCtrl.InvalidateVisual();
         }
@@ -706,8 +705,7 @@ namespace LanleVio.page
                 }
                 Refersh_Btn_Color_F(AGC_Btn, Dev.m_ChanelEdit[Current_Channel].AGC_bypass);
 
-                int isOpenState = ((Dev.m_ChanelEdit[Current_Channel].AGC_bypass == 0) ? 1 : 0);
-                Set_AGC_Enable(isOpenState != 0);
+                Set_AGC_Enable(Dev.m_ChanelEdit[Current_Channel].AGC_bypass == 0);
                 //控件重绘
                 agcCtrl.InvalidateVisual();
             }));
@@ -853,8 +851,7 @@ namespace LanleVio.page
                 else
                 {
                     Refersh_Btn_Color_F(AGC_Btn, device.m_ChanelEdit[Current_Channel].AGC_bypass);
-                    int isOpenState = ((device.m_ChanelEdit[Current_Channel].AGC_bypass == 0) ? 1 : 0);
-                    Set_AGC_Enable(isOpenState != 0);
+                    Set_AGC_Enable(device.m_ChanelEdit[Current_Channel].AGC_bypass == 0);
 
 
                 }
@@ -866,8 +863,7 @@ namespace LanleVio.page
             else
             {
                 Refersh_Btn_Color_F(AGC_Btn, device.m_ChanelEdit[Current_Channel].AGC_bypass);
-                int isOpenState = ((device.m_ChanelEdit[Current_Channel].AGC_bypass == 0) ? 1 : 0);
-                Set_AGC_Enable(isOpenState != 0);
+                Set_AGC_Enable(device.m_ChanelEdit[Current_Channel].AGC_bypass == 0);
             }
         }
 
