@@ -117,17 +117,17 @@ namespace LanleVio.page
             //3个声道按钮的List化
             for (int i = 0; i < 3; i++)
             {
-                string t = string.Format("Channel_Btn_{0}", i);
+                string name = string.Format("Channel_Btn_{0}", i);
                 // FindName returns null for a name missing from the XAML. The cast and the later
                 // member use would then throw.
-                Button btn = (Button)FindName(t);
+                Button btn = (Button)FindName(name);
                 Channel_Btn_List.Add(btn);
             }
             //12个Input按钮的List化
             for (int i = 0; i < 12; i++)
             {
-                string t = string.Format("Input_BTN_{0}", i);
-                Button btn = (Button)FindName(t);
+                string name = string.Format("Input_BTN_{0}", i);
+                Button btn = (Button)FindName(name);
                 // Only the 12 local input buttons get the rename handler; the Dante buttons do
                 // not.
                 btn.MouseDoubleClick += Input_Channel_Name_Change;
@@ -136,8 +136,8 @@ namespace LanleVio.page
             //8个dante的Input按钮的List化
             for (int i = 0; i < 8; i++)
             {
-                string t = string.Format("Input_DBTN_{0}", i);
-                Button btn = (Button)FindName(t);
+                string name = string.Format("Input_DBTN_{0}", i);
+                Button btn = (Button)FindName(name);
                 // The Dante buttons are appended after the 12 local ones. List index therefore
                 // equals the XAML Tag, with 0-11 local and 12-19 Dante. That index is also the
                 // matrix column or row used by the click handlers.
@@ -146,23 +146,23 @@ namespace LanleVio.page
             //12个蓝色Output按钮的List化
             for (int i = 0; i < 12; i++)
             {
-                string t = string.Format("Output_BTN_{0}", i);
-                Button btn = (Button)FindName(t);
+                string name = string.Format("Output_BTN_{0}", i);
+                Button btn = (Button)FindName(name);
                 btn.MouseDoubleClick += Output_Channel_Name_Change;
                 Output_Channel_Btn_List.Add(btn);
             }
             //8个dante的Output按钮的List化
             for (int i = 0; i < 8; i++)
             {
-                string t = string.Format("Output_DBTN_{0}", i);
-                Button btn = (Button)FindName(t);
+                string name = string.Format("Output_DBTN_{0}", i);
+                Button btn = (Button)FindName(name);
                 Output_Channel_Btn_List.Add(btn);
             }
             //12个蓝色Input_Value按钮的List化
             for (int i = 0; i < 12; i++)
             {
-                string t = string.Format("Input_Value_BTN_{0}", i);
-                Button btn = (Button)FindName(t);
+                string name = string.Format("Input_Value_BTN_{0}", i);
+                Button btn = (Button)FindName(name);
                 // The click handlers index Input_Channel_Btn_List by this button's Tag. The loops
                 // must keep both lists in the same order as the Tags.
                 btn.Click += Input_Channel_Click;
@@ -171,43 +171,43 @@ namespace LanleVio.page
             //8个dante的Input_Value按钮的List化
             for (int i = 0; i < 8; i++)
             {
-                string t = string.Format("Input_Value_DBTN_{0}", i);
-                Button btn = (Button)FindName(t);
+                string name = string.Format("Input_Value_DBTN_{0}", i);
+                Button btn = (Button)FindName(name);
                 btn.Click += Input_Channel_Click;
                 Input_Channel_Value_Btn_List.Add(btn);
             }
             //12个蓝色Output按钮的List化
             for (int i = 0; i < 12; i++)
             {
-                string t = string.Format("Output_Value_BTN_{0}", i);
-                Button btn = (Button)FindName(t);
+                string name = string.Format("Output_Value_BTN_{0}", i);
+                Button btn = (Button)FindName(name);
                 btn.Click += Output_Channel_Click;
                 Output_Channel_Value_Btn_List.Add(btn);
             }
             //8个dante的Output按钮的List化
             for (int i = 0; i < 8; i++)
             {
-                string t = string.Format("Output_Value_DBTN_{0}", i);
-                Button btn = (Button)FindName(t);
+                string name = string.Format("Output_Value_DBTN_{0}", i);
+                Button btn = (Button)FindName(name);
                 btn.Click += Output_Channel_Click;
                 Output_Channel_Value_Btn_List.Add(btn);
             }
             //4个spinner_x点位按钮的List化
             for (int i = 0; i < 4; i++)
             {
-                string t = string.Format("sp_x_locate_{0}", i);
-                SpinnerControl btn = (SpinnerControl)FindName(t);
-                btn.onStrToValue += sp_x_Str_To_Value;
+                string xName = string.Format("sp_x_locate_{0}", i);
+                SpinnerControl xSpinner = (SpinnerControl)FindName(xName);
+                xSpinner.onStrToValue += sp_x_Str_To_Value;
                 // The handler branches on itg for X or Y, and on the string Tag for the point
                 // index 0-3.
-                btn.onSpinValueClickChangeEvent += onSpinLocateChangeHandle;
-                SpinnerControl_X_List.Add(btn);
+                xSpinner.onSpinValueClickChangeEvent += onSpinLocateChangeHandle;
+                SpinnerControl_X_List.Add(xSpinner);
 
-                string t1 = string.Format("sp_y_locate_{0}", i);
-                SpinnerControl btn1 = (SpinnerControl)FindName(t1);
-                btn1.onStrToValue += sp_x_Str_To_Value;
-                btn1.onSpinValueClickChangeEvent += onSpinLocateChangeHandle;
-                SpinnerControl_Y_List.Add(btn1);
+                string yName = string.Format("sp_y_locate_{0}", i);
+                SpinnerControl ySpinner = (SpinnerControl)FindName(yName);
+                ySpinner.onStrToValue += sp_x_Str_To_Value;
+                ySpinner.onSpinValueClickChangeEvent += onSpinLocateChangeHandle;
+                SpinnerControl_Y_List.Add(ySpinner);
             }
 
             // Called once here for the first layout, then again each time the message arrives.
@@ -301,8 +301,8 @@ namespace LanleVio.page
             // matrix orientation.
             Btn_Type = 0;
             Button Btn_Channel = sender as Button;
-            int num = int.Parse(Btn_Channel.Tag.ToString());
-            Current_Btn_Num = num;
+            int pos = int.Parse(Btn_Channel.Tag.ToString());
+            Current_Btn_Num = pos;
             foreach (var btn in Input_Channel_Btn_List)
             {
                 btn.Foreground = BrushUtil.GetBrush(BrushUtil.BrushIndex_Dark);
@@ -312,21 +312,21 @@ namespace LanleVio.page
             {
                 btn.Foreground = BrushUtil.GetBrush(BrushUtil.BrushIndex_Dark);
             }
-            Input_Channel_Btn_List[num].Foreground = BrushUtil.GetBrush(BrushUtil.BrushIndex_Bg_R);
+            Input_Channel_Btn_List[pos].Foreground = BrushUtil.GetBrush(BrushUtil.BrushIndex_Bg_R);
             // Matrix addressing for input routes: the row is the module index plus 20, and the
             // column is the input number, 0-19. Output routes use the same pair the other way
             // round. For example, Module B with Dante input 3 (Tag 15) reads Status[21][15].
-            statusFlag = device.matrix.Status[Current_Channel + 20][num];
+            statusFlag = device.matrix.Status[Current_Channel + 20][pos];
             // If the route is off, the model gain is set to 160 (0 dB) here, before OK is pressed.
             // Opening the box therefore already changes device.matrix.Gain.
             if (statusFlag == 0)//默认选中后跳转值为160
             {
                 tempGain = 160;
-                device.matrix.Gain[Current_Channel + 20][num] = tempGain;
+                device.matrix.Gain[Current_Channel + 20][pos] = tempGain;
             }
             else
             {
-                tempGain = device.matrix.Gain[Current_Channel + 20][num];
+                tempGain = device.matrix.Gain[Current_Channel + 20][pos];
             }
             // slider.Value raises SliderValueChanged, which writes the same value back into
             // tempGain and the label.
@@ -453,19 +453,19 @@ namespace LanleVio.page
         {
             Button btn = sender as Button;
             // Tag is the XAML string "0".."11".
-            int num = Convert.ToInt16(btn.Tag);
+            int pos = Convert.ToInt16(btn.Tag);
             NameWindow win = new NameWindow(NameWindow.WINDOW_O);
-            win.ResetPos(num);
+            win.ResetPos(pos);
             win.ShowDialog();
         }
         private void Output_Channel_Name_Change(object sender, MouseButtonEventArgs e)
         {
             Button btn = sender as Button;
-            int num = Convert.ToInt16(btn.Tag);
+            int pos = Convert.ToInt16(btn.Tag);
             NameWindow win = new NameWindow(NameWindow.WINDOW_O);
             // Output names are stored after the 12 input names, hence the +12. Refersh_Page reads
             // them back with the same offset.
-            win.ResetPos(num + 12);
+            win.ResetPos(pos + 12);
             win.ShowDialog();
         }
 
@@ -479,8 +479,8 @@ namespace LanleVio.page
             // 1 marks an output edit, so the module index becomes the column.
             Btn_Type = 1;
             Button Btn_Channel = sender as Button;
-            int num = int.Parse(Btn_Channel.Tag.ToString());
-            Current_Btn_Num = num;
+            int pos = int.Parse(Btn_Channel.Tag.ToString());
+            Current_Btn_Num = pos;
             foreach (var btn in Input_Channel_Btn_List)
             {
                 btn.Foreground = BrushUtil.GetBrush(BrushUtil.BrushIndex_Dark);
@@ -490,17 +490,17 @@ namespace LanleVio.page
             {
                 btn.Foreground = BrushUtil.GetBrush(BrushUtil.BrushIndex_Dark);
             }
-            Output_Channel_Btn_List[num].Foreground = BrushUtil.GetBrush(BrushUtil.BrushIndex_Bg_R);
+            Output_Channel_Btn_List[pos].Foreground = BrushUtil.GetBrush(BrushUtil.BrushIndex_Bg_R);
             // Output routes are addressed as [output][module + 20].
-            statusFlag = device.matrix.Status[num][Current_Channel + 20];
+            statusFlag = device.matrix.Status[pos][Current_Channel + 20];
             if (statusFlag == 0)//默认选中后跳转值为160
             {
                 tempGain = 160;
-                device.matrix.Gain[num][Current_Channel + 20] = tempGain;
+                device.matrix.Gain[pos][Current_Channel + 20] = tempGain;
             }
             else
             {
-                tempGain = device.matrix.Gain[num][Current_Channel + 20];
+                tempGain = device.matrix.Gain[pos][Current_Channel + 20];
             }
             UpdateSlider(tempGain);
             FreshBtnStatus(statusFlag);
