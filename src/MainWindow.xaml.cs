@@ -1272,9 +1272,9 @@ namespace LanleVio
             int appID = 0;
             int hid= 0;
             byte[] recs = datas.ToArray();
-            int num1 = recs[9] * 256 + recs[10];
-            if (num1 == 0xa1 || num1 == 0xa3) return;
-            if(num1!=0x03)
+            int cmdType = recs[9] * 256 + recs[10];
+            if (cmdType == 0xa1 || cmdType == 0xa3) return;
+            if(cmdType!=0x03)
             {
                 appID = (recs[5] * 256 + recs[6]);
                 string hs = (datas[7] == 0 ? "00" : Convert.ToString(datas[7], 16).ToUpper());
@@ -1298,7 +1298,7 @@ namespace LanleVio
             if (CommonUtil.IsBelongMatrixSeries(appID))
             {
                 lockEvent.Set();
-                switch (num1)
+                switch (cmdType)
                 {                
                         case 0x52:
                             int subcmd4 = GetSubCMD(recs);
@@ -1520,7 +1520,7 @@ namespace LanleVio
             }
             else
             {
-                switch (num1)
+                switch (cmdType)
                 {
                     
                     case 0x52:
@@ -1582,12 +1582,12 @@ namespace LanleVio
                         break;
                     case 0x97:
                         CommonUtil.printAryByte("接收到Sub F_RM800_ZONE_1 返回===", recs);
-                        recConverter.convertRMZoneData(num1, this, appID, hid, recs);
+                        recConverter.convertRMZoneData(cmdType, this, appID, hid, recs);
                         CommonUtil.sendMsgWithoutData(Common.M800_RM_PAGE, Common.MY_WM_COPY, Common.REC_SUB_M800_ZONE, 0);
                         break;
                     case 0x98:
                         recConverter.convertAllSavePreset(hid);
-                        recConverter.convertRMZoneData(num1, this, appID, hid, recs);
+                        recConverter.convertRMZoneData(cmdType, this, appID, hid, recs);
                         CommonUtil.sendMsgWithoutData(Common.M800_RM_PAGE, Common.MY_WM_COPY, 152, 0);
                         if (devManager.isSaveAll || devManager.isLoadALL)
                         {
@@ -1725,8 +1725,8 @@ namespace LanleVio
         private void ConvertFastData(String ip, List<byte> datas)
         {
             byte[] recs = datas.ToArray();
-            int num1 = recs[9] * 256 + recs[10];
-            if (num1 == 0x03)
+            int cmdType = recs[9] * 256 + recs[10];
+            if (cmdType == 0x03)
             {
                 if (recs.Count() > 20)
                 {
