@@ -595,7 +595,7 @@ namespace LanleVio {
 			// Device state is cleared before the three pages receive message 500/583, so they are
 			// notified only after the lists have already been emptied.
 			ClearConnectData();
-			LanleVio.Util.CommonUtil.sendMsgWithoutData("MainWindow", LanleVio.Common.MY_WM_COPY, 583, 0);
+			LanleVio.Util.CommonUtil.sendMsgWithoutData("MainWindow", LanleVio.Common.MY_WM_COPY, LanleVio.Common.CLOSE_TCP_FROM_ADDDEVICEWINDOW, 0);
 			LanleVio.Util.CommonUtil.sendMsgWithoutData("DeviceInfoPage", LanleVio.Common.MY_WM_COPY, 583, 0);
 			LanleVio.Util.CommonUtil.sendMsgWithoutData("DeviceConfigPage", LanleVio.Common.MY_WM_COPY, 583, 0);
 		}

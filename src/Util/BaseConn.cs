@@ -198,7 +198,7 @@ namespace LanleVio.Util
                         if (curResend >= maxResend)
                         {
                             //當前cmdType 超過最大試發次數
-                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 592, cmdType);
+                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.EXECUTE_ERROR_CUT, cmdType);
                         }
                     }
                 }
@@ -235,7 +235,7 @@ namespace LanleVio.Util
                             ConsoleUtil.Log("发送Ack======" + devList[0].MeterFlag);
                             SendFrame(cmd.CMD_ACK(devList[0]));
                             Thread.Sleep(1500);
-                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 106, 0);
+                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.FRESH_ONLINE_STATUS, 0);
                         }
                         else
                         {

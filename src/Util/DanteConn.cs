@@ -137,7 +137,7 @@ namespace LanleVio.Util
                     }
                     else
                     {
-                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 591, cmdType);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.EXECUTE_SUCCESS_CUT, cmdType);
                     }
                 }
                 else
@@ -397,7 +397,7 @@ namespace LanleVio.Util
                     client.Client.Dispose();
                     conn = false;
                     ConsoleUtil.Log("正常關閉UdpSocket");
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 589, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.DANTE_RELEASE, 0);
                 }
                 else
                 {

@@ -110,7 +110,7 @@ namespace LanleVio.bean
         //转换接收到的数据
         public void ConvertBytes(DispatcherObject obj,string ip, byte[] datas)
         {
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 582, 0);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.UDP_RECV_END, 0);
             int appId = 0;
             int devId = 0;
             //消息系统ID
@@ -686,7 +686,7 @@ namespace LanleVio.bean
                         case Command.F_RESTORE_DEF_SET:
                         case Command.F_RESET_FACTORY:
                             danteConn.changeBool(CutCmdType.RESTORE_DEFAULT_FACTORY, false);
-                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 584, 1);
+                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.RESTORE_SUCCESS_LOAD, 1);
                             break;
                         case BaseConn.A8F_GET_LOCK:
                             CommonUtil.printAryByte("接收到Lock返回===", datas);

@@ -263,7 +263,7 @@ namespace LanleVio.page
         public void Recall(int delay)
         {
             chManager.loadMsg = "Recalling Dante routing..";
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
             Task.Factory.StartNew(new Action(() =>
             {
                 try

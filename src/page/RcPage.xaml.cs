@@ -166,7 +166,7 @@ namespace LanleVio.page
                     case 96:
                         this.FreshAllDatas();
                         this.HiddenBtnNames(device);
-                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 1);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.CONFIG_METER_STAT, 1);
                         break;
                     case 102:
                         this.initParam();
@@ -237,7 +237,7 @@ namespace LanleVio.page
         {
             if ((bool)e.NewValue == false)
             {
-                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 1);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.CONFIG_METER_STAT, 1);
             }
         }
         public void ChangeAllCheckboxSelect(Device device)
@@ -373,7 +373,7 @@ namespace LanleVio.page
                             Task t1 = new Task(() =>
                             {
                                 this.chManager.loadMsg = LOADING;
-                                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                                 if (connect.conn)
                                 {
                                     connect.NotifySendThread(this.command.CMD_RECALL());
@@ -383,7 +383,7 @@ namespace LanleVio.page
                             t1.Start();
                             Task.WhenAll(t1).ContinueWith(Task =>
                             {
-                                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
                             });
 
                         }
@@ -397,7 +397,7 @@ namespace LanleVio.page
                     if (!device.VerLock)
                     {
                         this.chManager.loadMsg = LOADING;
-                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                         Task.Factory.StartNew(() =>
                         {
                             try
@@ -858,7 +858,7 @@ namespace LanleVio.page
                 Task t1 = new Task(() =>
                 {
                     this.chManager.loadMsg = content;
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                     connect.NotifySendThread(this.command.CMD_LOAD_RcPage(device));
                     System.Threading.Thread.Sleep(1500);
                     connect.NotifySendThread(this.command.CMD_RECALL());
@@ -867,7 +867,7 @@ namespace LanleVio.page
                 t1.Start();
                 Task.WhenAll(t1).ContinueWith(Task =>
                 {
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
                 });
 
             }
@@ -876,14 +876,14 @@ namespace LanleVio.page
                 Task.Factory.StartNew(() =>
                 {
                     this.chManager.loadMsg = content;
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                     danteConn.changeBool(14, true);
                     byte[] data = this.command.CMD_LOAD_RcPage(device);
                     for (int i = 0; i < 2; i++)
                     {
                         danteConn.AddCmd(this.command.GetCutSendData(device, 93, data, i));
                     }
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.CONFIG_METER_STAT, 0);
                     System.Threading.Thread.Sleep(1000);
                     danteConn.executeMulTimer(93);
                 });
@@ -894,7 +894,7 @@ namespace LanleVio.page
             Task t1 = new Task(() =>
             {
                 this.chManager.loadMsg = content;
-                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                 if (Conn.mode == 0)
                 {
                     this.connect.NotifySendThread(this.command.CMD_RECALL());
@@ -908,7 +908,7 @@ namespace LanleVio.page
             t1.Start();
             Task.WhenAll(t1).ContinueWith(Task =>
             {
-                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
             });
         }
         private void Btn_Pwd_Click(object sender, RoutedEventArgs e)

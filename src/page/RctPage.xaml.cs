@@ -113,11 +113,11 @@ namespace LanleVio.page
                         Task t1 = new Task(() =>
                         {
                             chManager.loadMsg = LOADING;
-                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                             Thread.Sleep(3000);
                         });
                         t1.Start();
-                        Task.WhenAll(t1).ContinueWith(t => CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0));
+                        Task.WhenAll(t1).ContinueWith(t => CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0));
                         connect.NotifySendThread(command.CMD_RECALL());
 
                     }
@@ -128,13 +128,13 @@ namespace LanleVio.page
                 if (!device.VerLock)
                 {
                     chManager.loadMsg = LOADING;
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                     Task.Factory.StartNew(() =>
                      {
                          try
                          {
                              Thread.Sleep(1000);
-                             CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 0);
+                             CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.CONFIG_METER_STAT, 0);
                              Thread.Sleep(1500);
                              danteConn.NotifySendThread(command.CMD_RECALL());
                              danteConn.CheckResend(1, command.CMD_RECALL(), 5000);
@@ -493,7 +493,7 @@ namespace LanleVio.page
                         int devId = t.preWpl;
                         if (devManager.curDevPos >= 0)
                         {
-                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 1);
+                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.CONFIG_METER_STAT, 1);
                             FreshAllDatas(devId);
                         }
 
@@ -1001,12 +1001,12 @@ namespace LanleVio.page
                 {
                     chManager.loadMsg = content;
                     this.sendTcpDefaultNetIn();
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                     connect.NotifySendThread(command.CMD_LOAD_RCTPage(device));
                     Thread.Sleep(3000);
                     connect.NotifySendThread(command.CMD_RECALL());
                     Thread.Sleep(7000);
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
                 });
             }
             else if( Conn.mode == 1 )
@@ -1014,14 +1014,14 @@ namespace LanleVio.page
                 Task.Factory.StartNew(() =>
                 {
                     chManager.loadMsg = content;
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                     danteConn.changeBool(10, true);
                     byte[] temp = command.CMD_LOAD_RCTPage(device);
                     for (int i = 0; i < 2; i++)
                     {
                         danteConn.AddCmd(command.GetCutSendData(device, 155, temp, i));
                     }
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.CONFIG_METER_STAT, 0);
                     Thread.Sleep(1500);
 
                     danteConn.executeMulTimer( 155 );
@@ -1038,7 +1038,7 @@ namespace LanleVio.page
                 if (connect.conn)
                 {
                     chManager.loadMsg = LOADING;
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                     connect.NotifySendThread(command.CMD_RECALL());
                     connect.CheckResend(1, command.CMD_RECALL(), 2500);
                 }
@@ -1046,7 +1046,7 @@ namespace LanleVio.page
             else if( Conn.mode == 1 )
             {
                 chManager.loadMsg = LOADING;
-                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                 danteConn.NotifySendThread(command.CMD_RECALL());
                 danteConn.CheckResend(1, command.CMD_RECALL(), 5000);
             }

@@ -279,7 +279,7 @@ namespace LanleVio.page
            
             Preset preset = device.preset;
             chManager.loadMsg = content;
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
             if (Conn.mode == 0)
             {
                 //控制apos程序，获取稳定状态
@@ -294,7 +294,7 @@ namespace LanleVio.page
                 });
                 taskSave.Start();
                 Task.WhenAll(taskSave).ContinueWith(t => {
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
                 });
             }else if(Conn.mode == 1)
             {
@@ -308,7 +308,7 @@ namespace LanleVio.page
         {
             ConsoleUtil.Log("POS================" + pos);
             chManager.loadMsg = "Importing : " + GetFinishPercent(pos);
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 2);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 2);
             if (pos < 24)
             {
                 byte[] temp = new byte[4113];
@@ -346,7 +346,7 @@ namespace LanleVio.page
                         //2.发送gpi2
                         Gpi gpi2 = device.Gpi[1];
                         connect.NotifySendThread(command.CMD_EMG_OUT(1, gpi2));
-                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
                     }else if(Conn.mode == 1)
                     {
                         copyEmg2Send(device);
@@ -363,7 +363,7 @@ namespace LanleVio.page
                         Thread.Sleep(2000);
                         danteConn.NotifySendMulThread(command.CMD_RECALL());
                         Thread.Sleep(4000);
-                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
                         ControlMeterSend(1);
                     }
                 });
@@ -393,7 +393,7 @@ namespace LanleVio.page
             {
                 //激活显示状态条
                 chManager.loadMsg = "Exporting : " + GetFinishPercent(pos+1);
-                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 2);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 2);
                 if (Conn.mode == 0)
                 {
                     if (connect.conn)
@@ -416,7 +416,7 @@ namespace LanleVio.page
                 }
                 Task.Factory.StartNew(() =>
                 {
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
                     CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", Common.MY_WM_COPY, 602, 0);
                     device.expPos = 0;
                     danteConn.ClearAll();
@@ -501,7 +501,7 @@ namespace LanleVio.page
         {
             Preset preset = device.preset;
             chManager.loadMsg = content;
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
             if (Conn.mode == 0)
             {
                 //控制apos程序，获取稳定状态
@@ -516,13 +516,13 @@ namespace LanleVio.page
                 });
                 taskLoad.Start();
                 Task.WhenAll(taskLoad).ContinueWith(t => {
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
                 });
             }else if(Conn.mode == 1)
             {
                 Task.Factory.StartNew(() => {
                     danteConn.FreshAckLock(true);
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.CONFIG_METER_STAT, 0);
                     Thread.Sleep(1000);
                     danteConn.NotifySendMulThread(command.CMD_LOAD_PRESET(preset.devPrePos));//这里乘以二等于 mc2:2 recall:4
                     danteConn.CheckResend(4,command.CMD_LOAD_PRESET(preset.devPrePos),8000);
@@ -535,7 +535,7 @@ namespace LanleVio.page
         {
             Preset preset = device.preset;
             chManager.loadMsg = content;
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
 
             if (Conn.mode == 0)
             {
@@ -549,7 +549,7 @@ namespace LanleVio.page
                         connect.NotifySendThread(command.CMD_VOL_PRIORITY(device.VolPriority));
                         Thread.Sleep(1000);
                         connect.FreshAckLock(false);
-                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
                     }
                     catch (Exception e)
                     {
@@ -568,7 +568,7 @@ namespace LanleVio.page
                 }
                 try
                 {
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.CONFIG_METER_STAT, 0);
                     Thread.Sleep(1000);
                     danteConn.executeMulTimer(93);
                 }
@@ -686,7 +686,7 @@ namespace LanleVio.page
         //单机模式下的状态刷新做到这个函数中
         public void SendMsg2AllPageForRecall()
         {
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 96, 0);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
             CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 96, 0);
             CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 96, 0);
             CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 96, 0);
@@ -760,7 +760,7 @@ namespace LanleVio.page
                 else if (Conn.mode == 1)
                 {
                     chManager.loadMsg = "Delete Now...";
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                     danteConn.NotifySendThread(command.CMD_DELETE_PRESET(pos));
                     danteConn.CheckResend(6,command.CMD_DELETE_PRESET(pos), 4000);
                 }
@@ -817,7 +817,7 @@ namespace LanleVio.page
                         {
                             ConsoleUtil.Log("false current expos=======" + pos);
                             devManager.ClearExpStatus();
-                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
                             CommonUtil.Echo(this, () =>
                             {
                                 ConsoleUtil.Log("Show msg IdentyImpStatuss=======");
@@ -858,7 +858,7 @@ namespace LanleVio.page
                             danteConn.FreshAckLock(false);
                             danteConn.ClearAll();
                             ControlMeterSend(1);
-                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
                             CommonUtil.Echo(this, () =>
                             {
                                 ConsoleUtil.Log("Show msg IdentyImpStatuss=======");
@@ -916,7 +916,7 @@ namespace LanleVio.page
         public void SendCopyPreset(string content)
         {
             chManager.loadMsg = content;
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
             if (Conn.mode == 0)
             {
                 //控制apos程序，获取稳定状态
@@ -928,7 +928,7 @@ namespace LanleVio.page
                 });
                 taskCopy.Start();
                 Task.WhenAll(taskCopy).ContinueWith(t => {
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 0);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
                 });
             }else if(Conn.mode == 1)
             {
@@ -1049,7 +1049,7 @@ namespace LanleVio.page
             devManager.ClearImpStatus();
             //激活显示状态条
             chManager.loadMsg = "Importing : 0%";
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
             if (Conn.mode == 0)
             {
                 connect.FreshAckLock(true);
@@ -1072,7 +1072,7 @@ namespace LanleVio.page
                 {
                     if (isStart)
                     {
-                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 0);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.CONFIG_METER_STAT, 0);
                         Thread.Sleep(800);
                         danteConn.NotifySendMulThread(command.CMD_CLEAR_BUFF(device), 4);
                     }
@@ -1146,7 +1146,7 @@ namespace LanleVio.page
         {
             //激活显示状态条
             chManager.loadMsg = "Exporting : 0%";
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
             if (Conn.mode == 0)
             {
                 if (connect.conn)
@@ -1162,7 +1162,7 @@ namespace LanleVio.page
                 Task.Factory.StartNew(()=> {
                     try
                     {
-                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 609, 0);
+                        CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.CONFIG_METER_STAT, 0);
                         Thread.Sleep(1500);
                         danteConn.executeMulLongTimer(102, 5000);
                     }

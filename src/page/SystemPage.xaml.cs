@@ -375,8 +375,8 @@ namespace LanleVio.page
                 device.isFreshData = true;
 
                 chManager.loadMsg = "Switching...";
-                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 2);
-                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 2);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
 
                 danteConn.NotifySendThread(command.CMD_GPI());
                 danteConn.CheckResend(24, command.CMD_GPI(), 500);
@@ -740,8 +740,8 @@ namespace LanleVio.page
 
             chManager.loadMsg = stringMsg;
 
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 2);
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 2);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
 
             // Sending and resending runs on a worker task with a 17000 ms resend window, so the UI
             // thread is not blocked. The ack lock is set before the first send.
@@ -846,7 +846,7 @@ namespace LanleVio.page
                     byte[] temByteArray = CommonUtil.ConverStr2ByteArray(device.password);
 
                     chManager.loadMsg = "Locking...";
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                     danteConn.NotifySendThread(command.CMD_Lock(0x01, temByteArray));
                     // In mode 1 the lock is resent until it is acknowledged (id 8, 3000 ms). Demo
                     // mode only sets lockFlag and notifies the config page (137).
