@@ -494,7 +494,7 @@ namespace LanleVio.bean
                             if (subCmd == 83 || subCmd == 84)
                             {
                                 CommonUtil.printAryByte("接收到EQ Flat返回===", datas);
-                                CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 507, 0);
+                                CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, Common.REC_EQFLAT, 0);
                             }
                             if (!devManager.mainVerLock)
                             {
@@ -518,7 +518,7 @@ namespace LanleVio.bean
                         case BaseConn.A8R_GET_EQ:
                             CommonUtil.printAryByte("接收到EQ返回===", datas);
                             dataConvert.convertEQData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 503, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, Common.REC_EQ, 0);
                             break;
                         case BaseConn.A8F_GET_IN_GATE:
                             CommonUtil.printAryByte("接收到IN_GATE返回===", datas);
@@ -529,7 +529,7 @@ namespace LanleVio.bean
                         case BaseConn.A8R_GET_COMP:
                             CommonUtil.printAryByte("接收到COMP返回===", datas);
                             dataConvert.convertCompData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 504, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, Common.REC_COMP, 0);
                             break;
                         case BaseConn.A8F_GET_48V_VAR:
                             CommonUtil.printAryByte("接收到48v返回===", datas);
@@ -540,7 +540,7 @@ namespace LanleVio.bean
                         case BaseConn.A8R_INVERT:
                             CommonUtil.printAryByte("接收到Invert返回===", datas);
                             dataConvert.convertInvertData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 506, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, Common.REC_INVERT, 0);
                             break;
                         case BaseConn.A8FSET_SENSITIVE:
                             CommonUtil.printAryByte("接收到Sensitive返回===", datas);
@@ -551,7 +551,7 @@ namespace LanleVio.bean
                         case BaseConn.A8R_DELAY:
                             CommonUtil.printAryByte("接收到Delay返回===", datas);
                             dataConvert.convertDelayData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 505, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, Common.REC_DELAY, 0);
                             break;
                         case BaseConn.A8F_MUTE_GROUP:
                             CommonUtil.printAryByte("接收到Mute返回===", datas);

@@ -105,37 +105,37 @@ namespace LanleVio.page
                 // page to refresh from the model; preWpl is only read for 597.
                 switch (copydata.preWph)
                 {
-                    case 503:
+                    case Common.REC_EQ:
                         // Uses the device's own chPos and feqPos rather than the page field, so
                         // the EQ redrawn is the one the device last reported.
                         FreshOneEQALL(device.chPos, device.feqPos);
                         UpdateAllBypass(device.chPos);
                         break;
-                    case 67:
+                    case Common.REC_INGATE:
                         FreshAllGateComp(GATE);
                         break;
-                    case 504:
+                    case Common.REC_COMP:
                         FreshAllGateComp(COMP);
                         break;
-                    case 505:
+                    case Common.REC_DELAY:
                         UpdateDelayValueAndPass(chPos);
                         break;
-                    case 86:
+                    case Common.REC_48V:
                         // The button colour gets the inverse of DC48VFlag, the same mapping used
                         // by Fresh48V and Btn_48V_Click.
                         BrushUtil.FreshBtnColor(dc48VBtn, device.m_ChanelEdit[chPos].DC48VFlag == 0 ? 1 : 0, 6);
                         break;
-                    case 81:
+                    case Common.REC_SENSITIVE:
                         UpdateSensitivity(chPos);
                         break;
-                    case 506:
+                    case Common.REC_INVERT:
                         FreshInvert(chPos);
                         break;
-                    case 507:
+                    case Common.REC_EQFLAT:
                         UpdateAllEQFlat(chPos);
                         break;
 
-                    case 96:
+                    case Common.FRESH_RECALL:
                         // A negative curDevPos means no current device, so the page keeps its old
                         // device.
                         if (devManager.curDevPos >= 0)
@@ -154,10 +154,10 @@ namespace LanleVio.page
                     case 588:
                         freshAllData(device.chPos);
                         break;
-                    case 168:
+                    case Common.REC_VOL_PRIORITY:
                         FreshVolPriority(device.VolPriority);
                         break;
-                    case 593:
+                    case BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY:
                         break;
                     case 597:
                         int curselectVersion = copydata.preWpl;
