@@ -562,7 +562,7 @@ namespace LanleVio.bean
                         case BaseConn.A8R_BASIC_GAIN:
                             CommonUtil.printAryByte("接收到GAIN返回===", datas);
                             dataConvert.convertGainData(datas);
-                            CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, 508, 0);
+                            CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, Common.REC_GAIN, 0);
                             break;
                         case BaseConn.A8F_GET_DUCK_PRIORITY:
                             CommonUtil.printAryByte("接收到Ducker Priority返回===", datas);

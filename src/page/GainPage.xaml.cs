@@ -125,25 +125,25 @@ namespace LanleVio.page
         private void WindowMsg_receiverWndProc(Object sender, MessageEventArgs e)
         {
             // Both message ids carry a COPYDATASTRUCT in lParam. preWph picks the refresh, and
-            // preWpl is the channel index for 90.
+            // preWpl is the channel index for RESET_CH_NAME.
             if (e.Message == Common.MY_WM_COPY)
             {
                 COPYDATASTRUCT cd = new COPYDATASTRUCT();
                 cd = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, cd.GetType());
                 switch (cd.preWph)
                 {
-                    case 101:
+                    case Common.REC_MUTE:
                         FreshAllMute();
                         break;
-                    case 508:
+                    case Common.REC_GAIN:
                         UpdateAllSliderGain();
                         break;
 
-                    case 90:
+                    case Common.RESET_CH_NAME:
                         Int32 pos = cd.preWpl;
                         UpdateChName(pos);
                         break;
-                    case 96:
+                    case Common.FRESH_RECALL:
                     case 588:
                         // A negative curDevPos leaves the current device and the display
                         // unchanged.

@@ -131,7 +131,7 @@ namespace LanleVio
                 if (type == CH)
                 {
                     CommonUtil.sendMsgWithoutData("MatrixPage", Common.MY_WM_COPY, 90, chPos);
-                    CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, 90, chPos);
+                    CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, Common.RESET_CH_NAME, chPos);
                 }
                 else
                 {
