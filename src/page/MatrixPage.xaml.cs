@@ -113,10 +113,10 @@ namespace LanleVio.page
                 mystr = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, mytype);
                 switch (mystr.preWph)
                 {                    
-                    case 78://设备状态更改
+                    case Common.REC_MATRIX://设备状态更改
                         UpdateAllDatas();
                         break;
-                    case 96://远端更新
+                    case Common.FRESH_RECALL://远端更新
                     case 588://GD更新EQ
                         // A negative position means no device is selected, so nothing is redrawn.
                         if (devManager.curDevPos < 0)
@@ -126,7 +126,7 @@ namespace LanleVio.page
                         UpdateAllChNames();
                         break;
 
-                    case 90://改名字
+                    case Common.RESET_CH_NAME://改名字
                         int devCh = mystr.preWpl;
                         UpdateOneChName(devCh);  
                         break;

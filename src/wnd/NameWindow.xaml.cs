@@ -130,7 +130,7 @@ namespace LanleVio
                 devManager.strChNames[chPos] = device.strChNames[chPos] = name;
                 if (type == CH)
                 {
-                    CommonUtil.sendMsgWithoutData("MatrixPage", Common.MY_WM_COPY, 90, chPos);
+                    CommonUtil.sendMsgWithoutData("MatrixPage", Common.MY_WM_COPY, Common.RESET_CH_NAME, chPos);
                     CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, Common.RESET_CH_NAME, chPos);
                 }
                 else
