@@ -89,17 +89,17 @@ namespace LanleVio.page
                 mystr = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, mytype);
                 switch (mystr.preWph)
                 {
-                    case 78://REC_MATRIX, A8F_MATRIX_ON_OFF: a matrix row or column changed
+                    case Common.REC_MATRIX://or A8F_MATRIX_ON_OFF: a matrix row or column changed
                         FreshSelections();
                         break;
-                    case 110://REC_FBC_SET, A8F_FBCSet_FLAT
-                    case 112://REC_FBC_DYN, A8F_FBC_DYN_FLAT
+                    case Common.REC_FBC_SET://or A8F_FBCSet_FLAT
+                    case Common.REC_FBC_DYN://or A8F_FBC_DYN_FLAT
                         FreshSettings();
                         break;
-                    case 111://REC_FBC_STATUS, F_FBC_Status
+                    case Common.REC_FBC_STATUS://or F_FBC_Status
                         FreshFilters();
                         break;
-                    case 96://FRESH_RECALL, A8F_CUS_SAVED_SCENE_REC
+                    case Common.FRESH_RECALL://or A8F_CUS_SAVED_SCENE_REC
                     case 588://demo defaults reset
                         device = devManager.GetMainDev(devManager.curDevPos);
                         FreshALLDatas();

@@ -695,7 +695,7 @@ namespace LanleVio.page
             CommonUtil.sendMsgWithoutData("DuckerPage", Common.MY_WM_COPY, 96, 0);
             CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, 96, 0);
             CommonUtil.sendMsgWithoutData("AutoMixerPage", Common.MY_WM_COPY, 96, 0);
-            CommonUtil.sendMsgWithoutData("FbcPage", Common.MY_WM_COPY, 96, 0);
+            CommonUtil.sendMsgWithoutData("FbcPage", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
         }
 
         private void saveBtn_Click(object sender, RoutedEventArgs e)
