@@ -79,13 +79,13 @@ namespace LanleVio.page
                 mystr = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, mytype);
                 switch (mystr.preWph)
                 {
-                    case 75:
+                    case Common.REC_DUCKER:
                         // This refreshes only the ducker column at device.duckPos, both the
                         // spinners and the bypass button.
                         FreshOneColumnDuckerValue(device.duckPos);
                         FreshBtnStatus(device.duckPos);
                         break;
-                    case 96:
+                    case Common.FRESH_RECALL:
                     case 588:
                         // A negative curDevPos means there is no current device, so the old device
                         // reference and the display are left as they are.
