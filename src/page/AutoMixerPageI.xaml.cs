@@ -182,13 +182,13 @@ namespace LanleVio.page
                     _Data = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, mytype);
                     switch (_Data.preWph)
                     {
-                        case 134:
+                        case Common.REC_AUTOMIXER:
                             Refersh_Page();
                             break;
-                        case 87:
+                        case Common.REC_AUTOMIXER_OTHER:
                             Refersh_Page();
                             break;
-                        case 96:
+                        case Common.FRESH_RECALL:
                         case 588:
                             // A negative curDevPos means no device is selected. Skip the refresh
                             // so device keeps its last value.
