@@ -117,7 +117,7 @@ namespace LanleVio.DRAMEVANPage
                 EndRecall();
                 setRotateStatus(false);
             }));
-            CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, 0x58,0);
+            CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME,0);
             CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 0x58, 0);
             CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 0x58, 0);
         }

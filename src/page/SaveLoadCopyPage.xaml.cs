@@ -693,7 +693,7 @@ namespace LanleVio.page
             CommonUtil.sendMsgWithoutData("MatrixPage", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
             CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
             CommonUtil.sendMsgWithoutData("DuckerPage", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
-            CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, 96, 0);
+            CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
             CommonUtil.sendMsgWithoutData("AutoMixerPage", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
             CommonUtil.sendMsgWithoutData("FbcPage", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
         }

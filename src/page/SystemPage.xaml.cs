@@ -222,11 +222,11 @@ namespace LanleVio.page
                 _Recive = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, _type);
                 switch (_Recive.preWph)
                 {
-                    case 157:
+                    case Common.REC_GPI:
                         FreshALLGPI();
                         break;
 
-                    case 109:
+                    case Common.REC_RELAY:
                         // A negative curDevPos means no device is selected, so the device
                         // reference is left as it is.
                         if (devManager.curDevPos >= 0)
@@ -236,7 +236,7 @@ namespace LanleVio.page
                         }
                         break;
 
-                    case 96:
+                    case Common.FRESH_RECALL:
                         if (devManager.curDevPos >= 0)
                         {
                             device = devManager.curDevice;
@@ -261,7 +261,7 @@ namespace LanleVio.page
                         break;
 
                     // These cases use the last stored device without checking curDevPos.
-                    case 88:
+                    case Common.RESET_DEV_NAME:
                         FreshDevName(device.DeviceName);
                         break;
 
