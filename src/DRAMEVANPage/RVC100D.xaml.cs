@@ -118,8 +118,8 @@ namespace LanleVio.DRAMEVANPage
                 setRotateStatus(false);
             }));
             CommonUtil.sendMsgWithoutData("SystemPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME,0);
-            CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 0x58, 0);
-            CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 0x58, 0);
+            CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
+            CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
         }
         public void UpdateUI_30600ex()
         {

@@ -687,8 +687,8 @@ namespace LanleVio.page
         public void SendMsg2AllPageForRecall()
         {
             CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
-            CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 96, 0);
-            CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 96, 0);
+            CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
+            CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
             CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
             CommonUtil.sendMsgWithoutData("MatrixPage", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);
             CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, Common.FRESH_RECALL, 0);

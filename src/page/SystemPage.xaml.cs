@@ -255,9 +255,9 @@ namespace LanleVio.page
                         }
 
                         // After a reset has been applied here, the config and info pages are told
-                        // to refresh the device name (code 88).
-                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 88, 0);
-                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 88, 0);
+                        // to refresh the device name (RESET_DEV_NAME).
+                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
                         break;
 
                     // These cases use the last stored device without checking curDevPos.
@@ -268,8 +268,8 @@ namespace LanleVio.page
                     case 108:
                         FreshDevName(device.DeviceName);
                         /*发送message通知deviceconfig和deviceinfo界面刷新界面*/
-                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 88, 0);
-                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 88, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
                         break;
                 }
             }
@@ -811,8 +811,8 @@ namespace LanleVio.page
                 {
                     device.DeviceName = devManager.devName;
                     FreshDevName(devManager.devName);
-                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 88, 0);
-                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 88, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
                 }
             }
 
@@ -849,13 +849,13 @@ namespace LanleVio.page
                     CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                     danteConn.NotifySendThread(command.CMD_Lock(0x01, temByteArray));
                     // In mode 1 the lock is resent until it is acknowledged (id 8, 3000 ms). Demo
-                    // mode only sets lockFlag and notifies the config page (137).
+                    // mode only sets lockFlag and notifies the config page (REC_LOCK).
                     danteConn.CheckResend(8, command.CMD_Lock(0x01, temByteArray), 3000);
                 }
                 else
                 {
                     device.lockFlag = 1;
-                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 137, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, Common.REC_LOCK, 0);
 
                 }
             }
