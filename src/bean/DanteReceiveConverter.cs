@@ -800,7 +800,7 @@ namespace LanleVio.bean
                                     
                                     ConsoleUtil.Log("接受到错误E8反馈.."+datas[17]);
                                     danteConn.ClearAll();
-                                    CommonUtil.sendMsgWithoutData("SaveLoadCopyPage",Common.MY_WM_COPY,598,0);
+                                    CommonUtil.sendMsgWithoutData("SaveLoadCopyPage",Common.MY_WM_COPY,Common.RECALL_WHEN_IMPORTPRESET,0);
                                 }
                             }
                             break;

@@ -183,10 +183,10 @@ namespace LanleVio.page
                 ushort cmd = (ushort)mystr.preWph;
                 switch (cmd)
                 {
-                    case 102:
+                    case Common.RESTORE_EXPORT2PC_DATA:
                         ContinueSendExpMsg(device.expPos);
                         break;
-                    case 106:
+                    case Common.RESTORE_IMP2DEV_DATA:
                         //这里做批量导入
                         ContinueSendImpMsg(device.impPos,false);
                         break;
@@ -213,13 +213,13 @@ namespace LanleVio.page
                         FreshDevCopySelectionPos();
                         FreshTbCopy();
                         break;
-                    case 97:
+                    case Common.REC_PRESETNAME:
                         FreshPresetListItem();
                         break;
                     case 590:
 
                         break;
-                    case 598:
+                    case Common.RECALL_WHEN_IMPORTPRESET:
                         Task.Factory.StartNew(() => {
                             try
                             {
@@ -236,7 +236,7 @@ namespace LanleVio.page
                         int impPos = mystr.preWpl;
                         IdentyImpStatus(Conn.mode, impPos);
                         break;
-                    case 602:
+                    case BaseConn.MSG_PC_OP_SUCCESS:
                         ControlMeterSend(1);
                         break;
                 }
@@ -417,7 +417,7 @@ namespace LanleVio.page
                 Task.Factory.StartNew(() =>
                 {
                     CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 0);
-                    CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", Common.MY_WM_COPY, 602, 0);
+                    CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", Common.MY_WM_COPY, BaseConn.MSG_PC_OP_SUCCESS, 0);
                     device.expPos = 0;
                     danteConn.ClearAll();
                     if (MessageBox.Show("Do you want to save the export file ?", "Confirmation", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
