@@ -163,7 +163,7 @@ namespace LanleVio.page
                 {
                     case 82:
                         break;
-                    case 96:
+                    case Common.REC_CUR_SCENE:
                         this.FreshAllDatas();
                         this.HiddenBtnNames(device);
                         CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.CONFIG_METER_STAT, 1);
@@ -188,14 +188,14 @@ namespace LanleVio.page
                             this.device.password = device.tempPassword;
                         }
                         break;
-                    case 106:
+                    case Common.FRESH_ONLINE_STATUS:
                         this.FreshConnLed(device.Online);
                         break;
-                    case 90:
+                    case Common.RESET_CH_NAME:
                         int chPos = mystr.preWpl;
                         this.FreshBtnChNames(chPos);
                         break;
-                    case 593:
+                    case BaseConn.A8F_CUS_RESEND_ALL_SAVE_LOAD_RECALL_COPY:
                         this.SendCommRecall();
                         break;
                 }
