@@ -73,11 +73,11 @@ namespace LanleVio.page
                 COPYDATASTRUCT cp = new COPYDATASTRUCT();
                 Type myType = cp.GetType();
                 cp = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, myType);
-                // The high word picks the action; for case 3 the low word carries the device id to
+                // The high word picks the action; for REFRESH_DEV_IO the low word carries the device id to
                 // select.
                 switch (cp.preWph)
                 {
-                    case 3:
+                    case Common.REFRESH_DEV_IO:
                         int devId = cp.preWpl;
                         SynDeviceName(devId);
                         break;
@@ -95,7 +95,7 @@ namespace LanleVio.page
                     case 102:
                         FreshCommRecall();
                         break;
-                    case 106:
+                    case Common.FRESH_ONLINE_STATUS:
                         FreshConnLed(device.Online);
                         break;
                     default:

@@ -488,7 +488,7 @@ namespace LanleVio.page
                     case 102:
                         SendCommRecall();
                         break;
-                    case 96:
+                    case Common.REC_CUR_SCENE:
                         ConsoleUtil.Log("進入RCT Current scen");
                         int devId = t.preWpl;
                         if (devManager.curDevPos >= 0)
@@ -514,7 +514,7 @@ namespace LanleVio.page
                             device.password = device.tempPassword;
                         }
                         break;
-                    case 106 :
+                    case Common.FRESH_ONLINE_STATUS:
                         FreshConnLed( device.Online );
                         break;
                     case 590:
