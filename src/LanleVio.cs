@@ -158,7 +158,7 @@ namespace LanleVio {
 				if (device.AppId == LanleVio.Util.DeviceManager.RIO_200_ID) {
 					i = "IO822Page";
 					device.TempDevName = tbName.Text;
-					LanleVio.Util.CommonUtil.sendMsgWithoutData(i, LanleVio.Common.MY_WM_COPY, 581, device.AppId);
+					LanleVio.Util.CommonUtil.sendMsgWithoutData(i, LanleVio.Common.MY_WM_COPY, (int)LanleVio.Util.CopyFormat.DEVICEINFOPAGE_GET_FINISH, device.AppId);
 				}
 				else if (device.AppId == LanleVio.Util.DeviceManager.RVA_200_ID || device.AppId == LanleVio.Util.DeviceManager.RVC1000_ID) {
 					i = "RcPage";
@@ -190,7 +190,7 @@ namespace LanleVio {
 					else {
 						device.RmZoneNames[device.tempZonePos] = tbName.Text;
 					}
-					LanleVio.Util.CommonUtil.sendMsgWithoutData(i, LanleVio.Common.MY_WM_COPY, 581, type);
+					LanleVio.Util.CommonUtil.sendMsgWithoutData(i, LanleVio.Common.MY_WM_COPY, LanleVio.Util.ConstString.CMD_WND_LOAD_EDIT_NAME, type);
 				}
 				this.Close();
 			}
@@ -360,7 +360,7 @@ namespace LanleVio {
 					LanleVio.Util.CommonUtil.sendMsgWithoutData("RctPage", LanleVio.Common.MY_WM_COPY, 103, 0);
 				}
 				else if (device.AppId == LanleVio.Util.DeviceManager.RPM200_ID) {
-					LanleVio.Util.CommonUtil.sendMsgWithoutData("M800RMPage", LanleVio.Common.MY_WM_COPY, 103, 0);
+					LanleVio.Util.CommonUtil.sendMsgWithoutData("M800RMPage", LanleVio.Common.MY_WM_COPY, LanleVio.Util.ConstString.CMD_WND_BTN_PWD_M800PRE, 0);
 				}
 				else {
 					ShowMsgHint(d);

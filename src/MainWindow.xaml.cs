@@ -1588,7 +1588,7 @@ namespace LanleVio
                     case 0x98:
                         recConverter.convertAllSavePreset(hid);
                         recConverter.convertRMZoneData(num1, this, appID, hid, recs);
-                        CommonUtil.sendMsgWithoutData(Common.M800_RM_PAGE, Common.MY_WM_COPY, 152, 0);
+                        CommonUtil.sendMsgWithoutData(Common.M800_RM_PAGE, Common.MY_WM_COPY, ConstString.CMD_WND_SELECT_GET_M800PRE, 0);
                         if (devManager.isSaveAll || devManager.isLoadALL)
                         {
                             CommonUtil.sendMsgWithoutData(Common.ALLSAVE_WINDOW, Common.MY_WM_COPY, Common.REC_CUR_SCENE, 0);
