@@ -110,7 +110,7 @@ namespace LanleVio.bean
         //转换接收到的数据
         public void ConvertBytes(DispatcherObject obj,string ip, byte[] datas)
         {
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 582, 0);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.UDP_RECV_END, 0);
             int appId = 0;
             int devId = 0;
             //消息系统ID
@@ -494,7 +494,7 @@ namespace LanleVio.bean
                             if (subCmd == 83 || subCmd == 84)
                             {
                                 CommonUtil.printAryByte("接收到EQ Flat返回===", datas);
-                                CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 507, 0);
+                                CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, Common.REC_EQFLAT, 0);
                             }
                             if (!devManager.mainVerLock)
                             {
@@ -518,7 +518,7 @@ namespace LanleVio.bean
                         case BaseConn.A8R_GET_EQ:
                             CommonUtil.printAryByte("接收到EQ返回===", datas);
                             dataConvert.convertEQData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 503, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, Common.REC_EQ, 0);
                             break;
                         case BaseConn.A8F_GET_IN_GATE:
                             CommonUtil.printAryByte("接收到IN_GATE返回===", datas);
@@ -529,7 +529,7 @@ namespace LanleVio.bean
                         case BaseConn.A8R_GET_COMP:
                             CommonUtil.printAryByte("接收到COMP返回===", datas);
                             dataConvert.convertCompData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 504, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, Common.REC_COMP, 0);
                             break;
                         case BaseConn.A8F_GET_48V_VAR:
                             CommonUtil.printAryByte("接收到48v返回===", datas);
@@ -540,7 +540,7 @@ namespace LanleVio.bean
                         case BaseConn.A8R_INVERT:
                             CommonUtil.printAryByte("接收到Invert返回===", datas);
                             dataConvert.convertInvertData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 506, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, Common.REC_INVERT, 0);
                             break;
                         case BaseConn.A8FSET_SENSITIVE:
                             CommonUtil.printAryByte("接收到Sensitive返回===", datas);
@@ -551,7 +551,7 @@ namespace LanleVio.bean
                         case BaseConn.A8R_DELAY:
                             CommonUtil.printAryByte("接收到Delay返回===", datas);
                             dataConvert.convertDelayData(datas);
-                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, 505, 0);
+                            CommonUtil.sendMsgWithoutData("DspPage", Common.MY_WM_COPY, Common.REC_DELAY, 0);
                             break;
                         case BaseConn.A8F_MUTE_GROUP:
                             CommonUtil.printAryByte("接收到Mute返回===", datas);
@@ -562,7 +562,7 @@ namespace LanleVio.bean
                         case BaseConn.A8R_BASIC_GAIN:
                             CommonUtil.printAryByte("接收到GAIN返回===", datas);
                             dataConvert.convertGainData(datas);
-                            CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, 508, 0);
+                            CommonUtil.sendMsgWithoutData("GainPage", Common.MY_WM_COPY, Common.REC_GAIN, 0);
                             break;
                         case BaseConn.A8F_GET_DUCK_PRIORITY:
                             CommonUtil.printAryByte("接收到Ducker Priority返回===", datas);
@@ -686,7 +686,7 @@ namespace LanleVio.bean
                         case Command.F_RESTORE_DEF_SET:
                         case Command.F_RESET_FACTORY:
                             danteConn.changeBool(CutCmdType.RESTORE_DEFAULT_FACTORY, false);
-                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 584, 1);
+                            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.RESTORE_SUCCESS_LOAD, 1);
                             break;
                         case BaseConn.A8F_GET_LOCK:
                             CommonUtil.printAryByte("接收到Lock返回===", datas);
@@ -800,7 +800,7 @@ namespace LanleVio.bean
                                     
                                     ConsoleUtil.Log("接受到错误E8反馈.."+datas[17]);
                                     danteConn.ClearAll();
-                                    CommonUtil.sendMsgWithoutData("SaveLoadCopyPage",Common.MY_WM_COPY,598,0);
+                                    CommonUtil.sendMsgWithoutData("SaveLoadCopyPage",Common.MY_WM_COPY,Common.RECALL_WHEN_IMPORTPRESET,0);
                                 }
                             }
                             break;

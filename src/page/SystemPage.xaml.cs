@@ -222,11 +222,11 @@ namespace LanleVio.page
                 _Recive = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, _type);
                 switch (_Recive.preWph)
                 {
-                    case 157:
+                    case Common.REC_GPI:
                         FreshALLGPI();
                         break;
 
-                    case 109:
+                    case Common.REC_RELAY:
                         // A negative curDevPos means no device is selected, so the device
                         // reference is left as it is.
                         if (devManager.curDevPos >= 0)
@@ -236,7 +236,7 @@ namespace LanleVio.page
                         }
                         break;
 
-                    case 96:
+                    case Common.FRESH_RECALL:
                         if (devManager.curDevPos >= 0)
                         {
                             device = devManager.curDevice;
@@ -255,21 +255,21 @@ namespace LanleVio.page
                         }
 
                         // After a reset has been applied here, the config and info pages are told
-                        // to refresh the device name (code 88).
-                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 88, 0);
-                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 88, 0);
+                        // to refresh the device name (RESET_DEV_NAME).
+                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
                         break;
 
                     // These cases use the last stored device without checking curDevPos.
-                    case 88:
+                    case Common.RESET_DEV_NAME:
                         FreshDevName(device.DeviceName);
                         break;
 
                     case 108:
                         FreshDevName(device.DeviceName);
                         /*发送message通知deviceconfig和deviceinfo界面刷新界面*/
-                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 88, 0);
-                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 88, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
+                        CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
                         break;
                 }
             }
@@ -375,8 +375,8 @@ namespace LanleVio.page
                 device.isFreshData = true;
 
                 chManager.loadMsg = "Switching...";
-                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 2);
-                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 2);
+                CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
 
                 danteConn.NotifySendThread(command.CMD_GPI());
                 danteConn.CheckResend(24, command.CMD_GPI(), 500);
@@ -740,8 +740,8 @@ namespace LanleVio.page
 
             chManager.loadMsg = stringMsg;
 
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 2);
-            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 2);
+            CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
 
             // Sending and resending runs on a worker task with a 17000 ms resend window, so the UI
             // thread is not blocked. The ack lock is set before the first send.
@@ -811,8 +811,8 @@ namespace LanleVio.page
                 {
                     device.DeviceName = devManager.devName;
                     FreshDevName(devManager.devName);
-                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 88, 0);
-                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, 88, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceInfoPage", Common.MY_WM_COPY, Common.RESET_DEV_NAME, 0);
                 }
             }
 
@@ -846,16 +846,16 @@ namespace LanleVio.page
                     byte[] temByteArray = CommonUtil.ConverStr2ByteArray(device.password);
 
                     chManager.loadMsg = "Locking...";
-                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, 100, 1);
+                    CommonUtil.sendMsgWithoutData("MainWindow", Common.MY_WM_COPY, Common.COMMON_LOAD, 1);
                     danteConn.NotifySendThread(command.CMD_Lock(0x01, temByteArray));
                     // In mode 1 the lock is resent until it is acknowledged (id 8, 3000 ms). Demo
-                    // mode only sets lockFlag and notifies the config page (137).
+                    // mode only sets lockFlag and notifies the config page (REC_LOCK).
                     danteConn.CheckResend(8, command.CMD_Lock(0x01, temByteArray), 3000);
                 }
                 else
                 {
                     device.lockFlag = 1;
-                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, 137, 0);
+                    CommonUtil.sendMsgWithoutData("DeviceConfigPage", Common.MY_WM_COPY, Common.REC_LOCK, 0);
 
                 }
             }
