@@ -94,7 +94,7 @@ namespace LanleVio.page
 
         private void WindowMsg_receiverWndProc(object sender, MessageEventArgs e)
         {
-            if (e.Message == 500u)
+            if (e.Message == Common.MY_WM_COPY)
             {
                 COPYDATASTRUCT mystr = new COPYDATASTRUCT();
                 Type mytype = mystr.GetType();

@@ -72,7 +72,7 @@ namespace LanleVio.page
         {
             // Message 500 carries a COPYDATASTRUCT in lParam. Its preWph field picks what to
             // refresh.
-            if (e.Message == 500u)
+            if (e.Message == Common.MY_WM_COPY)
             {
                 COPYDATASTRUCT mystr = new COPYDATASTRUCT();
                 Type mytype = mystr.GetType();

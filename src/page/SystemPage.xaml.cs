@@ -214,7 +214,7 @@ namespace LanleVio.page
         {
             // Message 500 carries a COPYDATASTRUCT in lParam. Its preWph field selects which part
             // of the page to refresh.
-            if (e.Message == 500u)
+            if (e.Message == Common.MY_WM_COPY)
             {
                 /**获取COPYDATA协议传送过来的值*/
                 COPYDATASTRUCT _Recive = new COPYDATASTRUCT();

@@ -234,7 +234,7 @@ namespace LanleVio
 
         private void WindowMsg_receiverWndProc(object sender, MessageEventArgs e)
         {
-            if (e.Message != 500u || !busy)
+            if (e.Message != Common.MY_WM_COPY || !busy)
                 return;
             COPYDATASTRUCT cds = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, typeof(COPYDATASTRUCT));
             if (cds.preWph == 595)

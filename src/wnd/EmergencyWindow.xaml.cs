@@ -156,7 +156,7 @@ namespace LanleVio.wnd
 
         private void WindowMsg_receiverWndProc(object sender, MessageEventArgs e)
         {
-            if (e.Message != 500u)
+            if (e.Message != Common.MY_WM_COPY)
                 return;
             COPYDATASTRUCT cds = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, typeof(COPYDATASTRUCT));
             // EMG_CLOSE is the function code A8F_EMGNCY_OUT (172), which both links report.
