@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using CSFileIO;
 using LanleVio.bean;
 using LanleVio.Util;
@@ -85,6 +86,10 @@ namespace LanleVio.Tests
             Assert.Equal(new[] { "Matrix", "Wall RC", "Paging" }, list.Select(d => d.DeviceName));
             Assert.Equal(0, list[1].Rva200_Status[5]);
             Assert.Equal("Lobby", list[2].RmZoneNames[0]);
+
+            // A file that names a type no system file holds is refused before it is built.
+            FileIOUtility.WriteToBinaryFile(path, new List<Version> { new Version(1, 2) });
+            Assert.Throws<SerializationException>(() => FileIOUtility.ReadFromBinaryFile<List<Device>>(path));
         }
 
         [Fact]
