@@ -1414,7 +1414,7 @@ namespace LanleVio.bean
             {
                 for (int j = 0; j < devManager.allPreLists[i].DevList.Count; j++)
                 {
-                    device = devManager.allPreLists[i].DevList[j];
+                    Device device = devManager.allPreLists[i].DevList[j];
                     if (devID == device.DeviceId)
                     {
                         if (devManager.isSaveAll) device.IsRecall = true;
