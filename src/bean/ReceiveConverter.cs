@@ -551,8 +551,6 @@ namespace LanleVio.bean
 
                 string[] devnames = new string[8];
                 int[] outDevIDs = new int[8];
-                int[][] temps = new int[][] { new int[8], new int[8], new int[8], new int[8],
-                    new int[8], new int[8], new int[8],new int[8]};
                 //获取路由矩阵
 
 
@@ -609,7 +607,9 @@ namespace LanleVio.bean
                                         }
                                         else
                                         {
-                                            temps[i][mixOutIndexs[i]] = 1;
+                                            int[][] temps = new int[][] { new int[8], new int[8], new int[8], new int[8],
+                                                new int[8], new int[8], new int[8],new int[8]};
+                                            if (mixOutIndexs[i] >= 0) temps[i][mixOutIndexs[i]] = 1;
                                             navDev.danteRoutDic.Add(outDev.DeviceId, temps);
                                             ConsoleUtil.Log("not navDev.danteRoutDic.ContainsKey(outDev.DeviceId)");
                                         }
@@ -649,17 +649,17 @@ namespace LanleVio.bean
             if (parts.Length > 2)
             {
                 string idText = parts[2];
-                if (idText.Length >= 4)
-                {
-                    idText = idText.Substring(0, 4);
-                    idText = idText.Trim();
-                }
-                else
-                {
-                    idText = idText.Substring(0, 3);
-                }
                 try
                 {
+                    if (idText.Length >= 4)
+                    {
+                        idText = idText.Substring(0, 4);
+                        idText = idText.Trim();
+                    }
+                    else
+                    {
+                        idText = idText.Substring(0, 3);
+                    }
                     id = Convert.ToInt32(idText);
                 }
                 catch (System.Exception e)
@@ -675,7 +675,7 @@ namespace LanleVio.bean
         {
 
             string strDevId = "";
-            if (id < 900)
+            if (id < 1000)
                 strDevId = "0" + id;
             else strDevId = "" + id;
             for (int i = 0; i < devManager.listMainDev.Count(); i++)
@@ -691,7 +691,7 @@ namespace LanleVio.bean
         {
 
             string strDevId = "";
-            if (id < 900)
+            if (id < 1000)
                 strDevId = "0" + id;
             else strDevId = "" + id;
             for (int i = 0; i < devManager.routDevList.Count(); i++)
